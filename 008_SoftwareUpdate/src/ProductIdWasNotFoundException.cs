@@ -1,0 +1,11 @@
+using System;
+
+namespace SoftwareUpdate
+{
+    public class ProductIdWasNotFoundException : Exception
+    {
+        public ProductIdWasNotFoundException()
+        {
+        }
+    }
+}

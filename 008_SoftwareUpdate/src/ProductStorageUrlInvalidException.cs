@@ -1,0 +1,11 @@
+using System;
+
+namespace SoftwareUpdate
+{
+    public class ProductStorageUrlInvalidException : Exception
+    {
+        public ProductStorageUrlInvalidException()
+        {
+        }
+    }
+}
