@@ -978,7 +978,7 @@ namespace evdaro.Competition
                 {
                     format += "0";
                 }
-                sb.Append((int)((_value % 36000000 % 600000 % 10000) / (int)Math.Pow(10, 4 - (int)precision)).ToString(format));
+                sb.Append(((int)((_value % 36000000 % 600000 % 10000) / (int)Math.Pow(10, 4 - (int)precision))).ToString(format));
             }
             return sb.ToString();
         }
@@ -997,7 +997,7 @@ namespace evdaro.Competition
                 {
                     format += "0";
                 }
-                sb.Append((int)((_value % 36000000 % 600000 % 10000) / (int)Math.Pow(10, 4 - (int)precision)).ToString(format));
+                sb.Append(((int)((_value % 36000000 % 600000 % 10000) / (int)Math.Pow(10, 4 - (int)precision))).ToString(format));
             }
             return sb.ToString();
         }
@@ -1179,7 +1179,7 @@ namespace evdaro.Competition
                 {
                     format += "d";
                 }
-                sb.Append((int)(fr / (int)Math.Pow(10, 4 - (int)precision)).ToString(format));
+                sb.Append(((int)(fr / (int)Math.Pow(10, 4 - (int)precision))).ToString(format));
                 format = "";
                 for (int i = (int)precision + 1; i <= 4; i++)
                 {
@@ -1294,7 +1294,7 @@ namespace evdaro.Competition
                 {
                     format += "0";
                 }
-                sb.Append((int)(fr / (int)Math.Pow(10, 4 - (int)precision)).ToString(format));
+                sb.Append(((int)(fr / (int)Math.Pow(10, 4 - (int)precision))).ToString(format));
                 format = "";
                 // Filler zeros bring the fraction up to three digits for every precision.
                 for (int i = (int)precision + 1; i <= 3; i++)
@@ -1415,7 +1415,7 @@ namespace evdaro.Competition
                 {
                     format += "0";
                 }
-                sb.Append((int)(fr / (int)Math.Pow(10, 4 - (int)precision)).ToString(format));
+                sb.Append(((int)(fr / (int)Math.Pow(10, 4 - (int)precision))).ToString(format));
                 format = "";
                 for (int i = (int)precision + 1; i <= 3; i++)
                 {

@@ -1,0 +1,10 @@
+namespace evdaro.Competition
+{
+    public enum RoundingMode
+    {
+        Trim,
+        RoundDown,
+        Round,
+        RoundUp
+    }
+}
