@@ -135,7 +135,7 @@ namespace SoftwareUpdate
                         Console.WriteLine("A newer version is available, exiting with code 1");
                         Log("A newer version is available, exiting with code 1");
 
-                        if (onlineVersion.Type == SoftwareTypes.Release)
+                        if (onlineVersion.Type == SoftwareTypes.Standard)
                         {
                             Environment.ExitCode = 1;
                         }

@@ -89,7 +89,7 @@ namespace SoftwareUpdate.UserInterface
 
         private void UpdateButton_Click(object sender, RoutedEventArgs e)
         {
-            service.DownloadAndInstallUpdates(force: true, reportNoNewVersion: false);
+            service.DownloadAndInstallUpdates(forceUpdate: true, updateWhenAvailable: false);
             DialogResult = true;
             Close();
         }
