@@ -48,7 +48,7 @@ namespace SoftwareUpdate
         }
     }
 
-    [XmlType("OlverVersion")]
+    [XmlType("OlderVersion")]
     public class OlderVersion
     {
         [XmlAttribute("Version")]

@@ -20,7 +20,9 @@ namespace SoftwareUpdate
         private Assembly assembly;
         private CurrentVersion currentVersion;
         internal Process parentProcess;
-        internal Action<Window> _windowAction;
+        // Stored as Delegate: a field typed with a WPF type stops the class from loading where WPF is absent (tests under Mono).
+        private Delegate _windowActionDelegate;
+        internal Action<Window> _windowAction { get => (Action<Window>)_windowActionDelegate; set => _windowActionDelegate = value; }
 
         public SoftwareUpdateServiceSettings Settings { get; set; }
 
@@ -76,7 +78,7 @@ namespace SoftwareUpdate
         {
             _onlineVersions = _onlineVersions ?? GetOnlineVersions();
 
-            return _onlineVersions.FirstOrDefault(o => o.Version <= CurrentVersion);
+            return _onlineVersions.LastOrDefault(o => o.Version <= CurrentVersion);
         }
 
         public OnlineVersion GetNextOnlineVersion()
@@ -101,7 +103,7 @@ namespace SoftwareUpdate
         {
             _onlineVersions = _onlineVersions ?? GetOnlineVersions();
 
-            return _onlineVersions.FirstOrDefault();
+            return _onlineVersions.LastOrDefault();
         }
 
         public List<OnlineVersion> GetOnlineVersions()
@@ -160,6 +162,8 @@ namespace SoftwareUpdate
             var products2 = products
                 .Where(p => p.ProductId.Equals((Settings.ProductId), StringComparison.InvariantCultureIgnoreCase))
                 .OrderBy(o => o.Version).ToList();
+            if (products2.Count == 0)
+                throw new ProductIdWasNotFoundException();
             return products2;
         }
 
