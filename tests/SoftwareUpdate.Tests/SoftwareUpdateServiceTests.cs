@@ -108,6 +108,27 @@ namespace SoftwareUpdate.Tests
             }
         }
 
+        [Fact]
+        public void AutomaticCheckRunsOncePerInterval()
+        {
+            using (var server = new LocalServer())
+            {
+                // A product id of its own, so the last-check value kept in the registry is this test's.
+                var productId = "T" + Guid.NewGuid().ToString("N");
+                server.Add("/products.xml", "text/xml", string.Format(ProductsXml, server.Http).Replace("\"SJV\"", "\"" + productId + "\""));
+                var service = Service(server.Http + "/products.xml", productId, "2.0.0.0");
+                try
+                {
+                    Assert.Equal("3.0.0.0", service.AutomaticallyCheckForUpdates()?.VersionString);
+                    Assert.Null(service.AutomaticallyCheckForUpdates()); // within 7 days: skipped (exit -98)
+                }
+                finally
+                {
+                    Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\DALDEMEX-TIMING\SoftwareUpdate", true)?.DeleteValue("LastTimeCheckedForUpdates" + productId, false);
+                }
+            }
+        }
+
         [Theory]
         [InlineData("SJT", "2.0.0.0", null)]      // same version online: none newer (exit -1)
         [InlineData("SJT", "2.1.0.0", null)]      // only older online (exit -1)
