@@ -109,14 +109,20 @@ namespace ShowJumping.Timing.Competition
         /// </summary>
         public ClassSettings()
         {
-            TimePrecision = Precision.m2;
-            PointsPrecision = Precision.m2;
+            TimePrecision = Precision.p1_100;
+            PointsPrecision = Precision.p1_100;
             StartCountdownOnStage = false;
             Type = ClassTypes.Standard;
             Date = new DateTime(1900, 1, 1);
             TwoPhasesAllowWithPenaltiesToSecondPhase = false;
             FirstDropPenalties = 4;
             SecondDropPenalties = 8;
+        }
+
+        /// <summary>Settings for a copied class: the same values.</summary>
+        public ClassSettings Copy()
+        {
+            return (ClassSettings)MemberwiseClone();
         }
 
         /// <summary>
@@ -130,13 +136,13 @@ namespace ShowJumping.Timing.Competition
             {
                 switch (this.PointsPrecision)
                 {
-                    // Parts shows whole numbers only; each further case adds one decimal place, up
-                    // to four for m4.
-                    case Precision.Parts: return "#0";
-                    case Precision.Decimal: return "#0.0";
-                    case Precision.Centesimal: return "#0.00";
-                    case Precision.Milesimal: return "#0.000";
-                    case Precision.m4: return "#0.0000";
+                    // p1_1 shows whole numbers only; each further case adds one decimal place, up
+                    // to four for p1_10000.
+                    case Precision.p1_1: return "#0";
+                    case Precision.p1_10: return "#0.0";
+                    case Precision.p1_100: return "#0.00";
+                    case Precision.p1_1000: return "#0.000";
+                    case Precision.p1_10000: return "#0.0000";
                     default: throw new NotImplementedException();
                 }
             }
@@ -152,11 +158,11 @@ namespace ShowJumping.Timing.Competition
             {
                 switch (this.TimePrecision)
                 {
-                    case Precision.Parts: return "#0";
-                    case Precision.Decimal: return "#0.0";
-                    case Precision.Centesimal: return "#0.00";
-                    case Precision.Milesimal: return "#0.000";
-                    case Precision.m4: return "#0.0000";
+                    case Precision.p1_1: return "#0";
+                    case Precision.p1_10: return "#0.0";
+                    case Precision.p1_100: return "#0.00";
+                    case Precision.p1_1000: return "#0.000";
+                    case Precision.p1_10000: return "#0.0000";
                     default: throw new NotImplementedException();
                 }
             }

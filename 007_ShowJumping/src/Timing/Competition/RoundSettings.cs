@@ -154,10 +154,10 @@ namespace ShowJumping.Timing.Competition
                 if (ManualTimeLimit?.Value > 0)
                     return ManualTimeLimit;
                 // The factor is floored at 1, and the result is cut to an integer before it
-                // becomes an m4 Time. For example, TimeAllowed value 600000 with factor 2 gives
+                // becomes a p1_10000 Time. For example, TimeAllowed value 600000 with factor 2 gives
                 // 1200000, and a factor of 0.5 is raised to 1. Without TimeAllowed the limit is
                 // Time.Zero.
-                return (TimeAllowed != null ? new Time((int)((decimal)TimeAllowed.Value * Math.Max(1, TimeLimitFactor.Value)), Precision.m4) : Time.Zero);
+                return (TimeAllowed != null ? new Time((int)((decimal)TimeAllowed.Value * Math.Max(1, TimeLimitFactor.Value)), Precision.p1_10000) : Time.Zero);
             }
         }
 
@@ -323,6 +323,33 @@ namespace ShowJumping.Timing.Competition
         
         
         /// <summary>
+        /// Defaults for a new round: an empty obstacle list, a 45 second countdown, and zero time
+        /// allowed, ideal time, time penalty unit and default time correction.
+        /// </summary>
+        public RoundSettings()
+        {
+            Obstacles = new List<RoundObstacle>();
+            Countdown = new Time(450000);
+            TimeAllowed = new Time();
+            IdealTime = new Time();
+            TimePenaltyUnit = new Time();
+            DefaultTimeCorrection = new Time();
+        }
+
+        /// <summary>
+        /// Settings for a copied round: the same values and obstacles, but no database id and no
+        /// subscribers.
+        /// </summary>
+        public RoundSettings Copy()
+        {
+            var copy = (RoundSettings)MemberwiseClone();
+            copy.PropertyChanged = null;
+            copy.Id = 0;
+            copy.Obstacles = Obstacles.Select(o => new RoundObstacle { ObstacleNr = o.ObstacleNr, DefaultValue = o.DefaultValue }).ToList();
+            return copy;
+        }
+
+        /// <summary>
         /// Shows the localized name of the table type, for example in property grids.
         /// </summary>
         public override string ToString()
@@ -338,7 +365,7 @@ namespace ShowJumping.Timing.Competition
             {
                 // Countdown is read without a null check, so this throws if Countdown was never
                 // assigned.
-                return AdvancementFromPreviousRound.ToString() + ", " + StartingOrder.ToString() + ", Countdown " + Countdown.ToString(Precision.Seconds);
+                return AdvancementFromPreviousRound.ToString() + ", " + StartingOrder.ToString() + ", Countdown " + Countdown.ToString(Precision.p1_1, false);
             }
         }
 

@@ -52,7 +52,7 @@ namespace ShowJumping.Timing.RuleTemplates.Fei
             // Four is the default fault value per fault. Each exceeded time penalty unit adds one
             // point.
             runde.Settings.DefaultFaults = 4;
-            runde.Settings.TimePenaltyUnit = new Time(10000, Precision.Tenth);
+            runde.Settings.TimePenaltyUnit = new Time(10000, Precision.p1_10);
             runde.Settings.TimePenaltyPoints = 1M;
             return runde;
         }

@@ -34,14 +34,14 @@ namespace ShowJumping.Timing.RuleTemplates.Fei
         }
 
         /// <summary>
-        /// IsJumpOff is not set on the round here; the flag only affects the name and the default
-        /// faults.
+        /// The jump-off flag sets the name, the default faults and the round's IsJumpOff.
         /// </summary>
         internal static Round CreateCRound(Exchange.Competition klasse, bool isJumpOff = false, int jumpOffNr = 0)
         {
             Round runde = CreateNewRound(klasse);
             runde.Name = $"{(isJumpOff ? $"JumpOff{ jumpOffNr}" : "Round")} Table C";
             runde.Settings.Table = Tables.TableC;
+            runde.Settings.IsJumpOff = isJumpOff;
             runde.Settings.Tiebreaking = Tiebreakings.None;
             // Example: the base round counts 4 by default, while a jump-off counts 3.
             runde.Settings.DefaultFaults = isJumpOff ? 3 : 4;

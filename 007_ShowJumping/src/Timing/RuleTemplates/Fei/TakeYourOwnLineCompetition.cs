@@ -8,7 +8,7 @@ namespace ShowJumping.Timing.RuleTemplates.Fei
     [Serializable]
     public class TakeYourOwnLineCompetition : RuleTemplateBase
     {
-        private int CountObstacles { get; set; }
+        public int CountObstacles { get; set; }
 
         /// <summary>CTor</summary>
         public TakeYourOwnLineCompetition() { }
@@ -26,9 +26,8 @@ namespace ShowJumping.Timing.RuleTemplates.Fei
         public override Exchange.Competition ToCompetition()
         {
             Exchange.Competition klasse = base.ToCompetition();
-            // The class type is relay, like the relay templates, while the round is built on Table
-            // C and then switched to points.
-            klasse.Settings.Type = ClassTypes.Stafette;
+            // A standard class; the round is built on Table C and then switched to points.
+            klasse.Settings.Type = ClassTypes.Standard;
             CreateRound(klasse, false);
             return klasse;
         }

@@ -8,7 +8,7 @@ namespace ShowJumping.Timing.RuleTemplates.Fei
     [Serializable]
     public class TopScoreCompetition : RuleTemplateBase
     {
-        private int CountObstacles { get; set; }
+        public int CountObstacles { get; set; }
 
         /// <summary>CTor</summary>
         public TopScoreCompetition() { }

@@ -41,17 +41,17 @@ namespace ShowJumping.Timing.RuleTemplates.Oeps
       round.Settings.Tiebreaking = CountJumpOffs == 0 ? Competition.Tiebreakings.DifferenceToIdealtime : Competition.Tiebreakings.None;
       for (int i = 0; i < CountJumpOffs; i++)
       {
-        // jumpOffNr is not passed, so every jump-off is named "0. Stechen A1" until it is renamed.
-        var jumpOffRound = CreateRound(competition, true, CountObstacles);
+        // Jump-offs are numbered from 1: "1. Stechen A1", "2. Stechen A1", ...
+        var jumpOffRound = CreateRound(competition, true, CountObstacles, i + 1);
         jumpOffRound.Settings.Tiebreaking = Competition.Tiebreakings.AgainstTheClock;
       }
 
       return competition;
     }
 
-    internal static Round CreateRound(Exchange.Competition klasse, bool isJumpOff, int countObstacles)
+    internal static Round CreateRound(Exchange.Competition klasse, bool isJumpOff, int countObstacles, int jumpOffNr = 0)
     {
-      var round = TableA.CreateA1Round(klasse, isJumpOff);
+      var round = TableA.CreateA1Round(klasse, isJumpOff, jumpOffNr);
       round.Settings.Table = Competition.Tables.Points;
       // For example, 5 obstacles give obstacle values 1 to 5 and a joker worth 10.
       round.Settings.DefaultJokerPoints = countObstacles * 2;

@@ -139,12 +139,12 @@ namespace ShowJumping.Timing.RuleTemplates.Oeps
     }
 
     /// <summary>
-    /// Ties are broken by difference to the ideal time. The round name is built with " A2" here.
+    /// Ties are broken by difference to the ideal time. The round name ends in " A3".
     /// </summary>
     internal static Exchange.Round CreateA3Round(Exchange.Competition klasse, bool isJumpOff = false, int jumpOffNr = 0)
     {
       var stage = CreateNewRound(klasse);
-      stage.Name = ((isJumpOff ? jumpOffNr + ". Stechen" : "Umlauf") + " A2");
+      stage.Name = ((isJumpOff ? jumpOffNr + ". Stechen" : "Umlauf") + " A3");
       stage.Settings.Table = Tables.TableA;
       stage.Settings.IsJumpOff = isJumpOff;
       stage.Settings.Tiebreaking = Tiebreakings.DifferenceToIdealtime;
