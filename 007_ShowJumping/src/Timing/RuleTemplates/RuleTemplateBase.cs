@@ -54,8 +54,18 @@ namespace ShowJumping.Timing.RuleTemplates
     /// </summary>
     public static List<Type> GetRuleTemplateTypes(string federationNamespace = "Fei")
     {
-      return Assembly.GetAssembly(typeof(RuleTemplateBase))
-        .GetTypes()
+      Type[] types;
+      try
+      {
+        types = Assembly.GetAssembly(typeof(RuleTemplateBase)).GetTypes();
+      }
+      catch (ReflectionTypeLoadException e)
+      {
+        // Where the WPF assemblies are missing (Mono), the assembly's WPF helper types cannot load;
+        // the templates still can.
+        types = e.Types.Where(t => t != null).ToArray();
+      }
+      return types
         .Where(t => t.IsClass
                     && t.Namespace == "ShowJumping.Timing.RuleTemplates." + federationNamespace
                     && t.BaseType == typeof(RuleTemplateBase))

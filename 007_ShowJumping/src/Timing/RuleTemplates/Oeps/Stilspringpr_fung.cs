@@ -12,6 +12,8 @@ namespace ShowJumping.Timing.RuleTemplates.Oeps
 
     public Stilspringprüfung()
     {
+      // Zero means no ideal time until one is entered; the round reads its value.
+      IdealTime = new evdaro.Competition.Time();
     }
 
     public Stilspringprüfung(evdaro.Competition.Time idealTime)
