@@ -1,6 +1,7 @@
 using evdaro.Settings;
 using System;
 using System.Windows;
+using System.Xml.Serialization;
 
 namespace evdaro.Application
 {
@@ -8,7 +9,13 @@ namespace evdaro.Application
     public class XmlSettings : BindableBase
     {
         private string filename;
+        private XmlAttributeOverrides overrides;
 
+        /// <summary>
+        /// The file the settings were loaded from and are saved to.
+        /// </summary>
+        [XmlIgnore]
+        public string SettingsFilename => filename;
 
         public void Save()
         {
@@ -20,7 +27,7 @@ namespace evdaro.Application
             try
             {
                 var sw = new System.IO.StreamWriter(filename);
-                var xmlSerializer = new System.Xml.Serialization.XmlSerializer(GetType());
+                var xmlSerializer = new System.Xml.Serialization.XmlSerializer(GetType(), overrides);
                 xmlSerializer.Serialize(sw, this);
                 sw.Close();
             }
@@ -34,12 +41,21 @@ namespace evdaro.Application
 
         public static T LoadFromFile<T>(string filename) where T : XmlSettings
         {
+            return LoadFromFile<T>(filename, null);
+        }
+
+        /// <summary>
+        /// Loads the settings with these serialization overrides (kept for saving); a missing or
+        /// unreadable file gives new settings with their defaults.
+        /// </summary>
+        public static T LoadFromFile<T>(string filename, XmlAttributeOverrides overrides) where T : XmlSettings
+        {
             T settingsObj;
             System.IO.StreamReader sr = null;
             try
             {
                 sr = new System.IO.StreamReader(filename);
-                var xmlSerializer = new System.Xml.Serialization.XmlSerializer(typeof(T));
+                var xmlSerializer = new System.Xml.Serialization.XmlSerializer(typeof(T), overrides);
                 settingsObj = (T)xmlSerializer.Deserialize(sr);
 
             }
@@ -54,6 +70,7 @@ namespace evdaro.Application
             }
 
             settingsObj.filename = filename;
+            settingsObj.overrides = overrides;
             return settingsObj;
         }
     }

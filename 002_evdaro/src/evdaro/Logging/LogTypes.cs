@@ -1,0 +1,12 @@
+namespace evdaro.Logging
+{
+    public enum LogTypes
+    {
+        Information,
+        Info = Information,
+        Success,
+        Warning,
+        Error,
+        Exception
+    }
+}
