@@ -35,7 +35,7 @@ namespace evdaro.Application
             {
                 if (System.Diagnostics.Debugger.IsAttached)
                     throw e;
-                MessageBox.Show("Error on serializing settings: \n" + e.Message);
+                System.Windows.Forms.MessageBox.Show("Error on serializing settings: \n" + e.Message);
             }
         }
 

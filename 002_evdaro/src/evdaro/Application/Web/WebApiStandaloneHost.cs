@@ -87,7 +87,7 @@ namespace evdaro.Application.Web
                         var wc = new System.Net.WebClient();
                         wc.Encoding = Encoding.UTF8;
                         wc.Headers.Add("Content-Type", "application/json");
-                        wc.Headers.Add("Authorization", Convert.ToBase64String(SHA256.GetDefaultSecretHash()));
+                        wc.Headers.Add("Authorization", "Basic " + Convert.ToBase64String(SHA256.GetDefaultSecretHash()));
                         try
                         {
                             wc.UploadString(url, json);

@@ -300,7 +300,7 @@ namespace evdaro.Scriban.Functions
                         {
                             if (days > 0 || hours > 0)
                             {
-                                builder.Append(String.Format("{0:d}", minutes));
+                                builder.Append(String.Format("{0:D2}", minutes));
                             }
                             else
                             {
@@ -342,7 +342,7 @@ namespace evdaro.Scriban.Functions
                         {
                             if (days > 0 || hours > 0 || minutes > 0)
                             {
-                                builder.Append(String.Format("{0:d}", seconds));
+                                builder.Append(String.Format("{0:D2}", seconds));
                             }
                             else
                             {
