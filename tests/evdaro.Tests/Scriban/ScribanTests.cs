@@ -50,6 +50,8 @@ namespace evdaro.Tests.Scriban
         [InlineData("{{ ToNumber '62,5' }}|{{ ToSeconds '1:02.5' }}", "62.5|62.5")]
         [InlineData("{{ FormatRaceResult 62.5 'mm:ss.kk' }}|{{ FormatRaceResult 3723 'HH:mm:ss' }}|{{ FormatRaceResult 5 'mm:ss' }}", "01:02.50|1:02:03|00:05")]
         [InlineData("{{ FormatRaceResult (-5) 'mm:ss' }}|{{ FormatRaceResult 'abc' 'mm:ss' }}", "|00:00")]
+        [InlineData("{{ timespan.FormatRuntime (timespan.ParseRuntime '1:02,5') 2 }}|{{ timespan.add null (timespan.ParseRuntime '0:05.0') }}|{{ timespan.subtract null (timespan.ParseRuntime '0:05.0') }}", "1:02.50|00:00:05|-00:00:05")]
+        [InlineData("{{ datetime.format (date.parse '2024-05-01 14:03:09') 'HH:mm:ss' }}|{{ Format 2.5 '0.00' 'en-US' }}|{{ Format 2.5 '0.00' 'de-DE' }}", "14:03:09|2.50|2,50")]
         [InlineData("{{ x = array.GetAtPosition riders 3 }}{{ x == null }}|{{ array.take riders 1 5 | array.size }}", "true|1")]
         public void FunctionEdgeCases(string template, string expected)
         {
