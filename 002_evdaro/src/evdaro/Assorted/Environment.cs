@@ -48,16 +48,16 @@ namespace evdaro.Assorted
 
         /// <summary>
         /// An identifier of this computer, to be sent in for a licence: a hash of machine name,
-        /// processor count and operating system, as hex groups.
+        /// processor count and operating system, as 32 lower-case hex digits (the form of the
+        /// registered list).
         /// </summary>
         public static string GetFingerprint()
         {
             string source = System.Environment.MachineName + "|" + System.Environment.ProcessorCount + "|" + System.Environment.OSVersion.VersionString;
-            using (var sha = SHA256.Create())
+            using (var md5 = MD5.Create())
             {
-                byte[] hash = sha.ComputeHash(Encoding.UTF8.GetBytes(source));
-                string hex = string.Concat(hash.Take(10).Select(b => b.ToString("X2")));
-                return string.Join("-", Enumerable.Range(0, 5).Select(i => hex.Substring(i * 4, 4)));
+                byte[] hash = md5.ComputeHash(Encoding.UTF8.GetBytes(source));
+                return string.Concat(hash.Select(b => b.ToString("x2")));
             }
         }
 
