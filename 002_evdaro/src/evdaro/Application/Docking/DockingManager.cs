@@ -5,8 +5,9 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using AvalonDock;
+using Window = evdaro.Wpf.WindowBase;
 
-namespace evdaro.Application.Docking
+namespace evdaro.Wpf
 {
     /// <summary>
     /// Older pane host holding Window panes. DockingPanel does the same for DockableContent

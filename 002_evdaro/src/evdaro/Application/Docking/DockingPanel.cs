@@ -84,7 +84,7 @@ namespace evdaro.Application.Docking
                                                   }
                                                   else
                                                       throw new NotSupportedException(
-                                                          Resources.Resources.BecauseTheUsercontrolsAre_NotSupported );
+                                                          evdaro.Resources.Resources.BecauseTheUsercontrolsAre_NotSupported );
                                               }
                                           };
 
@@ -135,7 +135,7 @@ namespace evdaro.Application.Docking
                 v.OnOpened();
             }
             else
-                throw new NotSupportedException(Resources.Resources.BecauseTheUsercontrolsAre_NotSupported);
+                throw new NotSupportedException(evdaro.Resources.Resources.BecauseTheUsercontrolsAre_NotSupported);
 
             Panes.Add(content);
 
