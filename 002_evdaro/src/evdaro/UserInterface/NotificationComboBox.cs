@@ -46,7 +46,8 @@ namespace evdaro.UserInterface
         {
             get { return notificationFile; }
             // In the designer no file is opened and only the name is stored. If opening the file
-            // fails, the name falls back to "" and the previous writer has already been closed.
+            // fails, the name falls back to "" and the previous writer has already been closed, so
+            // later notices are shown but not logged.
             set
             {
                 try
@@ -67,6 +68,7 @@ namespace evdaro.UserInterface
         {
             if (sr != null)
                 sr.Close();
+            sr = null;
             // The file is opened in append mode, and a banner with date and time separates each
             // session in the log.
             sr = new StreamWriter(nfile, true);
