@@ -34,6 +34,7 @@ namespace ShowJumping.Web.Services
             }
             else if (klasse.CurrentRiders != null)
             {
+                SetRunningReference(klasse.CurrentRiders);
                 klasse.LastCurrentRidersChanged = DateTime.Now;
             }
 
@@ -63,7 +64,11 @@ namespace ShowJumping.Web.Services
         {
             var lst = new List<ShowJumpingArena>();
             var user = GetUser(username, false);
-            lst.AddRange(user._arenas);
+            if (user != null)
+            {
+                lst.AddRange(user._arenas);
+            }
+
             return lst;
         }
 
@@ -76,23 +81,9 @@ namespace ShowJumping.Web.Services
             var user = GetUser(username, true);
             var storedArena = user.GetArena(arenaId, true);
 
-            var now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-            if (currentRiders != null)
-            {
-                foreach (var rider in currentRiders)
-                {
-                    if (rider == null)
-                    {
-                        continue;
-                    }
-
-                    rider.RunningReferenceUtcMs = rider.IsRunningTimeTicking && rider.RunningTimeMs.HasValue
-                        ? rider.TicksDown
-                            ? now + rider.RunningTimeMs.Value
-                            : now - rider.RunningTimeMs.Value
-                        : null;
-                }
-            }
+            SetRunningReference(currentRiders);
+            // riders may come before any class (e.g. after a restart of this server)
+            storedArena.Class ??= new Class() { ArenaId = arenaId };
 
             // the run ticks on the device between sends; the rider only counts as
             // changed when something else about them changes, so storing and
@@ -120,9 +111,36 @@ namespace ShowJumping.Web.Services
 
                     var copy = r.Clone();
                     copy.RunningReferenceUtcMs = null;
+                    if (copy.IsRunningTimeTicking)
+                    {
+                        copy.RunningTimeMs = null;
+                        copy.Time = null;
+                    }
+
                     return copy;
                 })
                 .ToArray();
+        }
+
+        private static void SetRunningReference(CurrentRider[] currentRiders)
+        {
+            var now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+            if (currentRiders != null)
+            {
+                foreach (var rider in currentRiders)
+                {
+                    if (rider == null)
+                    {
+                        continue;
+                    }
+
+                    rider.RunningReferenceUtcMs = rider.IsRunningTimeTicking && rider.RunningTimeMs.HasValue
+                        ? rider.TicksDown
+                            ? now + rider.RunningTimeMs.Value
+                            : now - rider.RunningTimeMs.Value
+                        : null;
+                }
+            }
         }
 
         private ShowJumpingUser GetUser(string username, bool createUser)

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using AutoMapper;
 using Microsoft.AspNetCore.Cryptography.KeyDerivation;
 using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Configuration;
 using ShowJumping.Web.Models;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.WindowsAzure.Storage;
@@ -27,9 +28,12 @@ namespace ShowJumping.Web.Services
         
         private Action<FusionCacheEntryOptions> _options;
 
-        public TableStorageService(IFusionCache cache)
+        private readonly IConfiguration _configuration;
+
+        public TableStorageService(IFusionCache cache, IConfiguration configuration)
         {
             _cache = cache;
+            _configuration = configuration;
             _options = o => { o.SetDuration(TimeSpan.FromMinutes(10)); };
         }
 
@@ -122,11 +126,8 @@ namespace ShowJumping.Web.Services
 
         private CloudTable GetUsersTable()
         {
-            var mycredentials =
-                new StorageCredentials("<storage-account-name>",
-                    "<storage-account-key>");
             var storageAccount =
-                new CloudStorageAccount(mycredentials, true);
+                CloudStorageAccount.Parse(_configuration.GetConnectionString("TableStorage"));
 
             var tableClient = storageAccount.CreateCloudTableClient();
             var usersTable = tableClient.GetTableReference("Users");

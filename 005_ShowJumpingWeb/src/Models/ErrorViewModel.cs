@@ -1,0 +1,7 @@
+namespace ShowJumping.Web.Models
+{
+    public class ErrorViewModel
+    {
+        public string RequestId { get; set; }
+    }
+}
