@@ -46,4 +46,14 @@ namespace evdaro.Localization
             LocalizationKey = localizationKey;
         }
     }
+
+    /// <summary>
+    /// Texts of the framework's own menus (report context menu).
+    /// </summary>
+    public static class Strings
+    {
+        public static string Print => "Print";
+        public static string PdfExport => "PDF export";
+        public static string Design => "Design";
+    }
 }

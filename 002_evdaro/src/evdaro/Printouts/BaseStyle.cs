@@ -63,7 +63,7 @@ namespace evdaro.Printouts
                     ElementText et = (ElementText)e;
                     // Only the last matching element per kind is kept; Report.Finish fills these
                     // in once the page count is known.
-                    if (et.Text.Contains("{PAGE_OF}") || et.Text.Contains("{PAGE_VON}"))
+                    if (et.Text.Contains("{PAGE}") || et.Text.Contains("{SITE}"))
                         PageElement = (ElementText)e;
                     if (et.Text.Contains("{CURRENTTIME}") || et.Text.Contains("{AKTUELLE_ZEIT}"))
                         CreationTimeElement = (ElementText)e;

@@ -31,7 +31,7 @@ namespace evdaro.Printouts
             if (!visible) return;
             // Texts with page, time, date or licence placeholders are held back here and drawn by
             // Report.Finish once values exist.
-            if (Text.Contains("{PAGE_OF}") || Text.Contains("{PAGE_VON}") || 
+            if (Text.Contains("{PAGE}") || Text.Contains("{SITE}") || 
                 Text.Contains("{CURRENTTIME}") || Text.Contains("{AKTUELLE_ZEIT}") ||
                 Text.Contains("{CURRENTDATE}") || Text.Contains("{AKTUELLES_DATUM}") ||
                 Text.Contains("{LICENSE}") || Text.Contains("{LIZENZ}")

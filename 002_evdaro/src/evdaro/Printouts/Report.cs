@@ -72,8 +72,7 @@ namespace evdaro.Printouts
                     // "{PAGES}".
                     printStyle.PageElement.Text = pageText.Replace("{SITE}", (i + 1).ToString()).Replace("{SITES}", pdf.Pages.Count.ToString());
                     printStyle.PageElement.Text = printStyle.PageElement.Text.Replace("{PAGE}", (i + 1).ToString()).Replace("{PAGES}", pdf.Pages.Count.ToString());
-                    // Draw only goes through if no placeholder remains; an unreplaced "{PAGE_OF}"
-                    // or "{PAGE_VON}" makes it draw nothing.
+                    // Draw only goes through once no placeholder remains.
                     printStyle.PageElement.Draw();
                 }
             }

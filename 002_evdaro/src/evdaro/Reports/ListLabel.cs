@@ -738,7 +738,7 @@ namespace evdaro.Reports
 
     protected virtual void OnProcessStarted()
     {
-      Application.Current.MainWindow.Cursor = Cursors.Wait;
+      global::System.Windows.Application.Current.MainWindow.Cursor = Cursors.Wait;
     }
 
     private void ShowOpenSelectFile()
@@ -769,8 +769,8 @@ namespace evdaro.Reports
 
     protected virtual void OnProcessFinished()
     {
-      if (Application.Current != null)
-        Application.Current.MainWindow.Cursor = Cursors.Arrow;
+      if (global::System.Windows.Application.Current != null)
+        global::System.Windows.Application.Current.MainWindow.Cursor = Cursors.Arrow;
     }
 
     /// <summary>
@@ -869,7 +869,7 @@ namespace evdaro.Reports
     {
       if (!string.IsNullOrEmpty(MainWindowDesignerTitle))
       {
-        Application.Current.MainWindow.Title = MainWindowDesignerTitle;
+        global::System.Windows.Application.Current.MainWindow.Title = MainWindowDesignerTitle;
       }
 
       try
@@ -886,8 +886,8 @@ namespace evdaro.Reports
 
       if (!string.IsNullOrEmpty(MainWindowTitle))
       {
-        if (Application.Current != null)
-          Application.Current.MainWindow.Title = MainWindowTitle;
+        if (global::System.Windows.Application.Current != null)
+          global::System.Windows.Application.Current.MainWindow.Title = MainWindowTitle;
       }
     }
 

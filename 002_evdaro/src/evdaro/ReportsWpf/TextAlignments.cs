@@ -1,0 +1,9 @@
+namespace evdaro.ReportsWpf
+{
+    public enum TextAlignments
+    {
+        Left,
+        Center,
+        Right
+    }
+}

@@ -1,0 +1,176 @@
+// Stand-in for combit List & Label (combit.Reporting.ListLabel), the report designer and
+// renderer. It keeps the project, options, variables and data it is given. Preview, print and
+// designer show nothing here (there is no renderer): they are counted. An export whose
+// ExportTarget is "pdf" writes a PDF of the data through PDFsharp: the title, the variables and
+// one line per data row (the row object's public property values).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using combit.Reporting.DataProviders;
+using PdfSharp.Drawing;
+using PdfSharp.Pdf;
+
+namespace combit.Reporting
+{
+    public class LL_Exception : Exception { public LL_Exception(string message) : base(message) { } }
+    public class LL_Expression_Exception : LL_Exception { public LL_Expression_Exception(string message) : base(message) { } }
+    public class LL_User_Aborted_Exception : LL_Exception { public LL_User_Aborted_Exception() : base("aborted") { } }
+    public class LL_Parameter_Exception : LL_Exception { public LL_Parameter_Exception(string message) : base(message) { } }
+
+    public class DrawPageEventArgs : EventArgs
+    {
+        public DrawPageEventArgs(Graphics graphics) { Graphics = graphics; }
+        public Graphics Graphics { get; }
+    }
+    public delegate void DrawPageHandler(object sender, DrawPageEventArgs e);
+
+    public class SaveFilenameEventArgs : EventArgs
+    {
+        public SaveFilenameEventArgs(string file) { SaveFilename = file; }
+        public string SaveFilename { get; }
+    }
+    public delegate void SaveFilenameHandler(object sender, SaveFilenameEventArgs e);
+
+    public class LlCore
+    {
+        public Dictionary<LlOption, int> Options { get; } = new Dictionary<LlOption, int>();
+        public Dictionary<LlOptionString, string> OptionStrings { get; } = new Dictionary<LlOptionString, string>();
+        public Dictionary<LlPrintOptionString, string> PrintOptionStrings { get; } = new Dictionary<LlPrintOptionString, string>();
+        public void LlSetOption(LlOption option, int value) => Options[option] = value;
+        public void LlSetOptionString(LlOptionString option, string value) => OptionStrings[option] = value;
+        public void LlPrintSetOptionString(LlPrintOptionString option, string value) => PrintOptionStrings[option] = value;
+    }
+
+    /// <summary>Options by name; a later Add for the same option replaces the value.</summary>
+    public class ExportConfiguration : Dictionary<LlExportOption, string>
+    {
+        public new void Add(LlExportOption option, string value) => this[option] = value;
+        public string Get(LlExportOption option) => TryGetValue(option, out var v) ? v : null;
+    }
+
+    public class VariableCollection : Dictionary<string, object>
+    {
+        public new void Add(string name, object value) => this[name] = value;
+    }
+
+    public class ListLabel : IDisposable
+    {
+        public LlCore Core { get; } = new LlCore();
+        public string LicensingInfo { get; set; }
+        public LlProject AutoProjectType { get; set; }
+        public bool AutoFileAlsoNew { get; set; }
+        public string AutoProjectFile { get; set; }
+        public string AutoDialogTitle { get; set; }
+        public bool AutoShowSelectFile { get; set; }
+        public bool AutoShowPrintOptions { get; set; }
+        public LlPrintMode AutoDestination { get; set; }
+        public string DebugLogFilePath { get; set; }
+        public LlDebug Debug { get; set; }
+        public LlLanguage Language { get; set; }
+        public ExportConfiguration ExportOptions { get; } = new ExportConfiguration();
+        public VariableCollection Variables { get; } = new VariableCollection();
+        public DesignerFunctionCollection DesignerFunctions { get; } = new DesignerFunctionCollection();
+        public DesignerWorkspace DesignerWorkspace { get; } = new DesignerWorkspace();
+        public LlDictionary Dictionary { get; } = new LlDictionary();
+        public object DataSource { get; set; }
+
+        public event EventHandler DefinePrintOptions;
+        public event DrawPageHandler DrawPage;
+        public event SaveFilenameHandler SaveFilename;
+
+        /// <summary>What reached the engine: print runs by destination, designer runs, written files.</summary>
+        public List<LlPrintMode> PrintRuns { get; } = new List<LlPrintMode>();
+        public int DesignRuns { get; private set; }
+        public string ExportedFile { get; private set; }
+        public bool IsDisposed { get; private set; }
+
+        public void Design()
+        {
+            DesignRuns++;
+        }
+
+        public void Print()
+        {
+            DefinePrintOptions?.Invoke(this, EventArgs.Empty);
+            PrintRuns.Add(AutoDestination);
+            if (AutoDestination == LlPrintMode.Export && string.Equals(ExportOptions.Get(LlExportOption.ExportTarget), "pdf", StringComparison.OrdinalIgnoreCase))
+                ExportPdf();
+        }
+
+        /// <summary>The rows of each data table: table name, then per object its property values.</summary>
+        public IEnumerable<KeyValuePair<string, List<string[]>>> Tables()
+        {
+            var providers = DataSource as IEnumerable<IDataProvider> ?? (DataSource is IDataProvider p ? new[] { p } : new IDataProvider[0]);
+            foreach (var provider in providers)
+            {
+                var rows = new List<string[]>();
+                foreach (var item in provider.Items)
+                    rows.Add(item.GetType().GetProperties()
+                        .Where(pi => pi.GetIndexParameters().Length == 0)
+                        .Select(pi => { try { return pi.GetValue(item)?.ToString() ?? ""; } catch { return ""; } })
+                        .ToArray());
+                yield return new KeyValuePair<string, List<string[]>>(provider.RootTableName, rows);
+            }
+        }
+
+        void ExportPdf()
+        {
+            FontResolver.Register();
+            string file = Path.Combine(ExportOptions.Get(LlExportOption.ExportPath) ?? "", ExportOptions.Get(LlExportOption.ExportFile) ?? "Report.pdf");
+            var doc = new PdfDocument();
+            doc.Info.Title = ExportOptions.Get(LlExportOption.PdfDocuTitle) ?? AutoDialogTitle ?? "";
+            var options = new XPdfFontOptions(PdfFontEncoding.WinAnsi);
+            var bold = new XFont("Arial", 12, XFontStyleEx.Bold, options);
+            var font = new XFont("Arial", 8, XFontStyleEx.Regular, options);
+            XGraphics g = null;
+            PdfPage page = null;
+            double y = 0;
+            void Line(string text, XFont f)
+            {
+                if (g == null || y > page.Height.Point - 40)
+                {
+                    g?.Dispose();
+                    page = doc.AddPage();
+                    g = XGraphics.FromPdfPage(page);
+                    using (var bmp = new Bitmap(1, 1))
+                    using (var graphics = Graphics.FromImage(bmp))
+                        DrawPage?.Invoke(this, new DrawPageEventArgs(graphics));
+                    y = 40;
+                }
+                g.DrawString(text, f, XBrushes.Black, new XRect(40, y, page.Width.Point - 80, f.Size * 1.4), XStringFormats.TopLeft);
+                y += f.Size * 1.4;
+            }
+            Line(doc.Info.Title, bold);
+            foreach (var v in Variables)
+            {
+                if (v.Value is Bitmap bitmap)
+                {
+                    Line(v.Key + ":", font);
+                    var ms = new MemoryStream();
+                    bitmap.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                    g.DrawImage(XImage.FromStream(ms), 40, y, 40, 40 * bitmap.Height / Math.Max(1, bitmap.Width));
+                    y += 40 * bitmap.Height / Math.Max(1, bitmap.Width);
+                }
+                else if (!(v.Value is IEnumerable) || v.Value is string)
+                    Line(v.Key + ": " + v.Value, font);
+            }
+            foreach (var table in Tables())
+            {
+                Line(table.Key, bold);
+                foreach (var row in table.Value)
+                    Line(string.Join(" | ", row), font);
+            }
+            g?.Dispose();
+            doc.Save(file);
+            ExportedFile = file;
+        }
+
+        public void Dispose()
+        {
+            IsDisposed = true;
+        }
+    }
+}
