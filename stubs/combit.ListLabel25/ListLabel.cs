@@ -1,8 +1,8 @@
 // Stand-in for combit List & Label (combit.Reporting.ListLabel), the report designer and
 // renderer. It keeps the project, options, variables and data it is given. Preview, print and
 // designer show nothing here (there is no renderer): they are counted. An export whose
-// ExportTarget is "pdf" writes a PDF of the data through PDFsharp: the title, the variables and
-// one line per data row (the row object's public property values).
+// ExportTarget is "pdf" writes a PDF of the data through PDFsharp: the title, the variables (pictures
+// and picture files drawn) and one line per data row (the row object's public property values).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -146,13 +146,16 @@ namespace combit.Reporting
             Line(doc.Info.Title, bold);
             foreach (var v in Variables)
             {
-                if (v.Value is Bitmap bitmap)
+                // Pictures, given as bitmaps or as the names of picture files (logos), are drawn.
+                var picture = v.Value as Image ?? (v.Value is string name && IsPictureFile(name) ? Image.FromFile(name) : null);
+                if (picture != null)
                 {
-                    Line(v.Key + ":", font);
+                    Line(v.Key + ": " + (v.Value as string ?? ""), font);
                     var ms = new MemoryStream();
-                    bitmap.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
-                    g.DrawImage(XImage.FromStream(ms), 40, y, 40, 40 * bitmap.Height / Math.Max(1, bitmap.Width));
-                    y += 40 * bitmap.Height / Math.Max(1, bitmap.Width);
+                    picture.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                    double h = 40.0 * picture.Height / Math.Max(1, picture.Width);
+                    g.DrawImage(XImage.FromStream(ms), 40, y, 40, h);
+                    y += h;
                 }
                 else if (!(v.Value is IEnumerable) || v.Value is string)
                     Line(v.Key + ": " + v.Value, font);
@@ -166,6 +169,12 @@ namespace combit.Reporting
             g?.Dispose();
             doc.Save(file);
             ExportedFile = file;
+        }
+
+        static bool IsPictureFile(string name)
+        {
+            try { return new[] { ".png", ".jpg", ".jpeg", ".bmp", ".gif" }.Contains(Path.GetExtension(name).ToLowerInvariant()) && File.Exists(name); }
+            catch (ArgumentException) { return false; }
         }
 
         public void Dispose()
