@@ -136,7 +136,7 @@ namespace evdaro.Communication.Tcp
         /// <param name="communication"></param>
         internal TcpServerClient
         (
-            Form syncObject,
+            ISynchronizeInvoke syncObject,
             Socket clientSocket,
             CommunicationSettings commSettings,
             Communication communication
@@ -147,6 +147,7 @@ namespace evdaro.Communication.Tcp
             this.clientSocket = clientSocket;
             this.communication = communication;
             RemoteEndpoint = (IPEndPoint)clientSocket.RemoteEndPoint;
+            communication.AddClient(this);
 
             Connect();
 

@@ -36,7 +36,7 @@ namespace ScreensServer.Communication
             JsonStreamSerializationProcessor._convertJsonActions.Add((json) => json.Replace("to\":\r\n    \"", "to\": \"").Replace("time\":\r\n  ", "time\": "));
             if (settings.SerializationMode == StreamSerializationModes.None)
             {
-                settings.SerializationMode = StreamSerializationModes.XmlWithCompression;
+                settings.SerializationMode = StreamSerializationModes.Binary;
             }
 
             innerRenderManager = renderManager;
