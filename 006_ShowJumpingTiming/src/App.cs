@@ -508,7 +508,7 @@ namespace ShowJumping.Timing
 
 		private void DatabaseContext_LoadingChanged(object sender, evdaro.Application.Entity.DatabaseContextLoadingChanged e)
 		{
-			if (e.LoadingState == evdaro.Application.Entity.LoadingState.Loaded) {
+			if (e.LoadingState == evdaro.Application.Entity.DatabaseContextLoadingChanged.LoadingStates.Loaded) {
 				Database = (object)e.Context as ShowJumping.Timing.Competition.DatabaseContext;
 			}
 		}

@@ -56,7 +56,7 @@ namespace ShowJumping.Timing {
 			settingsApp.DockingManager = DockingManager;
 
 			DatabaseContext.LoadingChanged += (s, args) => {
-				if (args.LoadingState == DatabaseContextLoadingState.Loaded) {
+				if (args.LoadingState == DatabaseContextLoadingChanged.LoadingStates.Loaded) {
 					DatabaseTextBlock.Text = Path.GetFileName((settingsApp.Database as DatabaseContext).Filename);
 					settingsApp.Settings.LastLoadedCompetition = (settingsApp.Database as DatabaseContext).Filename;
 

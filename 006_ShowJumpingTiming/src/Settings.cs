@@ -293,7 +293,7 @@ namespace ShowJumping.Timing
             ActListChangeIntervalSeconds = 5;
 
             // Defaults to Sqlite; other connection types are chosen through DatabaseSettings.
-            Database = new dbe.DatabaseSettings { ConnectionType = dbe.DatabaseContext.DatabaseConnectionTypes.Sqlite };
+            Database = new dbe.DatabaseSettings { ConnectionType = dbe.DatabaseContext.DatabaseConnectionTypes.SQLiteLocalFile };
 
             CountdownWarningSeconds = 5;
             // Resolved at construction from the Windows folder of the running machine, so the

@@ -59,7 +59,7 @@ namespace ShowJumping.Timing.Communication
         /// </summary>
         private void OnTournamentChanged(object sender, DatabaseContextLoadingChanged e)
         {
-            if (e.LoadingState == evdaro.Application.Entity.enumDatabaseContextLoadingState.Loaded)
+            if (e.LoadingState == evdaro.Application.Entity.DatabaseContextLoadingChanged.LoadingStates.Loaded)
                 this.tournament = this.app.Database.SelectedTournament;
         }
 

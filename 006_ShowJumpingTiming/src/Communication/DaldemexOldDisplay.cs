@@ -42,7 +42,7 @@ namespace ShowJumping.Timing.Communication
 
         private void OnTournamentChanged(object sender, DatabaseContextLoadingChanged e)
         {
-            if (e.LoadingState == evdaro.Application.Entity.enumDatabaseContextLoadingState.Loaded)
+            if (e.LoadingState == evdaro.Application.Entity.DatabaseContextLoadingChanged.LoadingStates.Loaded)
                 this.tournament = this.app.Database.SelectedTournament;
         }
 

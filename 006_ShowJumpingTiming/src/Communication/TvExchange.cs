@@ -39,7 +39,7 @@ namespace ShowJumping.Timing.Communication
 
         private void DatabaseContext_LoadingChanged(object sender, evdaro.Application.Entity.DatabaseContextLoadingChanged e)
         {
-            if (e.LoadingState == evdaro.Application.Entity.DatabaseState.Connected)
+            if (e.LoadingState == evdaro.Application.Entity.DatabaseContextLoadingChanged.LoadingStates.Loaded)
             {
                 tournament = app.Database.SelectedTournament;
             }

@@ -52,7 +52,7 @@ namespace ShowJumping.Timing.Communication
             // states leave the previous tournament in place.
             evdaro.Application.Entity.DatabaseContext.LoadingChanged += new EventHandler<evdaro.Application.Entity.DatabaseContextLoadingChanged>(delegate(object sender, evdaro.Application.Entity.DatabaseContextLoadingChanged e)
             {
-                if (e.LoadingState == evdaro.Application.Entity.DatabaseContextLoadingState.Finished)
+                if (e.LoadingState == evdaro.Application.Entity.DatabaseContextLoadingChanged.LoadingStates.Loaded)
                 {
                     tournament = app.Database.SelectedTournament;
                 }

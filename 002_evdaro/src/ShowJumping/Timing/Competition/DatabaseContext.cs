@@ -174,11 +174,11 @@ namespace ShowJumping.Timing.Competition
 			// connection type throws.
 			switch (DatabaseContext.Settings.ConnectionType)
 			{
-				case DatabaseContext.DatabaseConnectionTypes.SqlServerCe:
+				case DatabaseContext.DatabaseConnectionTypes.SqlCeLocalFile:
 						SetSqlGenerator("System.Data.SqlServerCe.4.0", new System.Data.Entity.SqlServerCompact.SqlCeMigrationSqlGenerator());
 						break;
 
-				case DatabaseContext.DatabaseConnectionTypes.Sqlite:
+				case DatabaseContext.DatabaseConnectionTypes.SQLiteLocalFile:
 					SetSqlGenerator("System.Data.SQLite", new System.Data.SQLite.EF6.Migrations.SQLiteMigrationSqlGenerator());
 					break;
 

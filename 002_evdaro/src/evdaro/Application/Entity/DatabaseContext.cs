@@ -16,6 +16,7 @@ using System.Runtime.CompilerServices;
 
 namespace evdaro.Application.Entity
 {
+    [DbConfigurationType(typeof(DatabaseConfiguration))]
     public abstract class DatabaseContext : DbContext, INotifyPropertyChanged
     {
         private static DatabaseSettings settings = new DatabaseSettings();
@@ -40,10 +41,10 @@ namespace evdaro.Application.Entity
         public enum DatabaseConnectionTypes
         {
             LocalDb,
-            SqlServerCe,
+            SqlCeLocalFile,
             SqlServer,
             PostgreSql,
-            Sqlite
+            SQLiteLocalFile
         }
 
         public static T LoadOrCreate<T>(string databaseName, bool isMain = true, string cacheDirectory = null, bool initialize = true) where T : DatabaseContext, new()
@@ -62,11 +63,11 @@ namespace evdaro.Application.Entity
 
             switch (Settings.ConnectionType)
             {
-                case DatabaseConnectionTypes.SqlServerCe:
+                case DatabaseConnectionTypes.SqlCeLocalFile:
                     CurrentConnectionString = "Data Source='" + databaseName + "';";
                     CurrentConnection = new System.Data.SqlServerCe.SqlCeConnection(CurrentConnectionString);
                     break;
-                case DatabaseConnectionTypes.Sqlite:
+                case DatabaseConnectionTypes.SQLiteLocalFile:
                     CurrentConnectionString = "Data Source='" + databaseName + "';";
                     CurrentConnection = new System.Data.SQLite.SQLiteConnection(CurrentConnectionString);
                     break;
@@ -220,16 +221,16 @@ namespace evdaro.Application.Entity
 
         public static bool DatabaseExistsOrIsServer(string filenameOrSchema)
         {
-            return (Settings.ConnectionType == DatabaseConnectionTypes.SqlServerCe || Settings.ConnectionType == DatabaseConnectionTypes.Sqlite) ? File.Exists(filenameOrSchema) : true;
+            return (Settings.ConnectionType == DatabaseConnectionTypes.SqlCeLocalFile || Settings.ConnectionType == DatabaseConnectionTypes.SQLiteLocalFile) ? File.Exists(filenameOrSchema) : true;
         }
 
         public static string GetDatabaseFileExtension()
         {
             switch (Settings.ConnectionType)
             {
-                case DatabaseConnectionTypes.SqlServerCe:
+                case DatabaseConnectionTypes.SqlCeLocalFile:
                     return ".sdf";
-                case DatabaseConnectionTypes.Sqlite:
+                case DatabaseConnectionTypes.SQLiteLocalFile:
                     return ".sqlite";
                 default:
                     throw new ArgumentOutOfRangeException();

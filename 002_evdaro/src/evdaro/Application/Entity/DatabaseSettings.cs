@@ -14,7 +14,7 @@ namespace evdaro.Application.Entity
 
         public DatabaseSettings()
         {
-            ConnectionType = DatabaseContext.DatabaseConnectionTypes.SqlServerCe;
+            ConnectionType = DatabaseContext.DatabaseConnectionTypes.SqlCeLocalFile;
             Host = "localhost";
             Username = "sa";
             Password = "root";
