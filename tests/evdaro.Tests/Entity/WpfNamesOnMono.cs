@@ -1,0 +1,61 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Reflection.Emit;
+using System.Text.RegularExpressions;
+
+namespace evdaro.Tests.Entity
+{
+    /// <summary>
+    /// Mono has no PresentationFramework or PresentationCore. EF reads every type of the assemblies
+    /// its model names (evdaro, for Time), and there a type with a field of a WPF type fails to
+    /// load. This resolves those assemblies to empty ones holding an empty class under each WPF
+    /// name an assembly refers to, so its types load; no WPF code runs through them.
+    /// </summary>
+    internal static class WpfNamesOnMono
+    {
+        private static readonly Dictionary<string, ModuleBuilder> modules = new Dictionary<string, ModuleBuilder>();
+
+        public static void Register(Assembly assembly)
+        {
+            if (Type.GetType("Mono.Runtime") == null)
+                return;
+            lock (modules)
+            {
+                if (modules.Count == 0)
+                    AppDomain.CurrentDomain.AssemblyResolve += (s, e) => Resolve(new AssemblyName(e.Name).Name);
+
+                // Type references are tokens 0x01000001 and up; past the last one ResolveType
+                // throws without naming a class.
+                for (int token = 0x01000001; ; token++)
+                {
+                    try
+                    {
+                        assembly.ManifestModule.ResolveType(token);
+                    }
+                    catch (Exception e)
+                    {
+                        var missing = Regex.Match(e.Message, "expected class '(.+?)' in assembly '([^,']+)");
+                        if (!missing.Success)
+                            break;
+                        if (modules.TryGetValue(missing.Groups[2].Value, out var module))
+                            module.DefineType(missing.Groups[1].Value, TypeAttributes.Public | TypeAttributes.Class).CreateType();
+                    }
+                }
+            }
+        }
+
+        private static Assembly Resolve(string name)
+        {
+            if (!name.StartsWith("Presentation"))
+                return null;
+            lock (modules)
+            {
+                if (!modules.TryGetValue(name, out var module))
+                    modules[name] = module = AppDomain.CurrentDomain
+                        .DefineDynamicAssembly(new AssemblyName(name), AssemblyBuilderAccess.Run).DefineDynamicModule(name);
+                return module.Assembly;
+            }
+        }
+    }
+}
