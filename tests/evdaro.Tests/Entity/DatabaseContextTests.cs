@@ -23,6 +23,7 @@ namespace evdaro.Tests.Entity
         public int Id { get; set; }
         public string Name { get; set; }
         public string Nation { get; set; }
+        public int Points { get; set; }
         public Time Best { get; set; } = new Time();
         public DateTime Registered { get; set; }
         public int TournamentId { get; set; }
@@ -49,7 +50,7 @@ namespace evdaro.Tests.Entity
         }
     }
 
-    /// <summary>The current schema; OldContext below is the one before Rider.Nation and Horses.</summary>
+    /// <summary>The current schema; OldContext below is the one before Rider.Nation, Points and Horses.</summary>
     public class TestContext : DatabaseContext
     {
         static TestContext()
@@ -86,7 +87,7 @@ namespace evdaro.Tests.Entity
 
         protected override void OnModelCreating(DbModelBuilder modelBuilder)
         {
-            modelBuilder.Entity<Rider>().Ignore(r => r.Nation);
+            modelBuilder.Entity<Rider>().Ignore(r => r.Nation).Ignore(r => r.Points);
             base.OnModelCreating(modelBuilder);
         }
 
@@ -191,6 +192,7 @@ namespace evdaro.Tests.Entity
             var rider = Assert.Single(db.Riders.Local);
             Assert.Equal("Early", rider.Name);
             Assert.Null(rider.Nation);
+            Assert.Equal(0, rider.Points);
             Assert.Equal("Old", Assert.Single(db.Tournaments.Local).Name);
             rider.Nation = "GER";
             db.Horses.Add(new Horse { Name = "New" });
@@ -200,6 +202,11 @@ namespace evdaro.Tests.Entity
             Assert.Equal("GER", again.Riders.Local.Single().Nation);
             Assert.Equal("New", again.Horses.Local.Single().Name);
             Assert.Single(Directory.GetFiles(folder, "*Upgrade*"));
+
+            // The older program drops what it does not know.
+            var older = DatabaseContext.LoadOrCreate<OldContext>(file);
+            Assert.Equal("Early", older.Riders.Local.Single().Name);
+            Assert.Equal(0, CountTables(file, "Horses"));
         }
 
         private static long CountTables(string file, string table)
