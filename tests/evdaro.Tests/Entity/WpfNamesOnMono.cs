@@ -16,12 +16,23 @@ namespace evdaro.Tests.Entity
     {
         private static readonly Dictionary<string, ModuleBuilder> modules = new Dictionary<string, ModuleBuilder>();
 
+        private static readonly HashSet<string> registered = new HashSet<string>();
+
         public static void Register(Assembly assembly)
         {
             if (Type.GetType("Mono.Runtime") == null)
                 return;
             lock (modules)
             {
+                if (!registered.Add(assembly.FullName))
+                    return;
+                // The assemblies it builds on (stand-ins deriving from WPF classes) first.
+                foreach (var reference in assembly.GetReferencedAssemblies())
+                {
+                    if (reference.Name.StartsWith("Presentation") || reference.Name.StartsWith("System") || reference.Name == "mscorlib" || reference.Name == "WindowsBase")
+                        continue;
+                    try { Register(Assembly.Load(reference)); } catch (System.IO.FileNotFoundException) { }
+                }
                 if (modules.Count == 0)
                     AppDomain.CurrentDomain.AssemblyResolve += (s, e) => Resolve(new AssemblyName(e.Name).Name);
 
