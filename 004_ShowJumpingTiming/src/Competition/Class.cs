@@ -104,7 +104,7 @@ namespace ShowJumping.Timing.Competition
         /// </summary>
         private void UpdateTeamResultlist()
         {
-            if (Settings.Type != ClassTypes.TeamTest)
+            if (Settings.Type != ClassTypes.Team)
                 return;
             teamResultlist = new List<ClassCompetitor>();
             foreach (Round round in Rounds)
@@ -179,11 +179,11 @@ namespace ShowJumping.Timing.Competition
             }
             // Classification classes get a final group sort over the whole list after all rounds
             // are merged.
-            if (Settings.Type == ClassTypes.Classification)
+            if (Settings.Type == ClassTypes.CompetitionInGroups)
             {
                 ClassGroupSorter sorter = new ClassGroupSorter(this);
                 resultlist.Sort(sorter);
-                sorter.ix(resultlist);
+                sorter.AssignGroupRanks(resultlist);
             }
         }
         /// <summary>
@@ -233,7 +233,7 @@ namespace ShowJumping.Timing.Competition
             infoClass.RecentTeamResultlist = round?.ToInfosystemTeamResultlist() ?? new Web.Exchange.TeamResultlist();
             // In two-phase classes, the start list always comes from the first round, whatever
             // round is selected.
-            if (Settings.Type == ClassTypes.TwoPhases)
+            if (Settings.Type == ClassTypes.TwoPhase)
             {
                 round = round?.Class.Rounds.FirstOrDefault();
             }
@@ -268,8 +268,8 @@ namespace ShowJumping.Timing.Competition
             var firstRound = Rounds.LastOrDefault(r => !r.Settings.IsJumpOff);
             round.Settings.Table = firstRound.Settings.Table;
             round.Settings.IsJumpOff = true;
-            round.Settings.Tiebreaking = Tiebreakings.Threequarters;
-            round.Settings.StartingOrder = StartingOrders.IVeryDifficult;
+            round.Settings.Tiebreaking = Tiebreakings.AgainstTheClock;
+            round.Settings.StartingOrder = StartingOrders.Same;
             Rounds.Add(round);
             return round;
         }

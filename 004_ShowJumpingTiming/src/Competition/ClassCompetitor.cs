@@ -39,7 +39,7 @@ namespace ShowJumping.Timing.Competition
                 // once.
                 foreach (RoundCompetitor comp in ListExtensions.Reverse(RoundCompetitors))
                 {
-                    s.Add(comp.Status == RoundCompetitorStatus.Scored ? comp.TotalPointsOrFaultsCompactString + "/" + comp.RuntimeString : comp.StatusString);
+                    s.Add(comp.Status == RoundCompetitorStatus.Classified ? comp.TotalPointsOrFaultsCompactString + "/" + comp.RuntimeString : comp.StatusString);
                 }
                 return string.Join(" - ", s.Distinct());
             }
@@ -112,21 +112,21 @@ namespace ShowJumping.Timing.Competition
                     TotalScore += roundComp.PreviousRoundCompetitor.TotalScore;
                     switch (roundComp.Round.Class.Settings.TwoRoundsRankingType)
                     {
-                        case TwoRoundsRankingTypes.EqualRuntime:
+                        case TwoRoundsRankingTypes.AggregatePenalties:
                             // With equal runtime, time is zeroed so it never separates riders.
                             Runtime.Value = 0;
                             break;
-                        case TwoRoundsRankingTypes.CummulatedRuntime:
+                        case TwoRoundsRankingTypes.AggregatePenalties_AggregateRuntime:
                             Runtime.Value += roundComp.PreviousRoundCompetitor.Runtime.Value;
                             break;
-                        case TwoRoundsRankingTypes.FirstRun:
+                        case TwoRoundsRankingTypes.AggregatePenalties_FirstRoundRuntime:
                             Runtime.Value = roundComp.PreviousRoundCompetitor.Runtime.Value;
                             break;
-                        case TwoRoundsRankingTypes.SecondRun:
+                        case TwoRoundsRankingTypes.AggregatePenalties_SecondRoundRuntime:
                             Runtime.Value = roundComp.Runtime.Value;
                             break;
                         // Fastest takes this round's runtime, the same as SecondRun.
-                        case TwoRoundsRankingTypes.Fastest:
+                        case TwoRoundsRankingTypes.AggregateTotaltimes:
                             Runtime.Value = roundComp.Runtime.Value;
                             break;
                         default:
@@ -135,15 +135,15 @@ namespace ShowJumping.Timing.Competition
                             throw new NotSupportedException();
                     }
                 }
-                else if (roundComp.Round.Class.Settings.Type == ClassTypes.TwoPhases)
+                else if (roundComp.Round.Class.Settings.Type == ClassTypes.TwoPhase)
                 {
                     switch (roundComp.Round.Class.Settings.TwoPhasesRankingType)
                     {
-                        case TwoPhasesRankingTypes.EqualRuntime:
+                        case TwoPhasesRankingTypes.SecondPhase_FirstPhase:
                             // Under equal runtime, a second phase keeps only its own faults and
                             // time.
                             break;
-                        case TwoPhasesRankingTypes.CummulatedRuntimeScoredFromZero:
+                        case TwoPhasesRankingTypes.AggregatePenalties_SecondPhaseRuntime:
                             if (roundComp.PreviousRoundCompetitor != null)
                             {
                                 TotalObstacleFaults += roundComp.PreviousRoundCompetitor.TotalPointsOrFaults;
@@ -190,7 +190,7 @@ namespace ShowJumping.Timing.Competition
             roundMembers.ForEach(m => { m.TeamCompetitor = this; m.CountInTeam = false; });
             // A rider counts toward validity if finished or already faulted, and scored. Once a
             // team is valid, it stays valid, and JumpOffNr becomes this round's index.
-            if (roundMembers.Count(m => (m.IsFinished || m.PointsOrFaults > 0) && m.Status == RoundCompetitorStatus.Scored) >= round.Settings.TeamMembersCount)
+            if (roundMembers.Count(m => (m.IsFinished || m.PointsOrFaults > 0) && m.Status == RoundCompetitorStatus.Classified) >= round.Settings.TeamMembersCount)
             {
                 IsValidTeam = true;
                 JumpOffNr = round.RoundIndex;
@@ -206,7 +206,7 @@ namespace ShowJumping.Timing.Competition
             {
                 TeamRounds = new System.Collections.ObjectModel.ObservableCollection<TeamRound>();
             }
-            TeamRound teamCompRoundComp = new TeamRound { Round = round, Status = this.IsValidTeam ? RoundCompetitorStatus.Scored : RoundCompetitorStatus.OutRound };
+            TeamRound teamCompRoundComp = new TeamRound { Round = round, Status = this.IsValidTeam ? RoundCompetitorStatus.Classified : RoundCompetitorStatus.None };
             int teamMembersNr = 1;
 
             foreach (RoundCompetitor roundComp in roundMembers.OrderBy(r => r.Rank.Value).ThenBy(r => r.Runtime?.Value ?? int.MaxValue).ToList())
@@ -255,7 +255,7 @@ namespace ShowJumping.Timing.Competition
                 }
 
                 // In absolute trophy classes, individual entries are also shown by team name.
-                if (Class.Settings.Type == ClassTypes.AbsoluteTrophy)
+                if (Class.Settings.Type == ClassTypes.Stafette)
                 {
                     return Team;
                 }
@@ -375,15 +375,15 @@ namespace ShowJumping.Timing.Competition
             {
                 switch (Status)
                 {
-                    case RoundCompetitorStatus.Scored:
+                    case RoundCompetitorStatus.Classified:
                         return TotalScore.ToString(LatestRoundCompetitor.Round.Class.Settings.PointsPrecisionFormat);
-                    case RoundCompetitorStatus.NotArrived:
+                    case RoundCompetitorStatus.NotStarted:
                     case RoundCompetitorStatus.Withdrawn:
                     case RoundCompetitorStatus.Eliminated:
                     case RoundCompetitorStatus.Disqualified:
-                    case RoundCompetitorStatus.OutOfTime:
+                    case RoundCompetitorStatus.Retired:
                         return Localization.GetText(Status.ToString());
-                    case RoundCompetitorStatus.OutRound:
+                    case RoundCompetitorStatus.None:
                         return "";
                     default:
                         throw new NotSupportedException();
@@ -408,10 +408,10 @@ namespace ShowJumping.Timing.Competition
             {
                 switch (LatestRoundCompetitor.Round.Settings.Table)
                 {
-                    case Tables.C:
-                    case Tables.ADontMove:
+                    case Tables.TableC:
+                    case Tables.Points:
                         return Runtime;
-                    case Tables.A:
+                    case Tables.TableA:
                         return Time.FromSeconds(TotalScore);
                     default:
                         throw new NotSupportedException();
@@ -443,10 +443,10 @@ namespace ShowJumping.Timing.Competition
                 HorseDescendant = HorseDescendant,
                 Rank = RankString,
             };
-            if (Status == RoundCompetitorStatus.Scored)
+            if (Status == RoundCompetitorStatus.Classified)
             {
                 comp.Faults = TotalPointsOrFaultsString;
-                if (round.Settings.Table == Tables.A)
+                if (round.Settings.Table == Tables.TableA)
                 {
                     // Under table A, the total is shown in the time column only once released;
                     // until then, the raw runtime is shown in brackets.
@@ -478,13 +478,13 @@ namespace ShowJumping.Timing.Competition
             // Marks the entry on the display as just finished. When no one is selected, or the
             // selected rider is out of the round, the previously selected competitor is marked
             // instead.
-            if (round.SelectedCompetitor == LatestRoundCompetitor && LatestRoundCompetitor.Status != RoundCompetitorStatus.OutRound)
+            if (round.SelectedCompetitor == LatestRoundCompetitor && LatestRoundCompetitor.Status != RoundCompetitorStatus.None)
             {
                 comp.IsFinished = true;
             }
-            if (round.SelectedCompetitor == null || round.SelectedCompetitor.Status == RoundCompetitorStatus.OutRound)
+            if (round.SelectedCompetitor == null || round.SelectedCompetitor.Status == RoundCompetitorStatus.None)
             {
-                if (round.Class.Tournament.PreviousSelectedCompetitor == LatestRoundCompetitor && LatestRoundCompetitor.Status != RoundCompetitorStatus.OutRound)
+                if (round.Class.Tournament.PreviousSelectedCompetitor == LatestRoundCompetitor && LatestRoundCompetitor.Status != RoundCompetitorStatus.None)
                 {
                     comp.IsFinished = true;
                 }
@@ -503,10 +503,10 @@ namespace ShowJumping.Timing.Competition
                 Nation = Rider != null ? RiderNation : "",
                 Rank = RankString,
             };
-            if (Status == RoundCompetitorStatus.Scored)
+            if (Status == RoundCompetitorStatus.Classified)
             {
                 comp.Faults = TotalPointsOrFaultsString;
-                if (round.Settings.Table == Tables.A)
+                if (round.Settings.Table == Tables.TableA)
                 {
                     if (LatestRoundCompetitor.IsTableCTotalReleased)
                     {
@@ -529,13 +529,13 @@ namespace ShowJumping.Timing.Competition
             }
             comp.Total = TotalString;
             comp.JumpOffNr = JumpOffNr > 0 ? JumpOffNr.ToString() : "";
-            if (round.SelectedCompetitor == LatestRoundCompetitor && LatestRoundCompetitor.Status != RoundCompetitorStatus.OutRound)
+            if (round.SelectedCompetitor == LatestRoundCompetitor && LatestRoundCompetitor.Status != RoundCompetitorStatus.None)
             {
                 comp.IsFinished = true;
             }
-            if (round.SelectedCompetitor == null || round.SelectedCompetitor.Status == RoundCompetitorStatus.OutRound)
+            if (round.SelectedCompetitor == null || round.SelectedCompetitor.Status == RoundCompetitorStatus.None)
             {
-                if (round.Class.Tournament.PreviousSelectedCompetitor == LatestRoundCompetitor && LatestRoundCompetitor.Status != RoundCompetitorStatus.OutRound)
+                if (round.Class.Tournament.PreviousSelectedCompetitor == LatestRoundCompetitor && LatestRoundCompetitor.Status != RoundCompetitorStatus.None)
                 {
                     comp.IsFinished = true;
                 }

@@ -18,13 +18,13 @@ namespace ShowJumping.Timing.Competition
         /// </summary>
         private static List<RoundCompetitorStatus> statusOrder = new List<RoundCompetitorStatus>()
         {
-            RoundCompetitorStatus.Applicable,
-            RoundCompetitorStatus.NP,
-            RoundCompetitorStatus.RT,
-            RoundCompetitorStatus.OC,
-            RoundCompetitorStatus.WD,
-            RoundCompetitorStatus.EL,
-            RoundCompetitorStatus.DSQ,
+            RoundCompetitorStatus.Classified,
+            RoundCompetitorStatus.Eliminated,
+            RoundCompetitorStatus.Retired,
+            RoundCompetitorStatus.Withdrawn,
+            RoundCompetitorStatus.Disqualified,
+            RoundCompetitorStatus.NotStarted,
+            RoundCompetitorStatus.None,
         };
 
         public ClassSecondRoundOrPhaseSorter(Class klasse)
@@ -43,7 +43,7 @@ namespace ShowJumping.Timing.Competition
             {
                 return SortByClassAsTwoRounds(x, y);
             }
-            else if (x.Class.Settings.Type == ClassTypes.TwoPhases)
+            else if (x.Class.Settings.Type == ClassTypes.TwoPhase)
             {
                 return SortByClassAsTwoPhases(x, y);
             }
@@ -62,8 +62,8 @@ namespace ShowJumping.Timing.Competition
             {
                 // The latest round is compared first and the previous round only breaks a tie, so
                 // a better first phase never beats a better second phase.
-                case TwoPhasesRankingTypes.BestScore:
-                    result = roundSorter.CompareScores(a.LatestRoundCompetitor, b.LatestRoundCompetitor);
+                case TwoPhasesRankingTypes.SecondPhase_FirstPhase:
+                    result = RoundSorter.OrderInRanking(a.LatestRoundCompetitor, b.LatestRoundCompetitor);
                     if (result != 0)
                     {
                         return result;
@@ -71,7 +71,7 @@ namespace ShowJumping.Timing.Competition
 
                     // Assumes every latest round has a previous round; a competitor without one
                     // makes this line throw.
-                    result = roundSorter.CompareScores(a.LatestRoundCompetitor.PreviousRoundCompetitor, b.LatestRoundCompetitor.PreviousRoundCompetitor);
+                    result = RoundSorter.OrderInRanking(a.LatestRoundCompetitor.PreviousRoundCompetitor, b.LatestRoundCompetitor.PreviousRoundCompetitor);
                     if (result != 0)
                     {
                         return result;
@@ -79,7 +79,7 @@ namespace ShowJumping.Timing.Competition
 
                     break;
 
-                case TwoPhasesRankingTypes.SecondPhase:
+                case TwoPhasesRankingTypes.AggregatePenalties_SecondPhaseRuntime:
                     return SortByClassAsTwoRoundsGeneric(a, b);
 
                 default:
@@ -94,11 +94,11 @@ namespace ShowJumping.Timing.Competition
             TwoRoundsRankingTypes rankingType = a.Class.Settings.TwoRoundsRankingType;
             switch (rankingType)
             {
-                case TwoRoundsRankingTypes.BestScore:
-                case TwoRoundsRankingTypes.BestScoreWithSecondRoundAsTieBreaker:
-                case TwoRoundsRankingTypes.SecondRound:
-                case TwoRoundsRankingTypes.BestScoreWithSecondRoundWithTimeAsTieBreaker:
-                case TwoRoundsRankingTypes.SecondRoundWithTime:
+                case TwoRoundsRankingTypes.AggregatePenalties:
+                case TwoRoundsRankingTypes.AggregatePenalties_FirstRoundRuntime:
+                case TwoRoundsRankingTypes.AggregatePenalties_SecondRoundRuntime:
+                case TwoRoundsRankingTypes.AggregatePenalties_AggregateRuntime:
+                case TwoRoundsRankingTypes.AggregateTotaltimes:
                     return SortByClassAsTwoRoundsGeneric(a, b);
 
                 default:
@@ -114,7 +114,7 @@ namespace ShowJumping.Timing.Competition
             // ordered by bib alone, so status and score do not apply to them here.
             if (a.Class.Settings.Type == ClassTypes.TwoRounds && a.LatestRoundCompetitor.IsQualifiedForNextRoundAndNextRoundIsJumpOff)
             {
-                if (b.LatestRoundCompetitor.IsQualifiedForNextRoundAndNextRoundIsJumpOff && a.LatestRoundCompetitor.Round.NextRound.Settings.StartingOrder == StartingOrders.Ranking)
+                if (b.LatestRoundCompetitor.IsQualifiedForNextRoundAndNextRoundIsJumpOff && a.LatestRoundCompetitor.Round.NextRound.Settings.StartingOrder == StartingOrders.Same)
                 {
                     return SortByBib(a, b);
                 }
@@ -164,7 +164,7 @@ namespace ShowJumping.Timing.Competition
         /// </summary>
         private int SortByRuntimeFirstRound(ClassCompetitor a, ClassCompetitor b)
         {
-            if (a.LatestRoundCompetitor.Round.Settings.Table == Tables.TableAJumpAndTime)
+            if (a.LatestRoundCompetitor.Round.Settings.Table == Tables.TableA)
             {
                 // Lower runtime ranks first; this relies on Runtime.Value being an int, for
                 // example 65 - 72 = -7 places a ahead of b.
@@ -188,7 +188,7 @@ namespace ShowJumping.Timing.Competition
         /// </summary>
         private int SortByTotalScore(ClassCompetitor a, ClassCompetitor b)
         {
-            if (a.LatestRoundCompetitor.Round.Settings.Table == Tables.TableCTimeAndJump)
+            if (a.LatestRoundCompetitor.Round.Settings.Table == Tables.Points)
             {
                 // A difference smaller than 0.001 truncates to 0 and is then treated as a tie.
                 return (int)((b.TotalScore - a.TotalScore) * 1000);
@@ -227,7 +227,7 @@ namespace ShowJumping.Timing.Competition
             ClassCompetitor previous = null;
             foreach (ClassCompetitor competitor in resultlist)
             {
-                if (competitor.Status == RoundCompetitorStatus.Applicable)
+                if (competitor.Status == RoundCompetitorStatus.Classified)
                 {
                     bool equal = false;
                     // A tie on score only counts as an equal rank under the class's tiebreaking
@@ -236,16 +236,16 @@ namespace ShowJumping.Timing.Competition
                     {
                         switch (competitor.LatestRoundCompetitor.Round.Settings.Tiebreaking)
                         {
-                            case Tiebreakings.JumpOff:
+                            case Tiebreakings.None:
                                 equal = true;
                                 break;
-                            case Tiebreakings.Time:
+                            case Tiebreakings.AgainstTheClock:
                                 if (previous.Runtime.Value == competitor.Runtime.Value)
                                 {
                                     equal = true;
                                 }
                                 break;
-                            case Tiebreakings.SortingTimeAfterDecimalPoint:
+                            case Tiebreakings.DifferenceToIdealtime:
                                 if (previous.LatestRoundCompetitor.DifferenceToIdealTime == competitor.LatestRoundCompetitor.DifferenceToIdealTime) {
                                     equal = true;
                                 }
@@ -275,12 +275,12 @@ namespace ShowJumping.Timing.Competition
                         competitor.Rank.Value = 1;
                     }
                 }
-                else if (competitor.Status != RoundCompetitorStatus.Applicable && competitor.Class.Settings.TwoPhasesAllowWithPenaltiesToSecondPhase)
+                else if (competitor.Status != RoundCompetitorStatus.Classified && competitor.Class.Settings.TwoPhasesAllowWithPenaltiesToSecondPhase)
                 {
                     competitor.Rank.Equal = false;
                     competitor.Rank.Value = 0;
                 }
-                else if (previous != null && RoundSorter.IsApplicable(previous.Status) == RoundSorter.IsApplicable(competitor.Status))
+                else if (previous != null && RoundSorter.OrderStatusToc(previous.Status) == RoundSorter.OrderStatusToc(competitor.Status))
                 {
                     competitor.Rank.Equal = true;
                     competitor.Rank.Value = previous.Rank.Value;

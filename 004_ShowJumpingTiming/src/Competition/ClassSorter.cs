@@ -28,23 +28,23 @@ namespace ShowJumping.Timing.Competition
                 }
 
                 // In a jump-off every status except DSQ is ranked like Applicable.
-                if (competitor.Status == RoundCompetitorStatus.Applicable || (competitor.Status != RoundCompetitorStatus.DSQ && competitor.LatestRoundCompetitor.Round.Settings.IsJumpOff))
+                if (competitor.Status == RoundCompetitorStatus.Classified || (competitor.Status != RoundCompetitorStatus.None && competitor.LatestRoundCompetitor.Round.Settings.IsJumpOff))
                 {
                     bool equal = false;
                     if (previous != null && previous.TotalScore == competitor.TotalScore)
                     {
                         switch (competitor.LatestRoundCompetitor.Round.Settings.Tiebreaking)
                         {
-                            case Tiebreakings.JumpOff:
+                            case Tiebreakings.None:
                                 equal = true;
                                 break;
-                            case Tiebreakings.Time:
+                            case Tiebreakings.AgainstTheClock:
                                 if (previous.Runtime.Value == competitor.Runtime.Value)
                                 {
                                     equal = true;
                                 }
                                 break;
-                            case Tiebreakings.SortingTimeAfterDecimalPoint:
+                            case Tiebreakings.DifferenceToIdealtime:
                                 if (previous.LatestRoundCompetitor.DifferenceToIdealTime == competitor.LatestRoundCompetitor.DifferenceToIdealTime)
                                 {
                                     equal = true;
@@ -76,7 +76,7 @@ namespace ShowJumping.Timing.Competition
                 }
                 else if (competitor.LatestRoundCompetitor.Round.IsSecondRoundOrPhase)
                 {
-                    if (previous != null && previous.Status != RoundCompetitorStatus.Applicable)
+                    if (previous != null && previous.Status != RoundCompetitorStatus.Classified)
                     {
                         competitor.Rank.Equal = true;
                         competitor.Rank.Value = previous.Rank.Value;

@@ -76,11 +76,11 @@ namespace ShowJumping.Timing.Competition
             // equal scores are left to start position and bib.
             switch (a.LatestRoundCompetitor.Round.Settings.Tiebreaking)
             {
-                case Tiebreakings.JumpOff:
+                case Tiebreakings.None:
                     return 0;
-                case Tiebreakings.Time:
+                case Tiebreakings.AgainstTheClock:
                     return a.Runtime.Value - b.Runtime.Value;
-                case Tiebreakings.SortingTimeAfterDecimalPoint:
+                case Tiebreakings.DifferenceToIdealtime:
                     return 0;
                 default:
                     throw new System.NotImplementedException();
@@ -96,7 +96,7 @@ namespace ShowJumping.Timing.Competition
 
         private int SortByTotalScore(ClassCompetitor a, ClassCompetitor b)
         {
-            if (a.LatestRoundCompetitor.Round.Settings.Table == Tables.TableCTimeAndJump)
+            if (a.LatestRoundCompetitor.Round.Settings.Table == Tables.Points)
             {
                 return (int)((b.TotalScore - a.TotalScore) * 1000);
             }
@@ -132,7 +132,7 @@ namespace ShowJumping.Timing.Competition
                     previous = null;
                 }
 
-                if (competitor.Status == RoundCompetitorStatus.Applicable)
+                if (competitor.Status == RoundCompetitorStatus.Classified)
                 {
                     bool equal = false;
                     // startingRank equals rank, the 1-based position in the list, so ties leave
@@ -142,10 +142,10 @@ namespace ShowJumping.Timing.Competition
                     {
                         switch (competitor.LatestRoundCompetitor.Round.Settings.Tiebreaking)
                         {
-                            case Tiebreakings.JumpOff:
+                            case Tiebreakings.None:
                                 equal = true;
                                 break;
-                            case Tiebreakings.Time:
+                            case Tiebreakings.AgainstTheClock:
                                 if (previous.Runtime.Value == competitor.Runtime.Value)
                                 {
                                     equal = true;

@@ -177,13 +177,13 @@ namespace ShowJumping.Timing.Competition
             List<RoundCompetitor> previousOrderList;
             switch (Settings.StartingOrder)
             {
-                case StartingOrders.SameAsPreviousRound:
+                case StartingOrders.Same:
 	                previousOrderList = new List<RoundCompetitor>(PreviousRound.Startlist);
                     break;
-                case StartingOrders.SameAsPreviousRoundResult:
+                case StartingOrders.InverseResult:
                     previousOrderList = new List<RoundCompetitor>(resultlist);
                     break;
-                case StartingOrders.ReverseRankFromPreviousRound:
+                case StartingOrders.Result:
                     previousOrderList = new List<RoundCompetitor>(resultlist);
                     previousOrderList.Reverse();
                     break;
@@ -194,22 +194,22 @@ namespace ShowJumping.Timing.Competition
             List<RoundCompetitor> candidateList;
             switch (Settings.AdvancementFromPreviousRound)
             {
-                case Advancements.FirstPlaceOnly:
+                case Advancements.TiedForFirstPlace:
                     // ToJumpOffOverride lets a rider advance whatever their status or rank.
-                    candidateList = previousOrderList.Where(c => (c.Status == RoundCompetitorStatus.Completed && c.Rank.Value == 1) || c.ToJumpOffOverride).ToList();
+                    candidateList = previousOrderList.Where(c => (c.Status == RoundCompetitorStatus.Classified && c.Rank.Value == 1) || c.ToJumpOffOverride).ToList();
                     break;
 
-                case Advancements.TiedForFirstPlace:
+                case Advancements.SamePenaltiesAsLeader:
                     // The leader is looked up in resultlist, not previousOrderList, so the
                     // reversed ordering has no effect on who counts as first.
-                    var leader = resultlist.FirstOrDefault(c => c.Status == RoundCompetitorStatus.Completed && c.Rank.Value == 1);
+                    var leader = resultlist.FirstOrDefault(c => c.Status == RoundCompetitorStatus.Classified && c.Rank.Value == 1);
                     if (leader != null)
                     {
                         var leaderScore = leader.TotalScore;
                         // Everyone with the leader's total score advances, so ties for first all
                         // go on, along with anyone flagged for the jump-off by ToJumpOffOverride.
                         // Rank.Value > 0 excludes entries that have no real rank.
-                        candidateList = previousOrderList.Where(c => (c.Status == RoundCompetitorStatus.Completed && c.TotalScore == leaderScore && c.Rank.Value > 0) || c.ToJumpOffOverride).ToList();
+                        candidateList = previousOrderList.Where(c => (c.Status == RoundCompetitorStatus.Classified && c.TotalScore == leaderScore && c.Rank.Value > 0) || c.ToJumpOffOverride).ToList();
                     }
                     else
                     {
@@ -217,8 +217,8 @@ namespace ShowJumping.Timing.Competition
                     }
                     break;
 
-                case Advancements.Rank:
-                    if (Settings.StartingOrder == StartingOrders.ReverseRankFromPreviousRound)
+                case Advancements.TopX:
+                    if (Settings.StartingOrder == StartingOrders.Result)
                     {
                         // The list was already reversed for the starting order, so it is reversed
                         // back to rank order. Then the top AdvancementCount are taken and reversed
@@ -228,11 +228,11 @@ namespace ShowJumping.Timing.Competition
                         candidateList = previousOrderList.Take(Settings.AdvancementCount).ToList();
                         candidateList.Reverse();
                     }
-                    else if (Settings.StartingOrder == StartingOrders.SameAsPreviousRoundResult)
+                    else if (Settings.StartingOrder == StartingOrders.InverseResult)
                     {
                         candidateList = previousOrderList.Take(Settings.AdvancementCount).ToList();
                     }
-                    else if (Settings.StartingOrder == StartingOrders.SameAsPreviousRound)
+                    else if (Settings.StartingOrder == StartingOrders.Same)
                     {
                         // When the order stays the same as the previous round, advancement is
                         // still decided by rank. The top AdvancementCount are taken from the
@@ -246,12 +246,12 @@ namespace ShowJumping.Timing.Competition
 
                     break;
 
-                case Advancements.WithPoints:
+                case Advancements.AllValidFinishers:
                     // Only completed rides with a positive runtime advance.
-                    candidateList = previousOrderList.Where(c => c.Status == RoundCompetitorStatus.Completed && c.Runtime.Value > 0).ToList();
+                    candidateList = previousOrderList.Where(c => c.Status == RoundCompetitorStatus.Classified && c.Runtime.Value > 0).ToList();
                     break;
 
-                case Advancements.Everybody:
+                case Advancements.All:
                     candidateList = previousOrderList.ToList();
                     break;
 
@@ -267,13 +267,13 @@ namespace ShowJumping.Timing.Competition
             List<ClassCompetitor> previousOrderList;
             switch (Settings.StartingOrder)
             {
-                case StartingOrders.SameAsPreviousRound:
+                case StartingOrders.Same:
                     previousOrderList = new List<ClassCompetitor>(PreviousRound.Class.TeamResultlist.OrderBy(t => t.LatestRoundCompetitor.StartPosition));
                     break;
-                case StartingOrders.SameAsPreviousRoundResult:
+                case StartingOrders.InverseResult:
                     previousOrderList = new List<ClassCompetitor>(PreviousRound.Class.TeamResultlist);
                     break;
-                case StartingOrders.ReverseRankFromPreviousRound:
+                case StartingOrders.Result:
                     previousOrderList = new List<ClassCompetitor>(PreviousRound.Class.TeamResultlist);
                     previousOrderList.Reverse();
                     break;
@@ -284,16 +284,16 @@ namespace ShowJumping.Timing.Competition
             List<ClassCompetitor> candidateList;
             switch (Settings.AdvancementFromPreviousRound)
             {
-                case Advancements.FirstPlaceOnly:
-                    candidateList = previousOrderList.Where(c => c.Status == RoundCompetitorStatus.Completed && c.Rank.Value == 1 || c.LatestRoundCompetitor.ToJumpOffOverride).ToList();
+                case Advancements.TiedForFirstPlace:
+                    candidateList = previousOrderList.Where(c => c.Status == RoundCompetitorStatus.Classified && c.Rank.Value == 1 || c.LatestRoundCompetitor.ToJumpOffOverride).ToList();
                     break;
 
-                case Advancements.TiedForFirstPlace:
-                    var leader = resultlist.FirstOrDefault(c => c.Status == RoundCompetitorStatus.Completed && c.Rank.Value == 1);
+                case Advancements.SamePenaltiesAsLeader:
+                    var leader = resultlist.FirstOrDefault(c => c.Status == RoundCompetitorStatus.Classified && c.Rank.Value == 1);
                     if (leader != null)
                     {
                         var leaderScore = leader.TotalScore;
-                        candidateList = previousOrderList.Where(c => c.Status == RoundCompetitorStatus.Completed && c.TotalScore == leaderScore && c.Rank.Value > 0 || c.LatestRoundCompetitor.ToJumpOffOverride).ToList();
+                        candidateList = previousOrderList.Where(c => c.Status == RoundCompetitorStatus.Classified && c.TotalScore == leaderScore && c.Rank.Value > 0 || c.LatestRoundCompetitor.ToJumpOffOverride).ToList();
                     }
                     else
                     {
@@ -301,18 +301,18 @@ namespace ShowJumping.Timing.Competition
                     }
                     break;
 
-                case Advancements.Rank:
-                    if (Settings.StartingOrder == StartingOrders.ReverseRankFromPreviousRound)
+                case Advancements.TopX:
+                    if (Settings.StartingOrder == StartingOrders.Result)
                     {
                         previousOrderList.Reverse();
                         candidateList = previousOrderList.Take(Settings.AdvancementCount).ToList();
                         candidateList.Reverse();
                     }
-                    else if (Settings.StartingOrder == StartingOrders.SameAsPreviousRoundResult)
+                    else if (Settings.StartingOrder == StartingOrders.InverseResult)
                     {
                         candidateList = previousOrderList.Take(Settings.AdvancementCount).ToList();
                     }
-                    else if (Settings.StartingOrder == StartingOrders.SameAsPreviousRound)
+                    else if (Settings.StartingOrder == StartingOrders.Same)
                     {
                         candidateList = previousOrderList.Take(Settings.AdvancementCount).ToList();
                     }
@@ -323,11 +323,11 @@ namespace ShowJumping.Timing.Competition
 
                     break;
 
-                case Advancements.WithPoints:
-                    candidateList = previousOrderList.Where(c => c.Status == RoundCompetitorStatus.Completed && c.Runtime.Value > 0).ToList();
+                case Advancements.AllValidFinishers:
+                    candidateList = previousOrderList.Where(c => c.Status == RoundCompetitorStatus.Classified && c.Runtime.Value > 0).ToList();
                     break;
 
-                case Advancements.Everybody:
+                case Advancements.All:
                     candidateList = previousOrderList.ToList();
                     break;
 
@@ -338,9 +338,9 @@ namespace ShowJumping.Timing.Competition
             switch (Settings.StartingOrderForTiedPlacesInPreviousRound)
             {
                 // Random keeps the order produced above unchanged.
-                case StartingOrderForTiedPlacesInPreviousRounds.Random: // Keep what we already have
+                case StartingOrderForTiedPlacesInPreviousRounds.Unchanged: // Keep what we already have
                     break;
-                case StartingOrderForTiedPlacesInPreviousRounds.ResultlistFromPreviousRound:
+                case StartingOrderForTiedPlacesInPreviousRounds.SameOrderAsPreviousRound:
                     var listSorter = new ClassTeamStartlistSorter(Class);
                     candidateList.Sort(listSorter);
                     break;
@@ -385,7 +385,7 @@ namespace ShowJumping.Timing.Competition
                 foreach (var pair in teamMembers)
                 {
                     var firstMember = pair.Value.FirstOrDefault();
-                    if (firstMember != null && firstMember.Status != RoundCompetitorStatus.NotQualifiedForNextRound)
+                    if (firstMember != null && firstMember.Status != RoundCompetitorStatus.NotStarted)
                     {
                         startlist.Add(firstMember);
                     }
@@ -403,7 +403,7 @@ namespace ShowJumping.Timing.Competition
             // Riders advance only if they completed this ride with zero faults and also had zero
             // faults in the previous round, when there was one.
             var candidateList = PreviousRound.Startlist.Where(c =>
-                    (c.TotalPointsOrFaults + (c.PreviousRoundCompetitor != null ? c.PreviousRoundCompetitor.TotalPointsOrFaults : 0)) == 0 && c.Status == RoundCompetitorStatus.Completed)
+                    (c.TotalPointsOrFaults + (c.PreviousRoundCompetitor != null ? c.PreviousRoundCompetitor.TotalPointsOrFaults : 0)) == 0 && c.Status == RoundCompetitorStatus.Classified)
                     .ToList();
             return candidateList;
         }
@@ -418,7 +418,7 @@ namespace ShowJumping.Timing.Competition
                 RoundCompetitor bestLoser = null;
                 foreach (var comp in previousRound.Resultlist)
                 {
-                    if (comp.Status == RoundCompetitorStatus.Completed && !candidateList.Contains(comp))
+                    if (comp.Status == RoundCompetitorStatus.Classified && !candidateList.Contains(comp))
                     {
                         if (bestLoser == null)
                         {
@@ -497,7 +497,7 @@ namespace ShowJumping.Timing.Competition
             OriginalStartlist.Clear();
             foreach (var c in candidateList)
             {
-                if (c.Type == RoundCompetitorTypes.Team)
+                if (c.Type == RoundCompetitorTypes.Stafette)
                 {
                     foreach (var member in c.Members)
                     {
@@ -613,14 +613,14 @@ namespace ShowJumping.Timing.Competition
             var rounding = Class.Tournament.Settings.AutomaticTimeAllowedRounding.GetValueOrDefault();
             var precision = Class.Tournament.Settings.AutomaticTimeAllowedPrecision.GetValueOrDefault();
             var percentage = Class.Tournament.Settings.AutomaticTimeAllowedPercentage ?? 20;
-            var bestTime = Startlist.Where(s => s.Status == RoundCompetitorStatus.Completed && s.Runtime.Value > 0).OrderBy(s => s.Runtime.Value).FirstOrDefault();
+            var bestTime = Startlist.Where(s => s.Status == RoundCompetitorStatus.Classified && s.Runtime.Value > 0).OrderBy(s => s.Runtime.Value).FirstOrDefault();
             if (bestTime != null)
             {
                 // Time allowed is the best runtime plus the given percentage, 20% by default. For
                 // example, a best time of 60 s at 20% gives 72 s, which is then rounded according
                 // to the tournament settings.
                 var percentageTime = bestTime.Runtime.Value * (100 + percentage) / 100;
-                var timeAllowed = new Time(percentageTime, Precision.TenThousandths);
+                var timeAllowed = new Time(percentageTime, Precision.p1_10000);
                 timeAllowed.Round(rounding, precision);
                 Settings.TimeAllowed = timeAllowed;
             }
@@ -714,9 +714,9 @@ namespace ShowJumping.Timing.Competition
 
         #region Read-only properties
 
-        public bool IsSecondRoundOrPhase => (Class.Settings.Type == ClassTypes.TwoRounds || Class.Settings.Type == ClassTypes.TwoPhases) && RoundIndex == 1;
-	    public bool IsFirstPhase => Class.Settings.Type == ClassTypes.TwoPhases && RoundIndex == 0;
-	    public bool IsSecondPhase => Class.Settings.Type == ClassTypes.TwoPhases && RoundIndex == 1;
+        public bool IsSecondRoundOrPhase => (Class.Settings.Type == ClassTypes.TwoRounds || Class.Settings.Type == ClassTypes.TwoPhase) && RoundIndex == 1;
+	    public bool IsFirstPhase => Class.Settings.Type == ClassTypes.TwoPhase && RoundIndex == 0;
+	    public bool IsSecondPhase => Class.Settings.Type == ClassTypes.TwoPhase && RoundIndex == 1;
 	    public bool IsAmericanStyleJumpOff => Settings.IsAmericanStyleJumpOff && RoundIndex == 1;
 	    public bool IsSecondRoundOrPhaseOrAmericanStyleJumpOff => IsSecondRoundOrPhase || Settings.IsAmericanStyleJumpOff && RoundIndex == 1;
 	    public bool IsTwoRoundsAndIsJumpOff => Class.Settings.Type == ClassTypes.TwoRounds && Settings.IsJumpOff;
@@ -751,13 +751,13 @@ namespace ShowJumping.Timing.Competition
 		    results.Round = Name;
 		    results.Entries = Class.Resultlist.Select(c => c.ToInfosystem(this)).ToList();
 
-		    if (Class.Settings.Type == ClassTypes.TwoPhases && RoundIndex == 0)
+		    if (Class.Settings.Type == ClassTypes.TwoPhase && RoundIndex == 0)
 		    {
 			    // if second phase hasn't started yet, skip showing the first phase results if the competitor goes straight to second phase
 			    var selectedCompetitor = SelectedCompetitor;
 			    // In two-phase classes, a rider currently in the first phase with no faults is
 			    // removed from the first-phase results. The rider is matched by bib string.
-			    if (selectedCompetitor != null && selectedCompetitor.CurrentPhase == Phases.FirstPhase && selectedCompetitor.PointsOrFaults == 0)
+			    if (selectedCompetitor != null && selectedCompetitor.CurrentPhase == Phases.Finished && selectedCompetitor.PointsOrFaults == 0)
 			    {
 				    results.Entries.RemoveAll(c => c.Bib == selectedCompetitor.BibString);
 			    }

@@ -24,7 +24,7 @@ namespace ShowJumping.Timing.Competition
 
         private Rank rank = new Rank();
 
-        private RoundCompetitorStatus status = RoundCompetitorStatus.OnTrack;
+        private RoundCompetitorStatus status = RoundCompetitorStatus.None;
 
         private Time countdownStart = Time.Zero;
         private ObservableCollection<PauseResumeTime> countdownPauseResume = new ObservableCollection<PauseResumeTime>();
@@ -47,7 +47,7 @@ namespace ShowJumping.Timing.Competition
 
         public RoundCompetitor()
         {
-            Type = RoundCompetitorTypes.Competitor;
+            Type = RoundCompetitorTypes.Individual;
         }
 
         public static RoundCompetitor CreateFromPreviousRound(RoundCompetitor previousComp, Round round)
@@ -129,7 +129,7 @@ namespace ShowJumping.Timing.Competition
         {
             get
             {
-                return Status == RoundCompetitorStatus.OnTrack || Status == RoundCompetitorStatus.Finished;
+                return Status == RoundCompetitorStatus.None || Status == RoundCompetitorStatus.Classified;
             }
         }
 
@@ -320,7 +320,7 @@ namespace ShowJumping.Timing.Competition
             {
                 switch (Type)
                 {
-                    case RoundCompetitorTypes.Competitor:
+                    case RoundCompetitorTypes.Individual:
                         return HorseName + " / " + RiderName + (!string.IsNullOrEmpty(Team) ? " (" + Team + ")" : "");
                     case RoundCompetitorTypes.Stafette:
                         return Team;
@@ -360,17 +360,17 @@ namespace ShowJumping.Timing.Competition
                 string value = "";
                 switch (Status)
                 {
-                    case RoundCompetitorStatus.Finished:
+                    case RoundCompetitorStatus.Classified:
                         value = RankString;
                         break;
-                    case RoundCompetitorStatus.Ret:
-                    case RoundCompetitorStatus.Disq:
-                    case RoundCompetitorStatus.Badly:
-                    case RoundCompetitorStatus.Wdn:
-                    case RoundCompetitorStatus.NotQualified:
+                    case RoundCompetitorStatus.Retired:
+                    case RoundCompetitorStatus.Disqualified:
+                    case RoundCompetitorStatus.Eliminated:
+                    case RoundCompetitorStatus.Withdrawn:
+                    case RoundCompetitorStatus.NotStarted:
                         value = StatusString;
                         break;
-                    case RoundCompetitorStatus.OnTrack:
+                    case RoundCompetitorStatus.None:
                         value = "";
                         break;
                     default:
@@ -518,31 +518,31 @@ namespace ShowJumping.Timing.Competition
             }
             switch (Round.Settings.Table)
             {
-                case Tables.A:
+                case Tables.TableA:
                     // The status is only promoted from OnTrack to Finished, never demoted. The
                     // backing field is written directly so that the Status setter does not call
                     // Update again.
-                    if (Status == RoundCompetitorStatus.OnTrack && IsFinished)
+                    if (Status == RoundCompetitorStatus.None && IsFinished)
                     {
-                        status = RoundCompetitorStatus.Finished;
+                        status = RoundCompetitorStatus.Classified;
                     }
                     break;
-                case Tables.C:
+                case Tables.TableC:
                     // In Table C the competitor stays OnTrack until the total is released, even
                     // after the finish impulse.
-                    if (Status == RoundCompetitorStatus.OnTrack && IsFinished && IsTableCTotalReleased)
+                    if (Status == RoundCompetitorStatus.None && IsFinished && IsTableCTotalReleased)
                     {
-                        status = RoundCompetitorStatus.Finished;
+                        status = RoundCompetitorStatus.Classified;
                     }
                     break;
-                case Tables.II:
-                    if (Status == RoundCompetitorStatus.OnTrack && IsFinished)
+                case Tables.Points:
+                    if (Status == RoundCompetitorStatus.None && IsFinished)
                     {
                         // A freestyle entry is only complete once a judge score above zero is
                         // entered.
-                        if (Round.Class.Settings.Type != ClassTypes.Freestyle || JudgeScore > 0)
+                        if (Round.Class.Settings.Type != ClassTypes.JudgeStyle || JudgeScore > 0)
                         {
-                            status = RoundCompetitorStatus.Finished;
+                            status = RoundCompetitorStatus.Classified;
                         }
                     }
                     break;
@@ -576,11 +576,11 @@ namespace ShowJumping.Timing.Competition
             {
                 switch (CurrentPhase)
                 {
-                    case Phases.Countdown:
+                    case Phases.BeforeCountdown:
                         {
                             return Round.Settings.Countdown;
                         }
-                    case Phases.CountdownRunning:
+                    case Phases.Countdown:
                         {
                             Time now = Clock.CurrentTime;
                             return CalculateCountdown(now);
@@ -676,7 +676,7 @@ namespace ShowJumping.Timing.Competition
             {
                 switch (CurrentPhase)
                 {
-                    case Phases.Running:
+                    case Phases.Started:
                         {
                             Time now = Clock.CurrentTime;
                             return now.Subtract(TimeOfDayForRuntime, Round.Class.Settings.TimePrecision);
@@ -685,7 +685,7 @@ namespace ShowJumping.Timing.Competition
                         {
                             return Finish.Subtract(TimeOfDayForRuntime, Round.Class.Settings.TimePrecision);
                         }
-                    case Phases.PauseRunning:
+                    case Phases.Paused:
                         {
                             // While paused, the runtime is frozen at the moment of the latest
                             // pause.
@@ -808,7 +808,7 @@ namespace ShowJumping.Timing.Competition
                 }
                 // The deviation is only computed for finished rides, so unfinished rides take no
                 // ideal-time penalty.
-                if (Status != RoundCompetitorStatus.Finished)
+                if (Status != RoundCompetitorStatus.Classified)
                 {
                     return Time.Zero;
                 }
@@ -843,15 +843,15 @@ namespace ShowJumping.Timing.Competition
             {
                 switch (Status)
                 {
-                    case RoundCompetitorStatus.Finished:
+                    case RoundCompetitorStatus.Classified:
                         return TotalScore.ToString(Round.Class.Settings.PointsPrecisionFormat);
-                    case RoundCompetitorStatus.Ret:
-                    case RoundCompetitorStatus.Disq:
-                    case RoundCompetitorStatus.Badly:
-                    case RoundCompetitorStatus.Wdn:
-                    case RoundCompetitorStatus.NotQualified:
+                    case RoundCompetitorStatus.Retired:
+                    case RoundCompetitorStatus.Disqualified:
+                    case RoundCompetitorStatus.Eliminated:
+                    case RoundCompetitorStatus.Withdrawn:
+                    case RoundCompetitorStatus.NotStarted:
                         return Localization.GetText(StatusString);
-                    case RoundCompetitorStatus.OnTrack:
+                    case RoundCompetitorStatus.None:
                         return "";
                     default:
                         throw new NotImplementedException();
@@ -865,10 +865,10 @@ namespace ShowJumping.Timing.Competition
             {
                 switch (Round.Settings.Table)
                 {
-                    case Tables.A:
+                    case Tables.TableA:
                         return TotalPointsOrFaults;
-                    case Tables.II:
-                        if (Round.Class.Settings.Type != ClassTypes.Freestyle || JudgeScore > 0)
+                    case Tables.Points:
+                        if (Round.Class.Settings.Type != ClassTypes.JudgeStyle || JudgeScore > 0)
                         {
                             return TotalPointsOrFaults;
                         }
@@ -877,7 +877,7 @@ namespace ShowJumping.Timing.Competition
                             return 0;
                         }
 
-                    case Tables.C:
+                    case Tables.TableC:
                         return (CurrentRuntime + Time.FromSeconds(TotalPointsOrFaults)).TotalSeconds;
                     default:
                         throw new NotImplementedException();
@@ -897,11 +897,11 @@ namespace ShowJumping.Timing.Competition
                 }
                 else if (PauseResume.Count > 0 && !PauseResume[PauseResume.Count - 1].IsResumed)
                 {
-                    return Phases.PauseRunning;
+                    return Phases.Paused;
                 }
                 else if (Start.Value > 0)
                 {
-                    return Phases.Running;
+                    return Phases.Started;
                 }
                 else if (CountdownPauseResume.Count > 0 && !CountdownPauseResume[CountdownPauseResume.Count - 1].IsResumed)
                 {
@@ -909,11 +909,11 @@ namespace ShowJumping.Timing.Competition
                 }
                 else if (CountdownStart.Value > 0)
                 {
-                    return Phases.CountdownRunning;
+                    return Phases.Countdown;
                 }
                 else if (CountdownStart.Value == 0)
                 {
-                    return Phases.Countdown;
+                    return Phases.BeforeCountdown;
                 }
                 else
                 {
@@ -966,8 +966,8 @@ namespace ShowJumping.Timing.Competition
                 decimal faults;
                 switch (Round.Settings.Table)
                 {
-                    case Tables.A:
-                    case Tables.C:
+                    case Tables.TableA:
+                    case Tables.TableC:
                         {
 
                             // Joker is subtracted here as a bonus, while Table II below adds it. A
@@ -982,9 +982,9 @@ namespace ShowJumping.Timing.Competition
                             }
                             return faults;
                         }
-                    case Tables.II:
+                    case Tables.Points:
                         {
-                            if (Round.Class.Settings.Type == ClassTypes.Freestyle)
+                            if (Round.Class.Settings.Type == ClassTypes.JudgeStyle)
                             {
                                 if (JudgeScore > 0)
                                 {
@@ -1077,7 +1077,7 @@ namespace ShowJumping.Timing.Competition
                     return decimal.MinValue;
                 }
 
-                if (Round.Settings.Table == Tables.C && IsTableCTotalReleased)
+                if (Round.Settings.Table == Tables.TableC && IsTableCTotalReleased)
                 {
                     return decimal.MinValue;
                 }
@@ -1129,22 +1129,22 @@ namespace ShowJumping.Timing.Competition
                 const int FACTOR = 10000; // für die Umrechnung von decimal in time (min,s,100stel) - wegen Rundungsfehlern bei Verwendung von TotalSeconds
                 Time time;
 
-                if (Status != RoundCompetitorStatus.OnTrack && Status != RoundCompetitorStatus.Finished)
+                if (Status != RoundCompetitorStatus.None && Status != RoundCompetitorStatus.Classified)
                 {
                     return new Time();
                 }
                 switch (CurrentPhase)
                 {
-                    case Phases.Countdown:
+                    case Phases.BeforeCountdown:
                         return Round.Settings.Countdown;
-                    case Phases.CountdownRunning:
+                    case Phases.Countdown:
                     case Phases.CountdownPaused:
                         return CurrentCountdown;
-                    case Phases.Running:
-                    case Phases.PauseRunning:
+                    case Phases.Started:
+                    case Phases.Paused:
                     case Phases.Finished:
                         time = CurrentRuntime;
-                        if (Round.Settings.Table == Tables.C && IsTableCTotalReleased)
+                        if (Round.Settings.Table == Tables.TableC && IsTableCTotalReleased)
                         {
                             // Once the Table C total is released, the display shows the total
                             // score as a time instead of the raw runtime. The fractional part
@@ -1155,7 +1155,7 @@ namespace ShowJumping.Timing.Competition
                         {
                             time.Value += PreviousRoundCompetitor?.Runtime.Value ?? 0;
                         }
-                        if (Round.Class.Settings.TwoRoundsRankingType == TwoRoundsRankingTypes.TotalScore && Round.IsSecondRoundOrPhase)
+                        if (Round.Class.Settings.TwoRoundsRankingType == TwoRoundsRankingTypes.AggregateTotaltimes && Round.IsSecondRoundOrPhase)
                         {
                             // The previous round's TotalScore is scaled by FACTOR before it is
                             // added. For example, a previous total of 4 adds 40000 to Value. A
@@ -1191,33 +1191,33 @@ namespace ShowJumping.Timing.Competition
 
             switch (CurrentPhase)
             {
-                case Phases.Countdown:
+                case Phases.BeforeCountdown:
                     return time.ToRuntimeOrSeconds(Round.Class.Settings.TimePrecision, Round.Class.Tournament.Settings.DisplayShowMinutesAndSeconds);
-                case Phases.CountdownRunning:
+                case Phases.Countdown:
                 case Phases.CountdownPaused:
                     if (Round.Class.Tournament.Settings.ShowRunningTenths && allowRunningTenths)
                     {
                         // The trailing spaces pad the output, so changing them changes the width
                         // that display consumers get.
-                        return time.ToRuntimeOrSeconds(Precision.Tenths, Round.Class.Tournament.Settings.DisplayShowMinutesAndSeconds) + "  ";
+                        return time.ToRuntimeOrSeconds(Precision.p1_10, Round.Class.Tournament.Settings.DisplayShowMinutesAndSeconds) + "  ";
                     }
                     else
                     {
-                        return time.ToRuntimeOrSeconds(Precision.Seconds, Round.Class.Tournament.Settings.DisplayShowMinutesAndSeconds) + "   ";
+                        return time.ToRuntimeOrSeconds(Precision.p1_1, Round.Class.Tournament.Settings.DisplayShowMinutesAndSeconds) + "   ";
                     }
-                case Phases.Running:
-                case Phases.PauseRunning:
+                case Phases.Started:
+                case Phases.Paused:
                     if (Round.Settings.HideRunningTime || Round.Settings.HideRunningTimeWhileNotFinished)
                     {
                         return "";
                     }
                     else if (Round.Class.Tournament.Settings.ShowRunningTenths && allowRunningTenths)
                     {
-                        return time.ToRuntimeOrSeconds(Precision.Tenths, Round.Class.Tournament.Settings.DisplayShowMinutesAndSeconds) + " ";
+                        return time.ToRuntimeOrSeconds(Precision.p1_10, Round.Class.Tournament.Settings.DisplayShowMinutesAndSeconds) + " ";
                     }
                     else
                     {
-                        return time.ToRuntimeOrSeconds(Precision.Seconds, Round.Class.Tournament.Settings.DisplayShowMinutesAndSeconds) + "   ";
+                        return time.ToRuntimeOrSeconds(Precision.p1_1, Round.Class.Tournament.Settings.DisplayShowMinutesAndSeconds) + "   ";
                     }
                 case Phases.Finished:
                     if (Round.Settings.HideRunningTime)
@@ -1237,13 +1237,13 @@ namespace ShowJumping.Timing.Competition
         {
             switch (CurrentPhase)
             {
-                case Phases.Countdown:
+                case Phases.BeforeCountdown:
                     return runtime.ToDaldemexGazRuntimeOrSecondsString(Round.Class.Settings.TimePrecision, Round.Class.Tournament.Settings.DisplayShowMinutesAndSeconds);
-                case Phases.CountdownRunning:
+                case Phases.Countdown:
                 case Phases.CountdownPaused:
                     return runtime.ToDaldemexGazRuntimeOrSecondsString(runningTimePrecision, Round.Class.Tournament.Settings.DisplayShowMinutesAndSeconds);
-                case Phases.Running:
-                case Phases.PauseRunning:
+                case Phases.Started:
+                case Phases.Paused:
                     if (Round.Settings.HideRunningTime || Round.Settings.HideRunningTimeWhileNotFinished)
                     {
                         // A blank of the same length as the formatted time is sent so the
@@ -1324,13 +1324,13 @@ namespace ShowJumping.Timing.Competition
                 switch (Status)
                 {
 
-                    case RoundCompetitorStatus.Finished:
+                    case RoundCompetitorStatus.Classified:
                         return RankForDisplayString;
-                    case RoundCompetitorStatus.Ret:
-                    case RoundCompetitorStatus.Disq:
-                    case RoundCompetitorStatus.Badly:
-                    case RoundCompetitorStatus.Wdn:
-                    case RoundCompetitorStatus.NotQualified:
+                    case RoundCompetitorStatus.Retired:
+                    case RoundCompetitorStatus.Disqualified:
+                    case RoundCompetitorStatus.Eliminated:
+                    case RoundCompetitorStatus.Withdrawn:
+                    case RoundCompetitorStatus.NotStarted:
                         // International classes always show the status in English, whatever the
                         // local language.
                         if (Round.Class.Settings.IsInternationalClass)
@@ -1342,7 +1342,7 @@ namespace ShowJumping.Timing.Competition
                             return Localization.GetText(StatusString);
                         }
 
-                    case RoundCompetitorStatus.OnTrack:
+                    case RoundCompetitorStatus.None:
                         return "";
                     default:
                         throw new NotSupportedException();
@@ -1355,11 +1355,11 @@ namespace ShowJumping.Timing.Competition
             get
             {
                 string value = "";
-                if (Status != RoundCompetitorStatus.OnTrack)
+                if (Status != RoundCompetitorStatus.None)
                 {
                     value = Localization.GetText(Status.ToString());
                 }
-                else if (CurrentPhase != Phases.Countdown)
+                else if (CurrentPhase != Phases.BeforeCountdown)
                 {
                     value = Localization.GetText(CurrentPhase.ToString());
                 }
@@ -1403,12 +1403,12 @@ namespace ShowJumping.Timing.Competition
             {
                 switch (Round.Settings.Table)
                 {
-                    case Tables.A:
-                    case Tables.II:
+                    case Tables.TableA:
+                    case Tables.Points:
                         return Runtime;
                     // For Table C the exchange gets the total score as a time, not the raw
                     // runtime.
-                    case Tables.C:
+                    case Tables.TableC:
                         return Time.FromSeconds(TotalScore);
                     default:
                         throw new NotSupportedException();
@@ -1442,11 +1442,11 @@ namespace ShowJumping.Timing.Competition
             if (HasValidState)
             {
                 x.Faults = TotalPointsOrFaultsForDisplayCompactString;
-                x.TimeExceeding = TimeExceeding.Value > 0 ? TimeExceeding.ToSecondsString(Precision.Hundredths) + "s (" + TimeExceedingFaultsString + ")" : "";
+                x.TimeExceeding = TimeExceeding.Value > 0 ? TimeExceeding.ToSecondsString(Precision.p1_100) + "s (" + TimeExceedingFaultsString + ")" : "";
                 // The feed only receives a live millisecond value while the clock visibly runs up
                 // or counts down. Otherwise it receives a fixed formatted text.
-                bool isRunningTimeTicking = CurrentPhase == Phases.Running && !Round.Settings.HideRunningTime && !Round.Settings.HideRunningTimeWhileNotFinished;
-                bool ticksDown = CurrentPhase == Phases.CountdownRunning;
+                bool isRunningTimeTicking = CurrentPhase == Phases.Started && !Round.Settings.HideRunningTime && !Round.Settings.HideRunningTimeWhileNotFinished;
+                bool ticksDown = CurrentPhase == Phases.Countdown;
                 x.IsRunningTimeTicking = isRunningTimeTicking || ticksDown;
                 x.TicksDown = ticksDown;
                 if (x.IsRunningTimeTicking)
@@ -1556,7 +1556,7 @@ namespace ShowJumping.Timing.Competition
         {
             TimeCorrection = new Time();
             // Resetting to OnTrack lets Update promote the entry again once new impulses arrive.
-            Status = RoundCompetitorStatus.OnTrack;
+            Status = RoundCompetitorStatus.None;
             JudgeScore = 0;
             Joker = 0;
             PointsOrFaults = 0;

@@ -36,7 +36,7 @@ namespace ShowJumping.Timing.Competition
             // decides, so status and score are skipped entirely. The check reads the next round's
             // settings from a only.
             if (a.IsQualifiedForNextRoundAndNextRoundIsJumpOff && b.IsQualifiedForNextRoundAndNextRoundIsJumpOff &&
-                a.Round.NextRound.Settings.StartingOrder == StartingOrders.QualifyingOrder)
+                a.Round.NextRound.Settings.StartingOrder == StartingOrders.Same)
             {
                 return OrderInQualifyingOrderOfNextRound(a, b);
             }
@@ -87,11 +87,11 @@ namespace ShowJumping.Timing.Competition
             // .Value throws.
             switch (a.Round.Settings.Tiebreaking)
             {
-                case Tiebreakings.WithoutTiebreaking:
+                case Tiebreakings.None:
                     return 0;
-                case Tiebreakings.ByFaultTimeThenByRuntime:
+                case Tiebreakings.AgainstTheClock:
                     return a.Runtime.Value - b.Runtime.Value;
-                case Tiebreakings.ByTimeAllowed:
+                case Tiebreakings.DifferenceToIdealtime:
                     return a.DifferenceToIdealTime.Value - b.DifferenceToIdealTime.Value;
                 default:
                     throw new NotImplementedException();
@@ -114,26 +114,26 @@ namespace ShowJumping.Timing.Competition
         {
             switch (s)
             {
-                case RoundCompetitorStatus.OK:
+                case RoundCompetitorStatus.Classified:
                     return 0;
-                case RoundCompetitorStatus.OKOTHER:
-                case RoundCompetitorStatus.DNC:
+                case RoundCompetitorStatus.Eliminated:
+                case RoundCompetitorStatus.Retired:
                     return 1;
-                case RoundCompetitorStatus.DNS:
+                case RoundCompetitorStatus.Withdrawn:
                     return 2;
-                case RoundCompetitorStatus.RET:
-                case RoundCompetitorStatus.DSQ:
+                case RoundCompetitorStatus.Disqualified:
+                case RoundCompetitorStatus.NotStarted:
                     return 3;
-                case RoundCompetitorStatus.DQ:
+                case RoundCompetitorStatus.None:
                     return 5;
                 default:
                     throw new NotImplementedException();
             }
         }
 
-        static int OrderInRanking(RoundCompetitor a, RoundCompetitor b)
+        internal static int OrderInRanking(RoundCompetitor a, RoundCompetitor b)
         {
-            if (a.Round.Settings.Table == Tables.ToT)
+            if (a.Round.Settings.Table == Tables.Points)
             {
                 // Scores are scaled by 1000 before the int cast, so differences below 0.001
                 // truncate to 0 and count as equal. For example, 4.0005 - 4.0 gives 0.5, which
@@ -178,7 +178,7 @@ namespace ShowJumping.Timing.Competition
                 }
                 // In a jump-off, every status except DQ is ranked with the OK riders. In other
                 // rounds, only OK riders get a score rank here.
-                if (resultEntry.Status == RoundCompetitorStatus.OK || (resultEntry.Status != RoundCompetitorStatus.DQ &&
+                if (resultEntry.Status == RoundCompetitorStatus.Classified || (resultEntry.Status != RoundCompetitorStatus.None &&
                     resultEntry.Round.Settings.IsJumpOff))
                 {
                     bool equal = false;
@@ -190,16 +190,16 @@ namespace ShowJumping.Timing.Competition
                         //SAME SCORE -> CHECK IF EQUAL SCORE CONSIDER AS EQUAL OR SORT BY TIME IF EXIST
                         switch (resultEntry.Round.Settings.Tiebreaking)
                         {
-                            case Tiebreakings.WithoutTiebreaking:
+                            case Tiebreakings.None:
                                 equal = true;
                                 break;
-                            case Tiebreakings.ByFaultTimeThenByRuntime:
+                            case Tiebreakings.AgainstTheClock:
                                 if (prevRankE.Runtime.Value == resultEntry.Runtime.Value)
                                 {
                                     equal = true;
                                 }
                                 break;
-                            case Tiebreakings.ByTimeAllowed:
+                            case Tiebreakings.DifferenceToIdealtime:
                                 if (prevRankE.DifferenceToIdealTime.Value == resultEntry.DifferenceToIdealTime.Value)
                                 {//if same fault = same time
                                     equal = true;
@@ -227,8 +227,8 @@ namespace ShowJumping.Timing.Competition
 
                     // This overrides any rank set above. Every qualifier for a jump-off gets rank
                     // 1, except in NationsCup and Speed classes.
-                    if (resultEntry.Round.Class.Settings.Type != ClassTypes.NationsCup &&
-                        resultEntry.Round.Class.Settings.Type != ClassTypes.Speed &&
+                    if (resultEntry.Round.Class.Settings.Type != ClassTypes.Team &&
+                        resultEntry.Round.Class.Settings.Type != ClassTypes.Knockout &&
                         resultEntry.IsQualifiedForNextRoundAndNextRoundIsJumpOff)
                     {
                         //can have negative times in first round -> some can have ok with higher times than rank 1 -> quali 1st phase for UW -> have to asign first rank
@@ -238,13 +238,13 @@ namespace ShowJumping.Timing.Competition
                 else if (resultEntry.Round.IsSecondRoundOrPhase)
                 {
                     //set Rank "order of second round"
-                    if (resultEntry.Status != RoundCompetitorStatus.OK && resultEntry.Round.Class.Settings.TwoPhasesAllowWithPenaltiesToSecondPhase)
+                    if (resultEntry.Status != RoundCompetitorStatus.Classified && resultEntry.Round.Class.Settings.TwoPhasesAllowWithPenaltiesToSecondPhase)
                     {
                         resultEntry.Rank.Equal = false;
                         // 0 makes these riders last in qualification to the second round.
                         resultEntry.Rank.Value = 0; //ignore in qualification to second round -> last
                     }
-                    else if (prevRankE != null && prevRankE.Status != RoundCompetitorStatus.OK) //other status had already a rank set "Order of second run"
+                    else if (prevRankE != null && prevRankE.Status != RoundCompetitorStatus.Classified) //other status had already a rank set "Order of second run"
                     {
                         resultEntry.Rank.Equal = true;
                         resultEntry.Rank.Value = prevRankE.Rank.Value; // point to same position - check after ok list

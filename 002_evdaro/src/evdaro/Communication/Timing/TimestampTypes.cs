@@ -1,0 +1,11 @@
+namespace evdaro.Communication.Timing
+{
+    /// <summary>
+    /// What a timestamp stands for in a ride. The names are the localization keys of
+    /// Timestamp.TimestampTypeString.
+    /// </summary>
+    public enum TimestampTypes
+    {
+        Unknown
+    }
+}
