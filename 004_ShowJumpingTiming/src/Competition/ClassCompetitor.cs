@@ -206,7 +206,7 @@ namespace ShowJumping.Timing.Competition
             {
                 TeamRounds = new System.Collections.ObjectModel.ObservableCollection<TeamRound>();
             }
-            TeamRound teamCompRoundComp = new TeamRound { Round = round, Status = this.IsValidTeam ? RoundCompetitorStatus.Classified : RoundCompetitorStatus.None };
+            TeamRound teamCompRoundComp = new TeamRound { Round = round, Status = this.IsValidTeam ? RoundCompetitorStatus.Classified : RoundCompetitorStatus.NotStarted };
             int teamMembersNr = 1;
 
             foreach (RoundCompetitor roundComp in roundMembers.OrderBy(r => r.Rank.Value).ThenBy(r => r.Runtime?.Value ?? int.MaxValue).ToList())
@@ -377,13 +377,13 @@ namespace ShowJumping.Timing.Competition
                 {
                     case RoundCompetitorStatus.Classified:
                         return TotalScore.ToString(LatestRoundCompetitor.Round.Class.Settings.PointsPrecisionFormat);
-                    case RoundCompetitorStatus.NotStarted:
+                    case RoundCompetitorStatus.None:
                     case RoundCompetitorStatus.Withdrawn:
                     case RoundCompetitorStatus.Eliminated:
                     case RoundCompetitorStatus.Disqualified:
                     case RoundCompetitorStatus.Retired:
                         return Localization.GetText(Status.ToString());
-                    case RoundCompetitorStatus.None:
+                    case RoundCompetitorStatus.NotStarted:
                         return "";
                     default:
                         throw new NotSupportedException();
@@ -478,13 +478,13 @@ namespace ShowJumping.Timing.Competition
             // Marks the entry on the display as just finished. When no one is selected, or the
             // selected rider is out of the round, the previously selected competitor is marked
             // instead.
-            if (round.SelectedCompetitor == LatestRoundCompetitor && LatestRoundCompetitor.Status != RoundCompetitorStatus.None)
+            if (round.SelectedCompetitor == LatestRoundCompetitor && LatestRoundCompetitor.Status != RoundCompetitorStatus.NotStarted)
             {
                 comp.IsFinished = true;
             }
-            if (round.SelectedCompetitor == null || round.SelectedCompetitor.Status == RoundCompetitorStatus.None)
+            if (round.SelectedCompetitor == null || round.SelectedCompetitor.Status == RoundCompetitorStatus.NotStarted)
             {
-                if (round.Class.Tournament.PreviousSelectedCompetitor == LatestRoundCompetitor && LatestRoundCompetitor.Status != RoundCompetitorStatus.None)
+                if (round.Class.Tournament.PreviousSelectedCompetitor == LatestRoundCompetitor && LatestRoundCompetitor.Status != RoundCompetitorStatus.NotStarted)
                 {
                     comp.IsFinished = true;
                 }
@@ -529,13 +529,13 @@ namespace ShowJumping.Timing.Competition
             }
             comp.Total = TotalString;
             comp.JumpOffNr = JumpOffNr > 0 ? JumpOffNr.ToString() : "";
-            if (round.SelectedCompetitor == LatestRoundCompetitor && LatestRoundCompetitor.Status != RoundCompetitorStatus.None)
+            if (round.SelectedCompetitor == LatestRoundCompetitor && LatestRoundCompetitor.Status != RoundCompetitorStatus.NotStarted)
             {
                 comp.IsFinished = true;
             }
-            if (round.SelectedCompetitor == null || round.SelectedCompetitor.Status == RoundCompetitorStatus.None)
+            if (round.SelectedCompetitor == null || round.SelectedCompetitor.Status == RoundCompetitorStatus.NotStarted)
             {
-                if (round.Class.Tournament.PreviousSelectedCompetitor == LatestRoundCompetitor && LatestRoundCompetitor.Status != RoundCompetitorStatus.None)
+                if (round.Class.Tournament.PreviousSelectedCompetitor == LatestRoundCompetitor && LatestRoundCompetitor.Status != RoundCompetitorStatus.NotStarted)
                 {
                     comp.IsFinished = true;
                 }

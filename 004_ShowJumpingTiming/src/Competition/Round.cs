@@ -385,7 +385,7 @@ namespace ShowJumping.Timing.Competition
                 foreach (var pair in teamMembers)
                 {
                     var firstMember = pair.Value.FirstOrDefault();
-                    if (firstMember != null && firstMember.Status != RoundCompetitorStatus.NotStarted)
+                    if (firstMember != null && firstMember.Status != RoundCompetitorStatus.None)
                     {
                         startlist.Add(firstMember);
                     }

@@ -24,7 +24,7 @@ namespace ShowJumping.Timing.Competition
 
         private Rank rank = new Rank();
 
-        private RoundCompetitorStatus status = RoundCompetitorStatus.None;
+        private RoundCompetitorStatus status = RoundCompetitorStatus.NotStarted;
 
         private Time countdownStart = Time.Zero;
         private ObservableCollection<PauseResumeTime> countdownPauseResume = new ObservableCollection<PauseResumeTime>();
@@ -129,7 +129,7 @@ namespace ShowJumping.Timing.Competition
         {
             get
             {
-                return Status == RoundCompetitorStatus.None || Status == RoundCompetitorStatus.Classified;
+                return Status == RoundCompetitorStatus.NotStarted || Status == RoundCompetitorStatus.Classified;
             }
         }
 
@@ -367,10 +367,10 @@ namespace ShowJumping.Timing.Competition
                     case RoundCompetitorStatus.Disqualified:
                     case RoundCompetitorStatus.Eliminated:
                     case RoundCompetitorStatus.Withdrawn:
-                    case RoundCompetitorStatus.NotStarted:
+                    case RoundCompetitorStatus.None:
                         value = StatusString;
                         break;
-                    case RoundCompetitorStatus.None:
+                    case RoundCompetitorStatus.NotStarted:
                         value = "";
                         break;
                     default:
@@ -522,7 +522,7 @@ namespace ShowJumping.Timing.Competition
                     // The status is only promoted from OnTrack to Finished, never demoted. The
                     // backing field is written directly so that the Status setter does not call
                     // Update again.
-                    if (Status == RoundCompetitorStatus.None && IsFinished)
+                    if (Status == RoundCompetitorStatus.NotStarted && IsFinished)
                     {
                         status = RoundCompetitorStatus.Classified;
                     }
@@ -530,13 +530,13 @@ namespace ShowJumping.Timing.Competition
                 case Tables.TableC:
                     // In Table C the competitor stays OnTrack until the total is released, even
                     // after the finish impulse.
-                    if (Status == RoundCompetitorStatus.None && IsFinished && IsTableCTotalReleased)
+                    if (Status == RoundCompetitorStatus.NotStarted && IsFinished && IsTableCTotalReleased)
                     {
                         status = RoundCompetitorStatus.Classified;
                     }
                     break;
                 case Tables.Points:
-                    if (Status == RoundCompetitorStatus.None && IsFinished)
+                    if (Status == RoundCompetitorStatus.NotStarted && IsFinished)
                     {
                         // A freestyle entry is only complete once a judge score above zero is
                         // entered.
@@ -849,9 +849,9 @@ namespace ShowJumping.Timing.Competition
                     case RoundCompetitorStatus.Disqualified:
                     case RoundCompetitorStatus.Eliminated:
                     case RoundCompetitorStatus.Withdrawn:
-                    case RoundCompetitorStatus.NotStarted:
-                        return Localization.GetText(StatusString);
                     case RoundCompetitorStatus.None:
+                        return Localization.GetText(StatusString);
+                    case RoundCompetitorStatus.NotStarted:
                         return "";
                     default:
                         throw new NotImplementedException();
@@ -1129,7 +1129,7 @@ namespace ShowJumping.Timing.Competition
                 const int FACTOR = 10000; // für die Umrechnung von decimal in time (min,s,100stel) - wegen Rundungsfehlern bei Verwendung von TotalSeconds
                 Time time;
 
-                if (Status != RoundCompetitorStatus.None && Status != RoundCompetitorStatus.Classified)
+                if (Status != RoundCompetitorStatus.NotStarted && Status != RoundCompetitorStatus.Classified)
                 {
                     return new Time();
                 }
@@ -1330,7 +1330,7 @@ namespace ShowJumping.Timing.Competition
                     case RoundCompetitorStatus.Disqualified:
                     case RoundCompetitorStatus.Eliminated:
                     case RoundCompetitorStatus.Withdrawn:
-                    case RoundCompetitorStatus.NotStarted:
+                    case RoundCompetitorStatus.None:
                         // International classes always show the status in English, whatever the
                         // local language.
                         if (Round.Class.Settings.IsInternationalClass)
@@ -1342,7 +1342,7 @@ namespace ShowJumping.Timing.Competition
                             return Localization.GetText(StatusString);
                         }
 
-                    case RoundCompetitorStatus.None:
+                    case RoundCompetitorStatus.NotStarted:
                         return "";
                     default:
                         throw new NotSupportedException();
@@ -1355,7 +1355,7 @@ namespace ShowJumping.Timing.Competition
             get
             {
                 string value = "";
-                if (Status != RoundCompetitorStatus.None)
+                if (Status != RoundCompetitorStatus.NotStarted)
                 {
                     value = Localization.GetText(Status.ToString());
                 }
@@ -1556,7 +1556,7 @@ namespace ShowJumping.Timing.Competition
         {
             TimeCorrection = new Time();
             // Resetting to OnTrack lets Update promote the entry again once new impulses arrive.
-            Status = RoundCompetitorStatus.None;
+            Status = RoundCompetitorStatus.NotStarted;
             JudgeScore = 0;
             Joker = 0;
             PointsOrFaults = 0;
