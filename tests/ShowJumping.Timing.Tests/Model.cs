@@ -45,6 +45,15 @@ namespace ShowJumping.Timing.Tests
             return comp;
         }
 
+        /// <summary>The same rider and horse in a later round, as the next round's start list holds them.</summary>
+        public static RoundCompetitor EnterAgain(Round round, RoundCompetitor previous)
+        {
+            var comp = Enter(round, previous.Bib, previous.Team);
+            comp.Rider = previous.Rider;
+            comp.Horse = previous.Horse;
+            return comp;
+        }
+
         /// <summary>Start at 100 s of the day, finish after runtime; faults as entered.</summary>
         public static void Ride(RoundCompetitor comp, double runtime, decimal faults = 0)
         {
