@@ -104,9 +104,7 @@ namespace ShowJumping.Timing.Competition
                 Rank.Value = 0;
                 if (roundComp.Round.Class.Settings.Type == ClassTypes.TwoRounds)
                 {
-                    // In two rounds, obstacle faults take the previous round's total points or
-                    // faults, not its obstacle faults alone.
-                    TotalObstacleFaults += roundComp.PreviousRoundCompetitor.TotalPointsOrFaults;
+                    TotalObstacleFaults += roundComp.PreviousRoundCompetitor.PointsOrFaults;
                     TotalTimeFaults += roundComp.PreviousRoundCompetitor.TimeExceedingFaults;
                     TotalPointsOrFaults += roundComp.PreviousRoundCompetitor.TotalPointsOrFaults;
                     TotalScore += roundComp.PreviousRoundCompetitor.TotalScore;
@@ -146,7 +144,7 @@ namespace ShowJumping.Timing.Competition
                         case TwoPhasesRankingTypes.AggregatePenalties_SecondPhaseRuntime:
                             if (roundComp.PreviousRoundCompetitor != null)
                             {
-                                TotalObstacleFaults += roundComp.PreviousRoundCompetitor.TotalPointsOrFaults;
+                                TotalObstacleFaults += roundComp.PreviousRoundCompetitor.PointsOrFaults;
                                 TotalTimeFaults += roundComp.PreviousRoundCompetitor.TimeExceedingFaults;
                                 TotalPointsOrFaults += roundComp.PreviousRoundCompetitor.TotalPointsOrFaults;
                                 TotalScore += roundComp.PreviousRoundCompetitor.TotalScore;

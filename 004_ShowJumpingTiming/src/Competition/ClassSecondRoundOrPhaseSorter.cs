@@ -182,7 +182,7 @@ namespace ShowJumping.Timing.Competition
         }
 
         /// <summary>
-        /// Under Table C the higher TotalScore ranks first; under every other table the lower one
+        /// Under the points table the higher TotalScore ranks first; under every other table the lower one
         /// does. The difference is scaled by 1000 before the cast so fractions still count: 0.25
         /// gives 250.
         /// </summary>
