@@ -397,8 +397,8 @@ namespace ShowJumping.Timing.Competition
             }
         }
         /// <summary>
-        /// Table A sends the total score as seconds, while C and ADontMove send the runtime. Any
-        /// other table throws.
+        /// Table C sends the total score as seconds, while A and the points table send the runtime.
+        /// Any other table throws.
         /// </summary>
         public Time RuntimeForExchange
         {
@@ -406,10 +406,10 @@ namespace ShowJumping.Timing.Competition
             {
                 switch (LatestRoundCompetitor.Round.Settings.Table)
                 {
-                    case Tables.TableC:
+                    case Tables.TableA:
                     case Tables.Points:
                         return Runtime;
-                    case Tables.TableA:
+                    case Tables.TableC:
                         return Time.FromSeconds(TotalScore);
                     default:
                         throw new NotSupportedException();
@@ -444,9 +444,9 @@ namespace ShowJumping.Timing.Competition
             if (Status == RoundCompetitorStatus.Classified)
             {
                 comp.Faults = TotalPointsOrFaultsString;
-                if (round.Settings.Table == Tables.TableA)
+                if (round.Settings.Table == Tables.TableC)
                 {
-                    // Under table A, the total is shown in the time column only once released;
+                    // Under table C, the total is shown in the time column only once released;
                     // until then, the raw runtime is shown in brackets.
                     if (LatestRoundCompetitor.IsTableCTotalReleased)
                     {
@@ -504,7 +504,7 @@ namespace ShowJumping.Timing.Competition
             if (Status == RoundCompetitorStatus.Classified)
             {
                 comp.Faults = TotalPointsOrFaultsString;
-                if (round.Settings.Table == Tables.TableA)
+                if (round.Settings.Table == Tables.TableC)
                 {
                     if (LatestRoundCompetitor.IsTableCTotalReleased)
                     {

@@ -1,0 +1,54 @@
+using System.Linq;
+using ShowJumping.Timing.Competition;
+using Xunit;
+using static ShowJumping.Timing.Tests.Model;
+
+namespace ShowJumping.Timing.Tests
+{
+    public class TeamAndStructureTests
+    {
+        [Fact]
+        public void TeamSumsTheBestMembersAndBreaksTiesOnTheirTime()
+        {
+            var klasse = NewClass(ClassTypes.Team, Tables.TableA);
+            var round = klasse.Rounds[0];
+            round.Settings.TeamMembersCount = 3;
+            round.Settings.Tiebreaking = Tiebreakings.AgainstTheClock;
+            var c = Enumerable.Range(1, 8).Select(bib => Enter(round, bib, bib <= 4 ? "A" : "B")).ToArray();
+            klasse.Initialize();
+            klasse.SelectedRound = round;
+            double[] times = { 60, 61, 62, 63, 64, 65, 66, 67 };
+            decimal[] faults = { 0, 4, 8, 0, 0, 0, 4, 4 };
+            for (int i = 0; i < 8; i++) Ride(c[i], times[i], faults[i]);
+
+            var teams = klasse.TeamResultlist;
+            Assert.Equal(new[] { "A", "B" }, teams.Select(t => t.Team));
+            Assert.Equal(new[] { 1, 2 }, teams.Select(t => t.Rank.Value));
+            Assert.Equal(4m, teams[0].TotalPointsOrFaults);                 // 0 + 0 + 4, the 8 is dropped
+            Assert.Equal(S(184).Value, teams[0].Runtime.Value);
+            Assert.False(c[2].CountInTeam);
+            Assert.Equal(2, round.ToInfosystemTeamResultlist().Entries.Count);
+        }
+
+        [Fact]
+        public void JumpOffAndStructureCopy()
+        {
+            var klasse = NewClass(ClassTypes.Standard, Tables.TableC);
+            klasse.CompetitionNrString = "12";
+            klasse.Rounds[0].Settings.TimeAllowed = S(70);
+            var jumpOff = klasse.CreateJumpOff("Jump-off");
+            Assert.True(jumpOff.Settings.IsJumpOff);
+            Assert.Equal(Tables.TableC, jumpOff.Settings.Table);
+            Assert.Equal(Tiebreakings.AgainstTheClock, jumpOff.Settings.Tiebreaking);
+            Assert.Equal(StartingOrders.Same, jumpOff.Settings.StartingOrder);
+            Assert.Equal(2, jumpOff.Position);
+
+            var copy = klasse.CreateStructureCopy();
+            Assert.Equal("12", copy.CompetitionNrString);
+            Assert.Equal(new[] { false, true }, copy.Rounds.Select(r => r.Settings.IsJumpOff));
+            Assert.NotSame(klasse.Rounds[0].Settings, copy.Rounds[0].Settings);
+            Assert.Equal(S(70).Value, copy.Rounds[0].Settings.TimeAllowed.Value);
+            Assert.Same(copy, copy.Rounds[1].Class);
+        }
+    }
+}
