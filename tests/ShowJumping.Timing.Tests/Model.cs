@@ -11,9 +11,10 @@ namespace ShowJumping.Timing.Tests
     {
         public static Time S(double seconds) => new Time((int)System.Math.Round(seconds * 10000));
 
-        public static Class NewClass(ClassTypes type, params Tables[] tables)
+        public static Class NewClass(ClassTypes type, params Tables[] tables) => NewClass(new Tournament(), type, tables);
+
+        public static Class NewClass(Tournament tournament, ClassTypes type, params Tables[] tables)
         {
-            var tournament = new Tournament();
             var klasse = new Class { Tournament = tournament, Name = "Class" };
             klasse.Settings.Type = type;
             klasse.Settings.TimePrecision = Precision.p1_100;

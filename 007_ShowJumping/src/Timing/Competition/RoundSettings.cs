@@ -324,7 +324,7 @@ namespace ShowJumping.Timing.Competition
         
         /// <summary>
         /// Defaults for a new round: an empty obstacle list, a 45 second countdown, and zero time
-        /// allowed, ideal time, time penalty unit and default time correction.
+        /// allowed, ideal time, time penalty unit, default time correction and manual time limit.
         /// </summary>
         public RoundSettings()
         {
@@ -334,6 +334,7 @@ namespace ShowJumping.Timing.Competition
             IdealTime = new Time();
             TimePenaltyUnit = new Time();
             DefaultTimeCorrection = new Time();
+            ManualTimeLimit = new Time();
         }
 
         /// <summary>
