@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using evdaro.Assorted;
 using evdaro.Communication;
-using evdaro.Ndi;
-using ScreensInternals.Rendering;
 using Screens.Exchange.Packets;
-using evdaro.SCPI;
 
 namespace Screens.Exchange
 {
@@ -111,9 +108,9 @@ namespace Screens.Exchange
 
         private static string CreateRandomUniqueName()
         {
-            // Gives "Screen" followed by GUID text, e.g.
-            // "Screen0f8fad5b-d9cb-469f-a165-70867728950e".
-            return "Screen" + Guid.NewGuid().ToString().Replace("{", "");
+            // Gives "Screen" followed by GUID digits without '-', which WPF does not allow in an
+            // element name, e.g. "Screen0f8fad5bd9cb469fa16570867728950e".
+            return "Screen" + Guid.NewGuid().ToString().Replace("-", "");
         }
 
         public void ShowLayout(string uniqueName, bool shouldBeOnlyLayout = true)

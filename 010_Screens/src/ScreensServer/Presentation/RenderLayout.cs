@@ -68,7 +68,7 @@ namespace ScreensServer.Presentation
 
         private UniversalValueConverter _valueConverter = new UniversalValueConverter();
 
-        static readonly string RelativeReferenceRegex = @".(?<=referencedAssembly="").*?(?="")";
+        static readonly string RelativeReferenceRegex = @"(?<=referencedAssembly="")(?<value>.*?)(?="")";
         static Regex AssemblyFilterRegEx = new Regex(RelativeReferenceRegex);
 
         public RenderLayout(RenderManager renderManager, string xamlFilename, string uniqueName, bool isBackgroundLayout)
@@ -256,14 +256,14 @@ namespace ScreensServer.Presentation
                 if (celementindex >= 0)
                 {
                     var startindex = celementindex;
-                    var endindex = cleanline.IndexOf("\"", startindex + 9);
+                    var endindex = cleanline.IndexOf("\"", startindex + "referencedAssembly=\"".Length);
 
                     var cassemblylocation = cleanline.Substring(startindex, endindex - startindex + 1);
                     cleanline = cleanline.Replace(cassemblylocation, "");
                 }
 
                 // Removes background opacity in layout XAML file to make the wallpaper and the transition work as expected
-                if (cleanline.IndexOf("ScreensServer.LayoutOpacity=\".*?\"") >= 0)
+                if (Regex.IsMatch(cleanline, "ScreensServer.LayoutOpacity=\".*?\""))
                 {
                     cleanline = null;
                 }
@@ -277,7 +277,7 @@ namespace ScreensServer.Presentation
                         var referencedAssemblyName = assemblyReferenceMatch.Groups["value"].Value;
                         if (referencedAssemblyName != currentAssemblyName)
                         {
-                            cleanline = Regex.Replace(cleanline, AssemblyFilterRegEx.ToString(), "loaded-assemblies:///" + currentAssemblyName + "\"");
+                            cleanline = Regex.Replace(cleanline, AssemblyFilterRegEx.ToString(), "loaded-assemblies:///" + currentAssemblyName);
                         }
                     }
                 }
