@@ -138,7 +138,7 @@ namespace ScreensServer.Communication
                 }
                 else
                 {
-                    System.Windows.Application.Current.Dispatcher.Invoke(() =>
+                    innerRenderManager.WindowInvoke(() =>
                     {
                         if (o is LoadAndShowLayoutPacket)
                         {
@@ -189,7 +189,7 @@ namespace ScreensServer.Communication
             }
             catch (Exception ex)
             {
-                OnLog(new LogEventArgs() { Exception = ex, Type = LogTypes.Error, Text = "Can't handle request" });
+                OnLog(LogTypes.Error, "Can't handle request", ex);
             }
         }
 
@@ -285,10 +285,10 @@ namespace ScreensServer.Communication
         /// Makes a layout visible.
         /// </summary>
         /// <param name="layoutName">Name of Layout.</param>
-        /// <param name="renderOnTop">Render layout on a higher z-index.</param>
-        private void ShowLayout(string layoutName, bool renderOnTop)
+        /// <param name="shouldBeOnlyLayout">The other layouts are unloaded.</param>
+        private void ShowLayout(string layoutName, bool shouldBeOnlyLayout)
         {
-            innerRenderManager.ShowLayout(layoutName, renderOnTop);
+            innerRenderManager.ShowLayout(layoutName, shouldBeOnlyLayout);
         }
 
         /// <summary>

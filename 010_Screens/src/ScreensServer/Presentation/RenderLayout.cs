@@ -284,7 +284,7 @@ namespace ScreensServer.Presentation
 
                 if (cleanline != null)
                 {
-                    xamlString += cleanline + Environment.NewLine;
+                    xamlString += cleanline + System.Environment.NewLine;
                 }
             }
             return (FrameworkElement)XamlReader.Parse(xamlString);

@@ -1,0 +1,80 @@
+using System;
+using System.Linq;
+using System.Net.Sockets;
+using System.Text;
+using evdaro.Communication;
+using evdaro.Logging;
+using Screens.Exchange.Packets;
+using ScreensInternals;
+using ScreensServer.Communication;
+using Xunit;
+
+namespace Screens.Tests
+{
+    /// <summary>
+    /// A text client on 127.0.0.1 sends lines of TextPackets to the server's
+    /// TextClientsCommunication, which turns each into the RenderManager call it names. (PlayLayout,
+    /// UnloadLayout and UnloadAll end in RenderManager calls whose signatures hold the WPF type
+    /// RenderLayout, which Mono cannot load: they are followed through the code only.)
+    /// </summary>
+    public class TextProtocolTests : IDisposable
+    {
+        private readonly RecordingRenderManager renderManager = new RecordingRenderManager();
+        private readonly TextClientsCommunication server;
+        private readonly TcpClient client;
+
+        public TextProtocolTests()
+        {
+            var settings = new ServerSettings();
+            settings.TextClientsPort.TcpServerSettings.LocalPort = Net.FreePort();
+            server = new TextClientsCommunication(renderManager, null, settings.TextClientsPort);
+            server.Connect();
+            Assert.True(Net.WaitUntil(() => server.ConnectionState == enumConnectionState.Connected));
+            client = new TcpClient("127.0.0.1", settings.TextClientsPort.TcpServerSettings.LocalPort);
+        }
+
+        public void Dispose()
+        {
+            client.Close();
+            server.Disconnect();
+        }
+
+        private void SendLine(params string[] packets)
+        {
+            var bytes = Encoding.UTF8.GetBytes(string.Join("\u0004", packets) + "\r\n");
+            client.GetStream().Write(bytes, 0, bytes.Length);
+        }
+
+        private static string Line(params string[] fields) => string.Join(TextPackets.Item, fields);
+
+        [Fact]
+        public void LinesBecomeTheRenderManagerCallsTheyName()
+        {
+            SendLine(Line("Show", "Main"), Line("setproperty", "Main", "wName.Text", "Anna", "System.String"));
+            SendLine(Line("SetProperty", "Main", "*wRank.FontSize", "36.5", "Double"));
+            SendLine(Line("SetProperty", "Main", "Main.wTime.Text", "61.20", ""));
+            SendLine(Line("CallMethod", "Main", "wClock.Start", "System.Int32", "5", "10"));
+            SendLine(Line("CallMethod", "Main", "Reset", "String", "now"));
+
+            Assert.True(Net.WaitUntil(() => renderManager.Calls.Count == 6));
+            Assert.Equal(("Show", "Main", true), renderManager.Calls.First());
+            Assert.Equal(
+                new[] { "Main/wName/Text=Anna:String", "Main/*wRank/FontSize=36.5:Double", "Main/Main.wTime/Text=61.20:String" },
+                renderManager.Calls.OfType<SetPropertyPacket>().Select(p => $"{p.LayoutName}/{p.ElementName}/{p.PropertyName}={p.Value}:{p.Value.GetType().Name}"));
+            Assert.Equal(
+                new[] { "Main/wClock/Start(5,10)", "Main//Reset(now)" },
+                renderManager.Calls.OfType<CallMethodPacket>().Select(p => $"{p.LayoutName}/{p.ElementName}/{p.MethodName}({string.Join(",", p.Values)})"));
+            Assert.All(renderManager.Calls.OfType<CallMethodPacket>().First().Values, v => Assert.IsType<int>(v));
+        }
+
+        [Fact]
+        public void PacketsWithTooFewFieldsAreLoggedAndNotCalled()
+        {
+            SendLine(Line("Show"), Line("SetProperty", "Main", "wName.Text", "Anna"), Line("CallMethod", "Main", "wClock.Start", "Int32"), Line("Unknown", "Main"));
+
+            Assert.True(Net.WaitUntil(() => renderManager.Logs.Count(l => l.Type == LogTypes.Warning) == 3));
+            Assert.Empty(renderManager.Calls);
+            Assert.All(renderManager.Logs.Where(l => l.Type == LogTypes.Warning), l => Assert.StartsWith("Can't call", l.Text));
+        }
+    }
+}
