@@ -65,6 +65,10 @@ namespace Screens.Tests
             var layout = client.LoadLayout("Timing.xaml");
             layout.Show();
             layout.SetProperty("wName", "Text", "Anna");
+            var list = new ListData();
+            list.Table.Columns.Add("wCol1", typeof(string));
+            list.Table.Rows.Add("Comet");
+            layout.SetProperty("wContent0", "DataContext", list);
             layout.CallMethod("wClock", "Start", 5, "s");
             layout.SetDataContextProperty(new { Rider = "Anna", Rank = 2 });
             layout.SetProperties(new { Horse = "Comet" }, 1);
@@ -78,7 +82,7 @@ namespace Screens.Tests
 
             Assert.True(Net.WaitUntil(() => serverReceived.OfType<UnloadAllLayoutsPacket>().Any()));
             Assert.Equal(
-                new[] { "RequestPreviewPacket", "LoadLayoutPacket", "ShowLayoutPacket", "SetPropertyPacket", "CallMethodPacket",
+                new[] { "RequestPreviewPacket", "LoadLayoutPacket", "ShowLayoutPacket", "SetPropertyPacket", "SetPropertyPacket", "CallMethodPacket",
                         "SetDataContextPropertyPacket", "List`1", "BatchPacket", "UnloadLayoutPacket", "UnloadAllLayoutsPacket" },
                 serverReceived.Select(o => o.GetType().Name));
 
@@ -89,9 +93,10 @@ namespace Screens.Tests
 
             Assert.Equal(("Show", layout.UniqueName, true), renderManager.Calls.OfType<(string, string, bool)>().Single());
             Assert.Equal(
-                new[] { "wName.Text=Anna", "Horse.Value=Comet", "wTime.Text=61.20", "wFaults.Text=4" },
+                new[] { "wName.Text=Anna", "wContent0.DataContext=Screens.Exchange.Packets.ListData", "Horse.Value=Comet", "wTime.Text=61.20", "wFaults.Text=4" },
                 Calls<SetPropertyPacket>().Select(p => p.ElementName + "." + p.PropertyName + "=" + p.Value));
             Assert.All(Calls<SetPropertyPacket>(), p => Assert.Equal(layout.UniqueName, p.LayoutName));
+            Assert.Equal("Comet", ((ListData)Calls<SetPropertyPacket>()[1].Value).Table.Rows[0]["wCol1"]);
             var call = Calls<CallMethodPacket>().Single();
             Assert.Equal(("wClock", "Start"), (call.ElementName, call.MethodName));
             Assert.Equal(new object[] { 5, "s" }, call.Values);
@@ -112,6 +117,20 @@ namespace Screens.Tests
 
             Assert.True(Net.WaitUntil(() => client.AvailableRenderLayous.Layouts.Count > 0));
             Assert.Equal(new[] { Path.Combine("Lists", "Startlist.xaml"), "Timing.xaml" }, client.AvailableRenderLayous.Layouts);
+        }
+
+        [Fact]
+        public void ServerSettingsKeepTheirPortsInTheFile()
+        {
+            var file = Path.Combine(Path.GetTempPath(), "ScreensServer-" + Guid.NewGuid().ToString("N") + ".xml");
+            var settings = evdaro.Application.XmlSettings.LoadFromFile<ServerSettings>(file);
+            settings.TextClientsPort.TcpServerSettings.LocalPort = 7000;
+            settings.Save();
+            var loaded = evdaro.Application.XmlSettings.LoadFromFile<ServerSettings>(file);
+            File.Delete(file);
+
+            Assert.Equal((6610, StreamSerializationModes.None, 7000), (loaded.ClientsPort.TcpServerSettings.LocalPort, loaded.ClientsPort.SerializationMode, loaded.TextClientsPort.TcpServerSettings.LocalPort));
+            Assert.Equal(settings.LayoutsFolder, loaded.LayoutsFolder);
         }
 
         [Fact]

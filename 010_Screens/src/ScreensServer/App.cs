@@ -32,8 +32,9 @@ namespace ScreensServer
             var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "Screens");
             Directory.CreateDirectory(folder);
             settings = evdaro.Settings.XMLSettings.LoadFromFile<ServerSettings>(Path.Combine(folder, "ScreensServer.xml"), e, null);
+            settings.Save();
 
-            renderManager = new RenderManager(settings, new Logging(new evdaro.Wpf.SynchronizeInvokeWrapper(Dispatcher), folder, "ScreensServer", true));
+            renderManager = new RenderManager(settings, new Logging(null, folder, "ScreensServer", true));
             renderManager.Log.LogOccured += (s, log) => System.Diagnostics.Trace.WriteLine(log.ToString());
 
             var renderWindow = new RenderWindow(renderManager);
