@@ -3,12 +3,14 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using evdaro.Communication;
 using Screens.Exchange;
 using Screens.Exchange.Packets;
 using ScreensInternals;
 using ScreensServer.Communication;
+using ScreensServer.Presentation;
 using Xunit;
 
 namespace Screens.Tests
@@ -117,6 +119,31 @@ namespace Screens.Tests
 
             Assert.True(Net.WaitUntil(() => client.AvailableRenderLayous.Layouts.Count > 0));
             Assert.Equal(new[] { Path.Combine("Lists", "Startlist.xaml"), "Timing.xaml" }, client.AvailableRenderLayous.Layouts);
+        }
+
+        [Fact]
+        public void SequencePacketStartsTheSequenceDispatcher()
+        {
+            // Built without its constructor: the constructor starts the thread that shows the
+            // layouts in turn, and that thread reads RenderLayout, which Mono cannot load.
+            var dispatcher = (SequenceDispatcher)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(SequenceDispatcher));
+            typeof(SequenceDispatcher).GetField("innerRenderManager", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(dispatcher, renderManager);
+            renderManager.SequenceDispatcher = dispatcher;
+            Assert.True(Net.WaitUntil(() => client.Ports[0].IsConnected));
+
+            client.Send(new SequencePacket
+            {
+                SequenceName = "Breaks",
+                Layouts =
+                {
+                    new SequenceLayout { Filename = "Sponsors.xaml", LayoutName = "Sponsors", SecondsElapsed = 10 },
+                    new SequenceLayout { Filename = "Clock.xaml", LayoutName = "Clock", CountFinished = 1 },
+                },
+            });
+
+            Assert.True(Net.WaitUntil(() => dispatcher.CurrentLayouts?.Count == 2));
+            Assert.Equal(new[] { "Sponsors:10:", "Clock::1" }, dispatcher.CurrentLayouts.Select(l => $"{l.LayoutName}:{l.SecondsElapsed}:{l.CountFinished}"));
+            Assert.Null(dispatcher.CurrentSequenceLayout);
         }
 
         [Fact]
