@@ -44,6 +44,23 @@ namespace ShowJumping.Timing.Tests
         }
 
         [Fact]
+        public void MedalJumpOffRanksItsRidersFromFirstPlace()
+        {
+            var klasse = NewClass(ClassTypes.Standard, Tables.TableA, Tables.TableA);
+            var jumpOff = klasse.Rounds[1];
+            jumpOff.Settings.IsJumpOff = true;
+            jumpOff.Settings.JumpOffIsMedalJumpOff = true;
+            jumpOff.Settings.AdvancementFromPreviousRound = Advancements.SamePenaltiesAsLeader;
+            jumpOff.Settings.Tiebreaking = Tiebreakings.AgainstTheClock;
+            var first = Enumerable.Range(1, 3).Select(bib => Enter(klasse.Rounds[0], bib)).ToArray();
+            var second = first.Take(2).Select(f => EnterAgain(jumpOff, f)).ToArray();
+            klasse.Initialize();
+            Ride(first[0], 60); Ride(first[1], 62); Ride(first[2], 58, 4);
+            Ride(second[0], 40, 4); Ride(second[1], 42);
+            Assert.Equal("2:1,1:2,3:3", Standings(klasse));
+        }
+
+        [Fact]
         public void TwoPhasesRankOnTheSecondPhaseThenTheFirst()
         {
             var klasse = NewClass(ClassTypes.TwoPhase, Tables.TableA, Tables.TableA);

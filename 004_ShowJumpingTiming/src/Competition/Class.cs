@@ -142,8 +142,8 @@ namespace ShowJumping.Timing.Competition
             int startingRank;
             foreach (Round round in Rounds.Reverse())
             {
-                // This reads the Resultlist property, which still holds the previous run's list
-                // until Update reassigns it, not the list being built here.
+                // Resultlist reads the field being built here, so a medal jump-off (the last round,
+                // taken first) ranks from 1 and earlier rounds rank after those already placed.
                 startingRank = Resultlist.Count() + 1;
                 List<ClassCompetitor> roundResultlist = new List<ClassCompetitor>();
                 foreach (RoundCompetitor roundComp in round.Resultlist)
