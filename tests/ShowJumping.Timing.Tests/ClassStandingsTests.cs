@@ -44,6 +44,21 @@ namespace ShowJumping.Timing.Tests
         }
 
         [Fact]
+        public void SecondRoundEliminatedAndRetiredShareThePlaceAfterTheClassified()
+        {
+            var klasse = NewClass(ClassTypes.TwoRounds, Tables.TableA, Tables.TableA);
+            var first = Enumerable.Range(1, 4).Select(bib => Enter(klasse.Rounds[0], bib)).ToArray();
+            var second = first.Select(f => EnterAgain(klasse.Rounds[1], f)).ToArray();
+            klasse.Initialize();
+            foreach (var f in first) Ride(f, 60);
+            Ride(second[0], 61, 4);
+            second[1].Status = RoundCompetitorStatus.Retired;
+            second[2].Status = RoundCompetitorStatus.Eliminated;
+            Ride(second[3], 62);
+            Assert.Equal("4:1,1:2,3:3,2:3=", Standings(klasse));
+        }
+
+        [Fact]
         public void MedalJumpOffRanksItsRidersFromFirstPlace()
         {
             var klasse = NewClass(ClassTypes.Standard, Tables.TableA, Tables.TableA);

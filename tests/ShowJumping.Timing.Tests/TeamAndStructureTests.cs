@@ -10,7 +10,7 @@ namespace ShowJumping.Timing.Tests
         [Fact]
         public void TeamSumsTheBestMembersAndBreaksTiesOnTheirTime()
         {
-            var klasse = NewClass(ClassTypes.Team, Tables.TableA);
+            var klasse = NewClass(ClassTypes.Team, Tables.TableA, Tables.TableA);
             var round = klasse.Rounds[0];
             round.Settings.TeamMembersCount = 3;
             round.Settings.Tiebreaking = Tiebreakings.AgainstTheClock;
@@ -28,6 +28,12 @@ namespace ShowJumping.Timing.Tests
             Assert.Equal(S(184).Value, teams[0].Runtime.Value);
             Assert.False(c[2].CountInTeam);
             Assert.Equal(2, round.ToInfosystemTeamResultlist().Entries.Count);
+
+            // second round: the worse team first, its members in their order, one of each team in turn
+            klasse.Rounds[1].Settings.AdvancementFromPreviousRound = Advancements.All;
+            klasse.Rounds[1].Settings.StartingOrder = StartingOrders.Result;
+            var startlist = klasse.Rounds[1].GetCandidatesForStartlist(round.Resultlist);
+            Assert.Equal(new[] { 5, 1, 6, 2, 7, 3, 8, 4 }, startlist.Select(s => s.Bib));
         }
 
         [Fact]
