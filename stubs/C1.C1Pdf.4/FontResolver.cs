@@ -1,6 +1,7 @@
-// Stand-in for ComponentOne C1Pdf: PDFsharp finds no system fonts under Mono, so every family
-// name the printouts ask for (Arial, Comic Sans MS, ...) is drawn with Debian's DejaVu Sans
-// (package fonts-dejavu-core); italics are simulated.
+// Part of the stand-ins for ComponentOne C1Pdf and combit List & Label (both compile this file):
+// PDFsharp finds no system fonts under Mono, so every family name the printouts and reports ask for
+// (Arial, Comic Sans MS, ...) is drawn with Debian's DejaVu Sans (package fonts-dejavu-core);
+// italics are simulated.
 using System.IO;
 using PdfSharp.Fonts;
 

@@ -118,7 +118,7 @@ namespace combit.Reporting
 
         void ExportPdf()
         {
-            FontResolver.Register();
+            C1.C1Pdf.FontResolver.Register();
             string file = Path.Combine(ExportOptions.Get(LlExportOption.ExportPath) ?? "", ExportOptions.Get(LlExportOption.ExportFile) ?? "Report.pdf");
             var doc = new PdfDocument();
             doc.Info.Title = ExportOptions.Get(LlExportOption.PdfDocuTitle) ?? AutoDialogTitle ?? "";
