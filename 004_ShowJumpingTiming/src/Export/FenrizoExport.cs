@@ -101,11 +101,11 @@ namespace ShowJumping.Timing.Export
             sheet[row, col++].Value = FakeTekst(competitor.Horse?.Descendant ?? "");
 
             // The class type decides which round occupies which pair of columns from column 9 on.
-            if (competitor.Class.Settings.Type == ClassTypes.Beroep)
+            if (competitor.Class.Settings.Type == ClassTypes.TwoRounds)
             {
                 ExportClassCompetitorBeroep(sheet, row, competitor);
             }
-            else if (competitor.Class.Settings.Type == ClassTypes.AFrance)
+            else if (competitor.Class.Settings.Type == ClassTypes.TwoPhase)
             {
                 ExportClassCompetitorFrance(sheet, row, competitor);
             }
@@ -145,7 +145,7 @@ namespace ShowJumping.Timing.Export
                 sheet[row, col++].Value = "";
                 sheet[row, col++].Value = "";
             }
-            else if (roundCompetitor.Round.Settings.Table == Competition.Tables.B)
+            else if (roundCompetitor.Round.Settings.Table == Competition.Tables.TableC)
             {
                 sheet[row, col++].Value = 0;
                 sheet[row, col++].Value = roundCompetitor?.TotalScore;
@@ -156,9 +156,9 @@ namespace ShowJumping.Timing.Export
                 sheet[row, col++].Value = roundCompetitor?.Runtime.TotalSeconds;
             }
 
-            // OUT is flagged in column 23 and clears column 11; any other status is written as
+            // Withdrawn is flagged as OUT in column 23 and clears column 11; any other status is written as
             // text into column 11.
-            if (roundCompetitor.Status == RoundCompetitorStatus.OUT)
+            if (roundCompetitor.Status == RoundCompetitorStatus.Withdrawn)
             {
                 sheet[row, 23].Value = "OUT";
                 sheet[row, 11].Value = "";
@@ -225,12 +225,9 @@ namespace ShowJumping.Timing.Export
         {
             switch (roundCompetitorStatus)
             {
-                // NONE maps to "RIT" here, while the Spanish export maps it to empty text.
-                case RoundCompetitorStatus.NONE: return "RIT";
-                case RoundCompetitorStatus.ELI: return "ELIM";
-                case RoundCompetitorStatus.FEI_ELI: return "RIFIUTO";
-                case RoundCompetitorStatus.TIME_ELI: return "ELIM";
-                case RoundCompetitorStatus.COURSE_ELI: return "ELIM";
+                case RoundCompetitorStatus.Retired: return "RIT";
+                case RoundCompetitorStatus.Eliminated: return "ELIM";
+                case RoundCompetitorStatus.Disqualified: return "RIFIUTO";
                 default:
                     return "";
             }

@@ -118,7 +118,7 @@ namespace ShowJumping.Timing.Export
 
             // Table B rows get 0 in the first column and the total score in the second, instead of
             // faults and runtime.
-            if (competitor.Round.Settings.Table == Competition.Tables.B)
+            if (competitor.Round.Settings.Table == Competition.Tables.TableC)
             {
                 new C1.WPF.Excel.XLCellRange(sheet, "" + col++ + row).Value = 0;
                 new C1.WPF.Excel.XLCellRange(sheet, "" + col++ + row).Value = competitor?.TotalScore;
@@ -147,17 +147,15 @@ namespace ShowJumping.Timing.Export
         }
         
         /// <summary>
-        /// Statuses not listed, including NONE, export as an empty string.
+        /// Statuses not listed, including Classified, export as an empty string.
         /// </summary>
         private object ExportRosonStatus(RoundCompetitorStatus roundCompetitorStatus)
         {
             switch (roundCompetitorStatus)
             {
-                case RoundCompetitorStatus.OUT: return "ret";
-                case RoundCompetitorStatus.ELI: return "eliminato";
-                case RoundCompetitorStatus.FEI_ELI: return "RIFIUTATO";
-                case RoundCompetitorStatus.TIME_ELI: return "RIFIUTATO";
-                case RoundCompetitorStatus.COURSE_ELI: return "RIFIUTATO";
+                case RoundCompetitorStatus.Withdrawn: return "ret";
+                case RoundCompetitorStatus.Eliminated: return "eliminato";
+                case RoundCompetitorStatus.Disqualified: return "RIFIUTATO";
                 default:
                     return "";
             }

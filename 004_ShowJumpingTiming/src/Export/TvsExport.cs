@@ -76,9 +76,9 @@ namespace ShowJumping.Timing.Export
             line += competitor.RuntimeString.Replace(".", ":").Trim(6, StringExtensions.enumAlignment.RIGHT, " ");
             line += ";";
 
-            // Any non-NONE status ends the line with code 4, and otherwise the line ends with an
+            // Any status but Classified ends the line with code 4, and otherwise the line ends with an
             // empty last field.
-            line += (competitor.Status != RoundCompetitorStatus.NONE) ? "4" : "";
+            line += (competitor.Status != RoundCompetitorStatus.Classified) ? "4" : "";
 
             stream.WriteLine(line);
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using C1.WPF.Excel;
 
 namespace evdaro.Assorted
 {
@@ -9,6 +10,19 @@ namespace evdaro.Assorted
     /// </summary>
     public static class ExcelHelper
     {
+        public static int GetInt(XLCell cell)
+        {
+            return GetInt(cell?.Value);
+        }
+
+        /// <summary>
+        /// The cell's value as text ("" for an empty cell); numbers in invariant form, 12.0 as "12".
+        /// </summary>
+        public static string GetString(XLCell cell)
+        {
+            return cell?.Value == null ? "" : Convert.ToString(cell.Value, CultureInfo.InvariantCulture);
+        }
+
         public static int GetInt(object value)
         {
             if (value == null)

@@ -96,23 +96,19 @@ namespace ShowJumping.Timing.Export
                                 sheet[row, col++].Value = "UI";
                                 break;
 
-                            case RoundCompetitorStatus.EliminatedInFinal:
-                                sheet[row, col++].Value = "MU";
-                                break;
-
-                            case RoundCompetitorStatus.NotCompeted:
+                            case RoundCompetitorStatus.NotStarted:
                                 sheet[row, col++].Value = "CO";
                                 break;
 
-                            case RoundCompetitorStatus.Released:
+                            case RoundCompetitorStatus.Retired:
                                 sheet[row, col++].Value = "MU";
                                 break;
 
-                            case RoundCompetitorStatus.WithDrawn:
+                            case RoundCompetitorStatus.Withdrawn:
                                 sheet[row, col++].Value = "MU";
                                 break;
 
-                            case RoundCompetitorStatus.ReleasedWithoutPrizeMoney:
+                            case RoundCompetitorStatus.Disqualified:
                                 sheet[row, col++].Value = "AU";
                                 break;
 

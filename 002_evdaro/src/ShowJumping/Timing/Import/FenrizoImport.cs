@@ -46,7 +46,7 @@ namespace ShowJumping.Timing.Import
                 rc.Round = round;
                 // Only newly created starters in these class types get a team, derived from the
                 // last two digits of the bib. For example, bib 312 gives "Team 12".
-                if (round.Class.Settings.Type == ClassTypes.JumpOnOt || round.Class.Settings.Type == ClassTypes.JumpOnOff)
+                if (round.Class.Settings.Type == ClassTypes.Team || round.Class.Settings.Type == ClassTypes.Stafette)
                 {
                     rc.Team = string.Format("Team {0}", (bib % 100));
                 }

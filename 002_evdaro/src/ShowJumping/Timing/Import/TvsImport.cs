@@ -11,6 +11,9 @@ using System.Linq;
 using System.Resources;
 using System.Text;
 using System.Windows;
+using Horse = ShowJumping.Timing.Competition.Horse;
+using Rider = ShowJumping.Timing.Competition.Rider;
+using Round = ShowJumping.Timing.Competition.Round;
 
 namespace ShowJumping.Timing.Import
 {
