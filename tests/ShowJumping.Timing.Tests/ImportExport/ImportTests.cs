@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
+using evdaro.Serialization;
 using ShowJumping.Timing.Competition;
 using ShowJumping.Timing.Import;
 using Xunit;
@@ -116,7 +117,10 @@ namespace ShowJumping.Timing.Tests.ImportExport
             competition.Rounds.Add(new Exchange.Round { RideId = 1, Name = "Round 1" });
             competition.Rounds.Add(new Exchange.Round { RideId = 2, Name = "Jump-off" });
             competition.Entries.AddRange(new[] { Entry(11, 4, "Adler"), Entry(12, 8, "Berger") });
-            new RideImport(db).Import(competition);
+            // an .ejg file holds a whole event, read as ClassesWindow reads it
+            var file = Files.Temp(".ejg");
+            XmlSerialization.ToXml(new Exchange.Event { Competitions = { competition } }, file);
+            new RideImport(db).Import(XmlSerialization.FromXml<Exchange.Event>(file));
 
             var klasse = db.SelectedTournament.Classes.Single();
             Assert.Equal(("Grand Prix", 5, 77), (klasse.Name, klasse.CompetitionNr, klasse.RideId));

@@ -14,10 +14,10 @@ namespace System.Runtime.CompilerServices
 namespace ShowJumping.Timing.Tests.ImportExport
 {
     /// <summary>
-    /// The TVS import names System.Windows.MessageBox.Show(string) in the method that sets a new
-    /// class's rules; under Mono (no WPF) that method could not be compiled. Before WpfNamesOnMono
-    /// puts empty classes under the WPF names, this gives the MessageBox name a Show(string) that
-    /// shows nothing; every other WPF name stays with WpfNamesOnMono.
+    /// The TVS and Ride imports name System.Windows.MessageBox.Show in the methods that set a new
+    /// class's rules and read an event; under Mono (no WPF) those methods could not be compiled.
+    /// Before WpfNamesOnMono puts empty classes under the WPF names, this gives the MessageBox name
+    /// the two Show overloads they call, showing nothing; every other WPF name stays with WpfNamesOnMono.
     /// </summary>
     internal static class MessageBoxOnMono
     {
@@ -35,10 +35,17 @@ namespace ShowJumping.Timing.Tests.ImportExport
             var result = module.DefineEnum("System.Windows.MessageBoxResult", TypeAttributes.Public, typeof(int));
             result.DefineLiteral("None", 0);
             var resultType = result.CreateType();
+            var button = module.DefineEnum("System.Windows.MessageBoxButton", TypeAttributes.Public, typeof(int));
+            button.DefineLiteral("OK", 0);
+            var image = module.DefineEnum("System.Windows.MessageBoxImage", TypeAttributes.Public, typeof(int));
+            image.DefineLiteral("Error", 16);
             var box = module.DefineType("System.Windows.MessageBox", TypeAttributes.Public | TypeAttributes.Class);
-            var il = box.DefineMethod("Show", MethodAttributes.Public | MethodAttributes.Static, resultType, new[] { typeof(string) }).GetILGenerator();
-            il.Emit(OpCodes.Ldc_I4_0);
-            il.Emit(OpCodes.Ret);
+            foreach (var parameters in new[] { new[] { typeof(string) }, new[] { typeof(string), typeof(string), button.CreateType(), image.CreateType() } })
+            {
+                var il = box.DefineMethod("Show", MethodAttributes.Public | MethodAttributes.Static, resultType, parameters).GetILGenerator();
+                il.Emit(OpCodes.Ldc_I4_0);
+                il.Emit(OpCodes.Ret);
+            }
             box.CreateType();
         }
     }
