@@ -20,6 +20,8 @@ namespace ShowJumping.Timing.Reports
             Class = klasse;
         }
 
+        protected override evdaro.Competition.Precision Precision => Class.Settings.TimePrecision;
+
         protected override void AddDataSource()
         {
             var list = new System.Collections.Generic.List<ResultlistItem>();
@@ -248,15 +250,15 @@ namespace ShowJumping.Timing.Reports
 
                 #region Status
 
-                // The overall status is left blank while the competitor is NotCompleted. Otherwise
+                // The overall status is left blank while the competitor is NotStarted. Otherwise
                 // it is the localized text of the enum name.
-                StateText = competitor.Status != Timing.Competition.RoundCompetitorStatus.NotCompleted
+                StateText = competitor.Status != Timing.Competition.RoundCompetitorStatus.NotStarted
                     ? Localization.GetText(competitor.Status.ToString())
                     : "";
 
                 // Raw enum name for layout logic, while StateText is the localized form for
                 // printing.
-                State = competitor.Status != Timing.Competition.RoundCompetitorStatus.NotCompleted
+                State = competitor.Status != Timing.Competition.RoundCompetitorStatus.NotStarted
                     ? competitor.Status.ToString()
                     : "";
 
@@ -309,9 +311,9 @@ namespace ShowJumping.Timing.Reports
                         if (roundCompetitor != null)
                         {
                             // A round counts as completed either when it carries a status other
-                            // than NotCompleted or when it is finished. Fault, point and runtime
+                            // than NotStarted or when it is finished. Fault, point and runtime
                             // texts are shown only for completed rounds.
-                            completed = roundCompetitor.Status != Timing.Competition.RoundCompetitorStatus.NotCompleted ||
+                            completed = roundCompetitor.Status != Timing.Competition.RoundCompetitorStatus.NotStarted ||
                                 roundCompetitor.IsFinished;
 
                             // Formatted with the class's points precision, so the report shows the
@@ -338,13 +340,13 @@ namespace ShowJumping.Timing.Reports
                                      roundCompetitor.Round.Class.Settings.TimePrecisionFormat)
                                 : "";
 
-                            // NotCompleted is shown as blank rather than as the enum name. The
+                            // NotStarted is shown as blank rather than as the enum name. The
                             // same applies to the localized text below.
-                            state = roundCompetitor.Status != Timing.Competition.RoundCompetitorStatus.NotCompleted
+                            state = roundCompetitor.Status != Timing.Competition.RoundCompetitorStatus.NotStarted
                                 ? roundCompetitor.Status.ToString()
                                 : "";
 
-                            stateText = roundCompetitor.Status != Timing.Competition.RoundCompetitorStatus.NotCompleted
+                            stateText = roundCompetitor.Status != Timing.Competition.RoundCompetitorStatus.NotStarted
                                 ? Localization.GetText(roundCompetitor.Status.ToString())
                                 : "";
                         }
@@ -430,6 +432,8 @@ namespace ShowJumping.Timing.Reports
         {
             Round = round;
         }
+
+        protected override evdaro.Competition.Precision Precision => Round.Class.Settings.TimePrecision;
 
         protected override void AddDataSource()
         {

@@ -12,6 +12,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media.Animation;
+using Localization = ShowJumping.Exchange.Localization.Localization;
 
 namespace ShowJumping.Timing.Reports
 {
@@ -43,9 +44,9 @@ namespace ShowJumping.Timing.Reports
                     {
                         pof = tr.TotalPointsOrFaults.ToString(tr.Round.Class.Settings.PointsPrecisionFormat);
                         rtm = tr.Runtime.TotalSeconds.ToString(tr.Round.Class.Settings.TimePrecisionFormat);
-                        // NotParticipating prints as blank instead of as a status name.
-                        stt = tr.Status != RoundCompetitorStatus.NotParticipating ? tr.Status.ToString() : "";
-                        stx = tr.Status != RoundCompetitorStatus.NotParticipating ? Localization.GetText(tr.Status.ToString()) : "";
+                        // NotStarted (not a valid team) prints as blank instead of as a status name.
+                        stt = tr.Status != RoundCompetitorStatus.NotStarted ? tr.Status.ToString() : "";
+                        stx = tr.Status != RoundCompetitorStatus.NotStarted ? Localization.GetText(tr.Status.ToString()) : "";
                     }
                     switch (r)
                     {
