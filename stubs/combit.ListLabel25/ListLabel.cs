@@ -2,7 +2,7 @@
 // renderer. It keeps the project, options, variables and data it is given. Preview, print and
 // designer show nothing here (there is no renderer): they are counted. An export whose
 // ExportTarget is "pdf" writes a PDF of the data through PDFsharp: the title, the variables (pictures
-// and picture files drawn) and one line per data row (the row object's public property values).
+// and picture files drawn) and one line per data row (the row object's public property values, list properties as child rows).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -100,19 +100,34 @@ namespace combit.Reporting
                 ExportPdf();
         }
 
-        /// <summary>The rows of each data table: table name, then per object its property values.</summary>
+        /// <summary>
+        /// The rows of each data table: table name, then per object its property values. A property
+        /// holding a list is a child table: its rows follow the row, their first value indented.
+        /// </summary>
         public IEnumerable<KeyValuePair<string, List<string[]>>> Tables()
         {
             var providers = DataSource as IEnumerable<IDataProvider> ?? (DataSource is IDataProvider p ? new[] { p } : new IDataProvider[0]);
             foreach (var provider in providers)
             {
                 var rows = new List<string[]>();
-                foreach (var item in provider.Items)
-                    rows.Add(item.GetType().GetProperties()
-                        .Where(pi => pi.GetIndexParameters().Length == 0)
-                        .Select(pi => { try { return pi.GetValue(item)?.ToString() ?? ""; } catch { return ""; } })
-                        .ToArray());
+                AddRows(rows, provider.Items, "");
                 yield return new KeyValuePair<string, List<string[]>>(provider.RootTableName, rows);
+            }
+        }
+
+        static void AddRows(List<string[]> rows, IEnumerable items, string indent)
+        {
+            foreach (var item in items)
+            {
+                var values = item.GetType().GetProperties()
+                    .Where(pi => pi.GetIndexParameters().Length == 0)
+                    .Select(pi => { try { return pi.GetValue(item); } catch { return ""; } })
+                    .ToList();
+                var row = values.Select(v => v is IEnumerable && !(v is string) ? "" : v?.ToString() ?? "").ToArray();
+                row[0] = indent + row[0];
+                rows.Add(row);
+                foreach (var children in values.OfType<IEnumerable>().Where(v => !(v is string)))
+                    AddRows(rows, children, indent + "  ");
             }
         }
 

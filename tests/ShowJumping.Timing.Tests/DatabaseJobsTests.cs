@@ -9,9 +9,10 @@ using Entity = evdaro.Application.Entity;
 namespace ShowJumping.Timing.Tests
 {
     /// <summary>Start-list jobs through the program's database context on a temporary SQLite file.</summary>
+    [Collection("Database file")]   // one database context at a time (EF's start is not parallel)
     public class DatabaseJobsTests
     {
-        static DatabaseContext Open(string file)
+        internal static DatabaseContext Open(string file)
         {
             foreach (var assembly in new[] { typeof(Entity.DatabaseContext).Assembly, typeof(RoundSettings).Assembly, typeof(Round).Assembly })
                 WpfNamesOnMono.Register(assembly);

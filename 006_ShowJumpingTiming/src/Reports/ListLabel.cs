@@ -56,8 +56,9 @@ namespace ShowJumping.Timing.Reports
             // Grundlegende Daten laden
             base.Initialize();
 
-            // Zeichnen ereignis initialisieren
-            this.LL.DrawPage += new DrawPageHandler(this.LL_DrawPage);
+            // Zeichnen ereignis initialisieren (a run cancelled by Refresh has no LL)
+            if (this.LL != null)
+                this.LL.DrawPage += new DrawPageHandler(this.LL_DrawPage);
 
         }
 

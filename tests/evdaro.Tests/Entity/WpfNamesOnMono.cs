@@ -12,7 +12,7 @@ namespace evdaro.Tests.Entity
     /// load. This resolves those assemblies to empty ones holding an empty class under each WPF
     /// name an assembly refers to, so its types load; no WPF code runs through them.
     /// </summary>
-    internal static class WpfNamesOnMono
+    internal static partial class WpfNamesOnMono
     {
         private static readonly Dictionary<string, ModuleBuilder> modules = new Dictionary<string, ModuleBuilder>();
 
@@ -63,10 +63,16 @@ namespace evdaro.Tests.Entity
             lock (modules)
             {
                 if (!modules.TryGetValue(name, out var module))
+                {
                     modules[name] = module = AppDomain.CurrentDomain
                         .DefineDynamicAssembly(new AssemblyName(name), AssemblyBuilderAccess.Run).DefineDynamicModule(name);
+                    DefineMembers(name, module);
+                }
                 return module.Assembly;
             }
         }
+
+        /// <summary>A test project may give some of the names the members its code calls.</summary>
+        static partial void DefineMembers(string assembly, ModuleBuilder module);
     }
 }

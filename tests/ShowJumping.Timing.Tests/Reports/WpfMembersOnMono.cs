@@ -1,0 +1,105 @@
+using System;
+using System.Reflection;
+using System.Reflection.Emit;
+
+namespace evdaro.Tests.Entity
+{
+    /// <summary>
+    /// The few WPF members a report run calls (evdaro.Reports.ListLabel and the program's
+    /// subclass), on the empty WPF names under Mono: Application.Current (the last App made) with
+    /// a MainWindow, the wait cursor, Keyboard.IsKeyDown (no key is down), and a MessageBox that
+    /// throws its text, so an error the report shows fails the test.
+    /// </summary>
+    internal static partial class WpfNamesOnMono
+    {
+        const MethodAttributes Accessor = MethodAttributes.Public | MethodAttributes.SpecialName | MethodAttributes.HideBySig;
+
+        static readonly ConstructorInfo ObjectCtor = typeof(object).GetConstructor(Type.EmptyTypes);
+
+        static Type cursorType;
+
+        static partial void DefineMembers(string assembly, ModuleBuilder module)
+        {
+            if (assembly == "PresentationCore")
+            {
+                cursorType = module.DefineType("System.Windows.Input.Cursor", TypeAttributes.Public).CreateType();
+                var cursors = module.DefineType("System.Windows.Input.Cursors", TypeAttributes.Public);
+                foreach (var name in new[] { "Wait", "Arrow" })
+                    Property(cursors, name, cursorType, true, il => il.Emit(OpCodes.Ldnull), null);
+                cursors.CreateType();
+                var keyboard = module.DefineType("System.Windows.Input.Keyboard", TypeAttributes.Public);
+                var key = Type.GetType("System.Windows.Input.Key, WindowsBase, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35", true);
+                var il2 = keyboard.DefineMethod("IsKeyDown", MethodAttributes.Public | MethodAttributes.Static, typeof(bool), new[] { key }).GetILGenerator();
+                il2.Emit(OpCodes.Ldc_I4_0);
+                il2.Emit(OpCodes.Ret);
+                keyboard.CreateType();
+            }
+            else if (assembly == "PresentationFramework")
+            {
+                Resolve("PresentationCore");
+                var element = module.DefineType("System.Windows.FrameworkElement", TypeAttributes.Public);
+                AutoProperty(element, "Cursor", cursorType);
+                var elementType = element.CreateType();
+                var window = module.DefineType("System.Windows.Window", TypeAttributes.Public, elementType);
+                AutoProperty(window, "Title", typeof(string));
+                var windowType = window.CreateType();
+
+                var application = module.DefineType("System.Windows.Application", TypeAttributes.Public);
+                var current = application.DefineField("current", application, FieldAttributes.Private | FieldAttributes.Static);
+                var mainWindow = application.DefineField("mainWindow", windowType, FieldAttributes.Private);
+                var il = application.DefineConstructor(MethodAttributes.Public, CallingConventions.Standard, Type.EmptyTypes).GetILGenerator();
+                il.Emit(OpCodes.Ldarg_0);
+                il.Emit(OpCodes.Call, ObjectCtor);
+                il.Emit(OpCodes.Ldarg_0);
+                il.Emit(OpCodes.Stsfld, current);
+                il.Emit(OpCodes.Ldarg_0);
+                il.Emit(OpCodes.Newobj, windowType.GetConstructor(Type.EmptyTypes));
+                il.Emit(OpCodes.Stfld, mainWindow);
+                il.Emit(OpCodes.Ret);
+                Property(application, "Current", application, true, g => g.Emit(OpCodes.Ldsfld, current), null);
+                Property(application, "MainWindow", windowType, false, g => { g.Emit(OpCodes.Ldarg_0); g.Emit(OpCodes.Ldfld, mainWindow); }, null);
+                application.CreateType();
+
+                var button = module.DefineEnum("System.Windows.MessageBoxButton", TypeAttributes.Public, typeof(int)).CreateType();
+                var image = module.DefineEnum("System.Windows.MessageBoxImage", TypeAttributes.Public, typeof(int)).CreateType();
+                var result = module.DefineEnum("System.Windows.MessageBoxResult", TypeAttributes.Public, typeof(int)).CreateType();
+                var messageBox = module.DefineType("System.Windows.MessageBox", TypeAttributes.Public);
+                var thrown = typeof(InvalidOperationException).GetConstructor(new[] { typeof(string) });
+                foreach (var parameters in new[] { new[] { typeof(string) }, new[] { typeof(string), typeof(string), button, image } })
+                {
+                    var show = messageBox.DefineMethod("Show", MethodAttributes.Public | MethodAttributes.Static, result, parameters).GetILGenerator();
+                    show.Emit(OpCodes.Ldarg_0);
+                    show.Emit(OpCodes.Newobj, thrown);
+                    show.Emit(OpCodes.Throw);
+                }
+                messageBox.CreateType();
+            }
+        }
+
+        static void AutoProperty(TypeBuilder type, string name, Type valueType)
+        {
+            var field = type.DefineField("_" + name, valueType, FieldAttributes.Private);
+            Property(type, name, valueType, false,
+                g => { g.Emit(OpCodes.Ldarg_0); g.Emit(OpCodes.Ldfld, field); },
+                g => { g.Emit(OpCodes.Ldarg_0); g.Emit(OpCodes.Ldarg_1); g.Emit(OpCodes.Stfld, field); });
+        }
+
+        static void Property(TypeBuilder type, string name, Type valueType, bool isStatic, Action<ILGenerator> get, Action<ILGenerator> set)
+        {
+            var attributes = Accessor | (isStatic ? MethodAttributes.Static : 0);
+            var property = type.DefineProperty(name, PropertyAttributes.None, valueType, null);
+            var getter = type.DefineMethod("get_" + name, attributes, valueType, Type.EmptyTypes);
+            var il = getter.GetILGenerator();
+            get(il);
+            il.Emit(OpCodes.Ret);
+            property.SetGetMethod(getter);
+            if (set == null)
+                return;
+            var setter = type.DefineMethod("set_" + name, attributes, null, new[] { valueType });
+            il = setter.GetILGenerator();
+            set(il);
+            il.Emit(OpCodes.Ret);
+            property.SetSetMethod(setter);
+        }
+    }
+}
