@@ -1,6 +1,7 @@
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using combit.Reporting.DataProviders;
 using evdaro.Reports;
 using ListLabel = evdaro.Reports.ListLabel;
 using evdaro.Tests.Entity;
@@ -29,7 +30,7 @@ namespace ShowJumping.Timing.Tests.Reports
             Directory.CreateDirectory(folder);
         }
 
-        /// <summary>A ranked team class of one round: bibs 1-6, teams A (1-3) and B (4-6).</summary>
+        /// <summary>A ranked team class of one round: bibs 1-6 ridden, teams A (1-3) and B (4-6); bib 7 (team C) to come.</summary>
         Class RankedClass()
         {
             var db = DatabaseJobsTests.Open(Path.Combine(folder, "t.sqlite"));
@@ -43,7 +44,7 @@ namespace ShowJumping.Timing.Tests.Reports
             var round = klasse.Rounds[0];
             round.Settings.TeamMembersCount = 2;
             round.Settings.Tiebreaking = Tiebreakings.AgainstTheClock;
-            var c = Enumerable.Range(1, 6).Select(bib => Enter(round, bib, bib <= 3 ? "A" : "B")).ToArray();
+            var c = Enumerable.Range(1, 7).Select(bib => Enter(round, bib, bib <= 3 ? "A" : bib <= 6 ? "B" : "C")).ToArray();
             klasse.Initialize();
             klasse.SelectedRound = round;
             double[] times = { 61.23, 60.5, 70, 59.87, 64, 66 };
@@ -72,7 +73,7 @@ namespace ShowJumping.Timing.Tests.Reports
 
             // Rank | status | faults | time ... | bib | team | head nr | horse | ... | rider, in result order.
             var rows = Rows(text);
-            Assert.Equal(new[] { 1, 5, 3, 2, 6, 4 }, rows.Select(r => int.Parse(r.Split('|')[48])));
+            Assert.Equal(new[] { 1, 5, 3, 2, 6, 4 }, rows.Select(r => int.Parse(r.Split('|')[48])));   // bib 7 is to come
             Assert.StartsWith("1 | Classified | 0 | 61.23 |", rows[0]);
             Assert.StartsWith("4 | Classified | 4 | 60.5 |", rows[3]);
             Assert.Contains("| 4.00 | 0.00 | 4.00 | 60.50 | Classified |", rows[3]);   // round 1 in the class's precision
@@ -89,12 +90,12 @@ namespace ShowJumping.Timing.Tests.Reports
             var start = new StartlistReport(null, null);
             start.Refresh += (s, e) => ((StartlistReport)s).Round = klasse.Rounds[0];
             var rows = Rows(Exported(start, "Startlist 0.1 Grand Prix"));
-            Assert.Equal(Enumerable.Range(1, 6).Select(i => $"{i} | {i} | {(i <= 3 ? "A" : "B")} | {i} | Horse{i} |  |  | Rider{i}  |"),
+            Assert.Equal(Enumerable.Range(1, 7).Select(i => $"{i} | {i} | {(i <= 3 ? "A" : i <= 6 ? "B" : "C")} | {i} | Horse{i} |  |  | Rider{i}  |"),
                 rows.Select(r => r.Substring(0, r.IndexOf("Rider") + 9)));
 
             var team = new TeamResultlistReport(null, null);
             team.Refresh += (s, e) => ((TeamResultlistReport)s).Class = klasse;
-            var text = Exported(team, "Team resultlist_ 0.1 Grand Prix".Replace("_", Path.GetInvalidFileNameChars().Contains(':') ? "_" : ":"));
+            var text = Exported(team, Path.GetInvalidFileNameChars().Contains(':') ? "Team resultlist_ 0.1 Grand Prix" : "Team resultlist: 0.1 Grand Prix");
             var lines = text.Split('\n').SkipWhile(l => l != "Items").Skip(1).ToArray();
             // Team A (0 + 0 faults, 131.23 s) before B (0 + 4), each followed by its members.
             Assert.StartsWith(" | 1 | Classified | 0 | 131.23 |", lines[0]);
@@ -111,12 +112,13 @@ namespace ShowJumping.Timing.Tests.Reports
             var app = (App)System.Windows.Application.Current;
             var report = new ResultlistReport(null, null);
             report.Refresh += (s, e) => ((ResultlistReport)s).Class = klasse;
+            // The preview offers exports (runs as an export), unless the program runs with demo data.
             foreach (var type in new[] { OutputTypes.Preview, OutputTypes.Print, OutputTypes.Designer })
             {
                 report.Process(type);
                 var ll = report.LL;
                 Assert.Equal(type == OutputTypes.Designer ? 1 : 0, ll.DesignRuns);
-                Assert.Equal(type == OutputTypes.Designer ? 0 : 1, ll.PrintRuns.Count);
+                Assert.Equal(type == OutputTypes.Designer ? new string[0] : new[] { "Export" }, ll.PrintRuns.Select(m => m.ToString()));
                 Assert.Null(ll.ExportedFile);
                 Assert.Equal("New round", ll.Variables["Roundname1"]);
                 Assert.Equal(1, ll.Variables["Roundcount"]);
@@ -124,12 +126,32 @@ namespace ShowJumping.Timing.Tests.Reports
                 Assert.Equal(6, ll.Tables().Single(t => t.Key == "Resultlist").Value.Count);
                 Assert.True(ll.IsDisposed);
             }
-            // The preview offers exports, unless the program runs with demo data.
-            report.Process(OutputTypes.Preview);
-            Assert.Equal("Export", report.LL.PrintRuns.Single().ToString());
             app.StartWithDemoData = true;
             report.Process(OutputTypes.Preview);
             Assert.Equal("Preview", report.LL.PrintRuns.Single().ToString());
+        }
+
+        [Fact]
+        public void ARoundToComeLeavesItsSlotEmptyAndSlotsPastTheLastRoundStayEmpty()
+        {
+            var klasse = NewClass(RankedClass().Tournament, ClassTypes.TwoRounds, Tables.TableA, Tables.TableA);
+            var first = Enumerable.Range(1, 2).Select(bib => Enter(klasse.Rounds[0], bib)).ToArray();
+            var second = first.Select(f => EnterAgain(klasse.Rounds[1], f)).ToArray();
+            klasse.Initialize();
+            Ride(first[0], 60, 4); Ride(first[1], 61); Ride(second[1], 55.5);
+            var report = new ResultlistReport(null, null);
+            report.Refresh += (s, e) => ((ResultlistReport)s).Class = klasse;
+            report.Process(OutputTypes.Preview);
+
+            var items = ((DataProviderCollection)report.LL.DataSource).Single().Items.Cast<object>();
+            object Get(object item, string name) => item.GetType().GetProperty(name).GetValue(item);
+            var rider1 = items.Single(i => (int)Get(i, "Bib") == 1);
+            Assert.Equal(new object[] { true, "4.00", "60.00", "Classified" },
+                new[] { "Round1Completed", "Round1PointsOrFaults", "Round1Runtime", "Round1State" }.Select(n => Get(rider1, n)));
+            Assert.Equal(new object[] { false, "", "", "" },
+                new[] { "Round2Completed", "Round2PointsOrFaults", "Round2Runtime", "Round2State" }.Select(n => Get(rider1, n)));
+            Assert.Equal("55.50", Get(items.Single(i => (int)Get(i, "Bib") == 2), "Round2Runtime"));
+            Assert.All(items, i => Assert.Equal(new object[] { false, "" }, new[] { Get(i, "Round3Completed"), Get(i, "Round5Runtime") }));
         }
 
         [Fact]
