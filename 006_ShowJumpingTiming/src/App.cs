@@ -389,6 +389,91 @@ namespace ShowJumping.Timing
 			}
 		}
 
+		private Logic.ShowJumpingLicenceProvider licenceProvider;
+
+		private ShowjumpingLicenceProvider usbLicenceProvider;
+
+		/// <summary>
+		/// The running program; the device classes reach its settings and log through it.
+		/// </summary>
+		public static App Instance => Current as App;
+
+		/// <summary>
+		/// The external exchange, as the main window's status bar names it.
+		/// </summary>
+		internal ExternalExchange Exchange => ExternalExchange;
+
+		/// <summary>
+		/// The keyboard bindings (CommandBindings), under the names the windows read them by.
+		/// </summary>
+		internal CommandBindings Bindings => CommandBindings;
+
+		internal CommandBindings KeyboardSettings => CommandBindings;
+
+		internal KeyboardCommandSupervisor KeyboardCommandSupervisor { get; private set; }
+
+		/// <summary>
+		/// No licence: set by the licence providers, true until one of their checks passes. Exports
+		/// scramble, the videowall and Infosystem shuffle names, and report exports are disabled.
+		/// </summary>
+		internal bool al = true;
+
+		public bool IsDemo => al;
+
+		internal bool ShuffleTextes => al;
+
+		internal bool StartWithDemoData => al;
+
+		/// <summary>
+		/// The USB key assignments (DALDEMEX edition), loaded when the main window opens.
+		/// </summary>
+		internal NormTafeln normTafeln;
+
+		internal Skd Skd;
+
+		/// <summary>
+		/// Starts the licence check once the main window is shown (the providers colour its licence
+		/// menu): the USB dongle in the DALDEMEX edition, the computer's fingerprint otherwise.
+		/// </summary>
+		internal void StartServices()
+		{
+			if (Settings.IsDaldemexVersion) {
+				usbLicenceProvider = new ShowjumpingLicenceProvider(DaldemexUsbVendorId, ShowjumpingUsbProductId);
+				usbLicenceProvider.CheckLicences();
+			}
+			else {
+				licenceProvider = new Logic.ShowJumpingLicenceProvider();
+				licenceProvider.SetLicence();
+			}
+		}
+
+		/// <summary>
+		/// The open-competition job of the File menu, for the keyboard command.
+		/// </summary>
+		internal void OpenDatabase()
+		{
+			(MainWindow as MainWindow).LoadMenuItem.RaiseEvent(new RoutedEventArgs(System.Windows.Controls.MenuItem.ClickEvent));
+		}
+
+		/// <summary>
+		/// Loads the open competition again: loading upgrades a file of an older version (after a
+		/// copy "before Upgrade"), while the notice window is shown.
+		/// </summary>
+		internal void UpdateDatabase()
+		{
+			if (Database == null) {
+				return;
+			}
+			Windows.UpdateDatabaseWindow window = new Windows.UpdateDatabaseWindow { Owner = MainWindow };
+			window.Show();
+			try {
+				evdaro.Application.Entity.DatabaseContext.LoadOrCreate<ShowJumping.Timing.Competition.DatabaseContext>(Database.Filename);
+			}
+			finally {
+				window.Close();
+			}
+		}
+
 		internal void ShowSplashScreenAtLeast()
 		{
 			System.TimeSpan remaining = MinimumSplashTime - splashStopwatch.Elapsed;
@@ -472,6 +557,7 @@ namespace ShowJumping.Timing
 			TvExchange = new TvExchange();
 			ExternalExchange = new ExternalExchange();
 			CommandBindings = new CommandBindings(Path.Combine(Path.GetDirectoryName(Settings.SettingsFilename), "CommandBindings.xml"));
+			KeyboardCommandSupervisor = new KeyboardCommandSupervisor(CommandBindings);
 
 			InitializeHelp();
 		}
@@ -529,7 +615,7 @@ namespace ShowJumping.Timing
 			}
 			_contentLoaded = true;
 			StartupUri = new Uri("Windows/MainWindow.xaml", UriKind.Relative);
-			Uri resourceLocator = new Uri("/Ride-Timing;component/app.xaml", UriKind.Relative);
+			Uri resourceLocator = new Uri("/ShowJumping.Timing;component/app.xaml", UriKind.Relative);
 			System.Windows.Application.LoadComponent(this, resourceLocator);
 		}
 

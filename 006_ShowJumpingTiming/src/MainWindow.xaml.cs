@@ -50,7 +50,7 @@ namespace ShowJumping.Timing {
 			settingsApp = Application.Current as App;
 			DataContext = settingsApp;
 
-			Icon = new BitmapImage(new Uri("ApplicationLogo" + (settingsApp.Settings.IsDaldemexVersion ? "Daldemex" : "") + ".ico", UriKind.Absolute));
+			Icon = new BitmapImage(new Uri("pack://application:,,,/ApplicationLogo" + (settingsApp.Settings.IsDaldemexVersion ? "Daldemex" : "") + ".ico", UriKind.Absolute));
 			Title = Localization.GetText(settingsApp.Settings.IsDaldemexVersion ? "ShowJumpingTimingDaldemex#AmpersandTitle" : "ShowJumpingTiming#AmpersandTitle");
 
 			settingsApp.DockingManager = DockingManager;
@@ -79,7 +79,7 @@ namespace ShowJumping.Timing {
 			new evdaro.Settings.WindowPosition(settingsApp.Settings.WindowPosition, this);
 
 			DaldemexLicenseMenuItem.Visibility = settingsApp.Settings.IsDaldemexVersion ? Visibility.Visible : Visibility.Collapsed;
-			ReitergebnisseAtLicenseMenuItem.Visibility = !settingsApp.Settings.IsDaldemexVersion ? Visibility.Visible : Visibility.Collapsed;
+			CyreniaAtLicenseMenuItem.Visibility = !settingsApp.Settings.IsDaldemexVersion ? Visibility.Visible : Visibility.Collapsed;
 
 			ActDisplayControl.Visibility = settingsApp.Settings.IsDaldemexVersion ? Visibility.Collapsed : Visibility.Visible;
 			RideControl.Visibility = settingsApp.Settings.IsDaldemexVersion ? Visibility.Collapsed : Visibility.Visible;
@@ -127,7 +127,7 @@ namespace ShowJumping.Timing {
 				LoadingView.DatabaseFilename = settingsApp.Settings.LastLoadedCompetition;
 				DockingManager.Show(DockingManager.Layouts.Loading);
 			} else {
-				DockingManager.Show(DockingManager.Layouts.Default);
+				DockingManager.Show(DockingManager.Layouts.MainMenu);
 				settingsApp.Timing.Initialize();
 			}
 
@@ -169,7 +169,7 @@ namespace ShowJumping.Timing {
 		private void Window_Window_KeyDown(object sender, KeyEventArgs e) {
 			var timingWindow = settingsApp.DockingManager.TimingWindow;
 			if (timingWindow != null) {
-				timingWindow.MainWindow_OnPreviewKeyDown(e);
+				timingWindow.OnKeyDown(e);
 			}
 		}
 
@@ -208,7 +208,7 @@ namespace ShowJumping.Timing {
 		}
 
 		private void ClassesMenuItem_Click(object sender, RoutedEventArgs e) {
-			DockingManager.Show(DockingManager.Layouts.Competition);
+			DockingManager.Show(DockingManager.Layouts.Classes);
 		}
 
 		private void NewMenuItem_Click(object sender, RoutedEventArgs e) {
@@ -220,7 +220,7 @@ namespace ShowJumping.Timing {
 				return;
 			}
 
-			DockingManager.Show(DockingManager.Layouts.Default);
+			DockingManager.Show(DockingManager.Layouts.MainMenu);
 
 			try {
 				DatabaseContext.LoadOrCreate<Competition.DatabaseContext>(saveDialog.FileName, true, null, true);
@@ -265,7 +265,7 @@ namespace ShowJumping.Timing {
 				return;
 			}
 
-			DockingManager.Show(DockingManager.Layouts.Default);
+			DockingManager.Show(DockingManager.Layouts.MainMenu);
 
 			DatabaseContext.LoadOrCreate<Competition.DatabaseContext>(loadDialog.FileName, true, null, true);
 			settingsApp.Settings.LastLoadedCompetition = loadDialog.FileName;
@@ -360,7 +360,7 @@ namespace ShowJumping.Timing {
 		}
 
 		private void ResetWindowLayout_Click(object sender, RoutedEventArgs e) {
-			DockingManager.Show(DockingManager.Layouts.Default);
+			DockingManager.Show(DockingManager.Layouts.MainMenu);
 			File.Copy(System.IO.Path.Combine(settingsApp.DocumentsPath, "DefaultLayout.xml"), System.IO.Path.Combine(settingsApp.DocumentsPath, "Layout.xml"), true);
 		}
 

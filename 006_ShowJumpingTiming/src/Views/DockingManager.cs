@@ -7,7 +7,6 @@ using AvalonDock;
 using System.Windows;
 using System.Windows.Controls;
 using evdaro.Logging;
-using AvalonDock.Layout;
 using evdaro.Competition;
 using System.Xml.Serialization;
 using System.Windows.Markup;

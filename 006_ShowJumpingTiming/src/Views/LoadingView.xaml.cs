@@ -66,7 +66,7 @@ namespace ShowJumping.Timing.Views
                 ap.Settings.LastLoadedCompetition = "";
             }
             // Layout and timing reset run whether or not loading succeeded.
-            ap.DockingManager.Show(DockingManager.Layouts.RoundCompetitors);
+            ap.DockingManager.Show(DockingManager.Layouts.Timing);
 
             ap.Timing.ResetToIdle();
 
