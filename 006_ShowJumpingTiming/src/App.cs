@@ -394,6 +394,15 @@ namespace ShowJumping.Timing
 		private ShowjumpingLicenceProvider usbLicenceProvider;
 
 		/// <summary>
+		/// The dongle provider reads the key assignments (SJTUSBDongles.txt, which the licence menu
+		/// downloads) with the product key the main window reads Normtab.xml with; the vendor id is
+		/// only kept by the provider.
+		/// </summary>
+		private const string ShowjumpingUsbProductId = "GPPW37G5VGTDPTAK2EYY";
+
+		private const string DaldemexUsbVendorId = "Daldemex";
+
+		/// <summary>
 		/// The running program; the device classes reach its settings and log through it.
 		/// </summary>
 		public static App Instance => Current as App;

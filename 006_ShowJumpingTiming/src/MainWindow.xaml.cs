@@ -1,3 +1,4 @@
+using Localization = ShowJumping.Exchange.Localization.Localization;
 using evdaro.Application.Entity;
 using evdaro.Assorted;
 using evdaro.Communication;
@@ -85,11 +86,11 @@ namespace ShowJumping.Timing {
 			RideControl.Visibility = settingsApp.Settings.IsDaldemexVersion ? Visibility.Collapsed : Visibility.Visible;
 
 			DebugMenuIterm.Visibility = Debugger.IsAttached ? Visibility.Visible : Visibility.Collapsed;
-			ImportLegacyMenuItem.Visibility = settingsApp.Settings.Database.ConnectionType == DatabaseContextConnectionType.SQLite ? Visibility.Visible : Visibility.Collapsed;
+			ImportLegacyMenuItem.Visibility = settingsApp.Settings.Database.ConnectionType == DatabaseContext.DatabaseConnectionTypes.SQLiteLocalFile ? Visibility.Visible : Visibility.Collapsed;
 			ImportLegacySeparator.Visibility = ImportLegacyMenuItem.Visibility;
 
-			RidersMenuItem.Header = settingsApp.Settings.SportsType == SportsType.Showjumping ? Strings.Riders : Strings.DogGuide;
-			HorsesMenuItem.Header = settingsApp.Settings.SportsType == SportsType.Showjumping ? Strings.Horses : Strings.Dog;
+			RidersMenuItem.Header = settingsApp.Settings.SportsType == SportsTypes.ShowJumping ? Strings.Riders : Strings.DogGuide;
+			HorsesMenuItem.Header = settingsApp.Settings.SportsType == SportsTypes.ShowJumping ? Strings.Horses : Strings.Dog;
 
 			try {
 				SoftwareUpdateServiceSettings updateSettings = settingsApp.Settings.IsDaldemexVersion ? SoftwareUpdateServiceSettings.ForDaldemex("SJV") : SoftwareUpdateServiceSettings.ForEvdaroAppService("SJT");
@@ -276,7 +277,7 @@ namespace ShowJumping.Timing {
 		}
 
 		private void TimingControl_MouseDown(object sender, MouseButtonEventArgs e) {
-			settingsApp.Timing.TimingPort.ShowWindow("Timing");
+			new CommunicationWindow(new[] { settingsApp.Timing.TimingPort }, "Timing").ShowDialog();
 		}
 
 		private void EnableStartFinishCheckBox_MouseDown(object sender, MouseButtonEventArgs e) {
@@ -377,7 +378,7 @@ namespace ShowJumping.Timing {
 
 			settingsApp.Settings.InfosystemMessage = result;
 
-			settingsApp.InfosystemExchange.WriteCommandToCLock(settingsApp.Database.SelectedTournament.SelectedClass);
+			settingsApp.InfosystemExchange.ClassChanged(settingsApp.Database.SelectedTournament.SelectedClass);
 		}
 
 		private void ImportLegacyMenuItem_Click(object sender, RoutedEventArgs e) {

@@ -28,7 +28,7 @@ namespace ShowJumping.Timing.ValueConverters
                 return System.Windows.Visibility.Collapsed;
 
             // Ergebnis zurückgeben
-            return round.Class.Settings.Type == ClassType.Knockout ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+            return round.Class.Settings.Type == ClassTypes.Knockout ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
 
         }
 

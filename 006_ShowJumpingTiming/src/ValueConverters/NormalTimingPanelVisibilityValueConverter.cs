@@ -28,7 +28,7 @@ namespace ShowJumping.Timing.ValueConverters
                 return System.Windows.Visibility.Collapsed;
 
             // Ergebnis zurückgeben
-            return round.Class.Settings.Type == ClassType.Knockout ? System.Windows.Visibility.Collapsed : System.Windows.Visibility.Visible;
+            return round.Class.Settings.Type == ClassTypes.Knockout ? System.Windows.Visibility.Collapsed : System.Windows.Visibility.Visible;
 
         }
 

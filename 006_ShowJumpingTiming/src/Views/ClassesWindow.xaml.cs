@@ -1,3 +1,5 @@
+using Strings = ShowJumping.Exchange.Localization.Strings;
+using Localization = ShowJumping.Exchange.Localization.Localization;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -456,7 +458,7 @@ namespace ShowJumping.Timing.Views
 			for (int i = 0; i < number; i++)
 			{
 				int team = 0;
-				if (round.Class.Settings.Type == TournamentType.OneDay_TwoPhasenNationsCup)
+				if (round.Class.Settings.Type == ClassTypes.Team)
 					AddStartlistEntry(round, (i / 2) + 1);
 				else
 					AddStartlistEntry(round, team);
@@ -483,9 +485,9 @@ namespace ShowJumping.Timing.Views
 			competitor.StartPosition = round.OriginalStartlist.Count + 1;
 			competitor.Bib = competitor.StartPosition;
 			competitor.Group = team;
-			competitor.Rider = new Rider() { Lastname = $"{(ap.Settings.SportsType == SportsType.Jumping ? Strings.Rider : Strings.DogGuide)} {competitor.Bib}" };
+			competitor.Rider = new Rider() { Lastname = $"{(ap.Settings.SportsType == SportsTypes.ShowJumping ? Strings.Rider : Strings.DogGuide)} {competitor.Bib}" };
 			ap.Database.Riders.Add(competitor.Rider);
-			competitor.Horse = new Horse() { Name = $"{(ap.Settings.SportsType == SportsType.Jumping ? Strings.Horse : Strings.Dog)} {competitor.Bib}" };
+			competitor.Horse = new Horse() { Name = $"{(ap.Settings.SportsType == SportsTypes.ShowJumping ? Strings.Horse : Strings.Dog)} {competitor.Bib}" };
 			ap.Database.Horses.Add(competitor.Horse);
 			round.OriginalStartlist.Add(competitor);
 		}

@@ -84,7 +84,7 @@ namespace ShowJumping.Timing.Views
                 var tw = ap.DockingManager.TimingWindow;
                 if (tw != null)
                     tw.OnTimestampReceived(ts, true, false);
-                Clipboard.SetText(ts.Time.ToString(Precision.Millisecond, false, RoundingMode.Down));
+                Clipboard.SetText(ts.Time.ToString(Precision.p1_1000, false, RoundingMode.RoundDown));
             }
 
         }

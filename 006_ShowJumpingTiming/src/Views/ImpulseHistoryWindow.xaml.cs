@@ -79,7 +79,7 @@ namespace ShowJumping.Timing.Views
                     tw.OnTimestampReceived(ts, true, false);
                 // The clipboard gets the time rounded down to milliseconds, so 12.3456 s is copied
                 // as 12.345.
-                Clipboard.SetText(ts.Time.ToString(Precision.Millisecond, false, RoundingMode.Down));
+                Clipboard.SetText(ts.Time.ToString(Precision.p1_1000, false, RoundingMode.RoundDown));
             }
 
         }

@@ -121,7 +121,7 @@ namespace ShowJumping.Timing.Views
                     }
 
                     // Zeitsignal in die Zwischenablage kopieren
-                    Clipboard.SetText(timestamp.Time.ToString(evdaro.Competition.Precision.TenthOfASecond, true, evdaro.Competition.RoundingMode.CompetitionTime));
+                    Clipboard.SetText(timestamp.Time.ToString(evdaro.Competition.Precision.p1_10, true, evdaro.Competition.RoundingMode.Trim));
 
                 }
 

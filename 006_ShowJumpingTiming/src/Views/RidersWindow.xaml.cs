@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using ShowJumping.Timing.Competition;
-using ShowJumping.Timing.Settings;
 
 namespace ShowJumping.Timing.Views
 {
@@ -36,7 +35,7 @@ namespace ShowJumping.Timing.Views
             // The grid binds to this tournament's Riders through the DataContext set below.
             ds = app.Database.SelectedTournament;
 
-            Title = app.Settings.SportsType == SportsType.ShowJumping
+            Title = app.Settings.SportsType == SportsTypes.ShowJumping
                 ? Exchange.Localization.Strings.Riders
                 : Exchange.Localization.Strings.DogGuide;
 

@@ -1,4 +1,6 @@
+using Localization = ShowJumping.Exchange.Localization.Localization;
 using evdaro.Application;
+using evdaro.Communication.Timing;
 using evdaro.Competition;
 using evdaro.Wpf;
 using ShowJumping.Timing.Communication;
@@ -166,7 +168,7 @@ namespace ShowJumping.Timing.Views
 				// CountdownStart still zero. Reloading a rider whose countdown already ran never
 				// restarts it.
 				bool activateCountdown =
-					startOnStage && this.IsLoaded && currentCompetitor.CountdownStart.Value == 0 && currentCompetitor.Status == RoundCompetitorStatus.Started;
+					startOnStage && this.IsLoaded && currentCompetitor.CountdownStart.Value == 0 && currentCompetitor.Status == RoundCompetitorStatus.NotStarted;
 
 				if (activateCountdown)
 				{
@@ -188,16 +190,16 @@ namespace ShowJumping.Timing.Views
 				currentCompetitor == null || currentCompetitor.Round.NextRound == null ? Visibility.Collapsed : Visibility.Visible;
 
 			ReleaseTableCResultButton.Visibility =
-			currentCompetitor != null && currentCompetitor.Round.Settings.Table == TableTypes.C ? Visibility.Visible : Visibility.Collapsed ;
+			currentCompetitor != null && currentCompetitor.Round.Settings.Table == Tables.TableC ? Visibility.Visible : Visibility.Collapsed ;
 
-			NextPhaseButton.Visibility = currentCompetitor != null && currentCompetitor.Round.Class.Settings.Type == ClassTypes.Speed && currentCompetitor.Round.RoundIndex == 0 && currentCompetitor.Round.NextRound != null ? Visibility.Visible : Visibility.Collapsed;
+			NextPhaseButton.Visibility = currentCompetitor != null && currentCompetitor.Round.Class.Settings.Type == ClassTypes.TwoPhase && currentCompetitor.Round.RoundIndex == 0 && currentCompetitor.Round.NextRound != null ? Visibility.Visible : Visibility.Collapsed;
 
 			NextAmericanStyleJumpOffButton.Visibility =
 				currentCompetitor != null && currentCompetitor.Round.NextRound != null && currentCompetitor.Round.NextRound.Settings.IsAmericanStyleJumpOff == true 
 				&& currentCompetitor.Round.Class.Tournament.Settings.AutomaticallyGoToAmericanJumpOff == false ? Visibility.Visible : Visibility.Collapsed;
 
 			OnlyPreviousRoundCountsButton.Visibility = currentCompetitor != null && currentCompetitor.Round.PreviousRound != null && 
-				(currentCompetitor.Round.Class.Settings.Type == ClassTypes.Speed || currentCompetitor.Round.Settings.IsAmericanStyleJumpOff == true) 
+				(currentCompetitor.Round.Class.Settings.Type == ClassTypes.TwoPhase || currentCompetitor.Round.Settings.IsAmericanStyleJumpOff == true) 
 				? Visibility.Visible : Visibility.Collapsed;
 
 			#endregion
@@ -255,7 +257,7 @@ namespace ShowJumping.Timing.Views
 			if (SendsCurrentRiderToInfosystem == false || rc == null || ds.SelectedClass == null)
 				return;
 
-			ap.InfosystemExchange.SendCurrentRider(rc, ds.PreviousSelectedCompetitor);
+			ap.InfosystemExchange.CurrentRiderChanged(rc);
 		}
 
 		public bool SendsCurrentRiderToInfosystem
@@ -278,7 +280,7 @@ namespace ShowJumping.Timing.Views
 
 			// The countdown phases always show whole seconds. Other phases use the class
 			// precision.
-			Precision timePrecision = (phase == Phases.CountdownPause || phase == Phases.CountdownStart) ? Precision.PrecisionSeconds : ap.Database.SelectedTournament.SelectedClass.Settings.TimePrecision;
+			Precision timePrecision = (phase == Phases.CountdownPaused || phase == Phases.Countdown) ? Precision.p1_1 : ap.Database.SelectedTournament.SelectedClass.Settings.TimePrecision;
 
 			Time cd = rc.CurrentCountdown;
 
@@ -298,7 +300,7 @@ namespace ShowJumping.Timing.Views
 			// Auto-elimination needs the option on, a positive time limit and a Started rider.
 			// Setting Eliminated makes the Started check fail on later ticks, so the printer line
 			// is written only once.
-			if (rc.Status == RoundCompetitorStatus.Started && rc.Round.Settings.AutoEliminateOnTimeLimitViolation && rc.Round.Settings.TimeLimit.Value > 0 && rc.CurrentNetRuntime.Value > rc.Round.Settings.TimeLimit.Value)
+			if (rc.Status == RoundCompetitorStatus.NotStarted && rc.Round.Settings.AutoEliminateOnTimeLimitViolation && rc.Round.Settings.TimeLimit.Value > 0 && rc.CurrentNetRuntime.Value > rc.Round.Settings.TimeLimit.Value)
 			{
 				ap.Printer.PrintLine(rc.Bib, StringsProcessed.AutomaticallyStopRiderByTimeLimit);
 				rc.Status = RoundCompetitorStatus.Eliminated;
@@ -311,7 +313,7 @@ namespace ShowJumping.Timing.Views
 				// The course time shows whole seconds while running or paused, and class precision
 				// only once stopped. For example, 63.4 s shows as 63 while running and 63.42 when
 				// finished, with hundredths precision.
-				timePrecision = phase == Phases.Start || phase == Phases.Pause ? Precision.PrecisionSeconds : ap.Database.SelectedTournament.SelectedClass.Settings.TimePrecision;
+				timePrecision = phase == Phases.Started || phase == Phases.Paused ? Precision.p1_1 : ap.Database.SelectedTournament.SelectedClass.Settings.TimePrecision;
 				CourseRuntimeTextBox.Text = runtime.ToSecondsString(timePrecision);
 			}
 			else
@@ -330,17 +332,17 @@ namespace ShowJumping.Timing.Views
 				int countdownSeconds = (int)cd.TotalSeconds;
 
 				// Zero is excluded, so no warning sounds when the countdown expires.
-				if (phase == Phases.CountdownStart && countdownSeconds > 0 && countdownSeconds <= ap.Settings.CountdownWarningSeconds && countdownSeconds != lastCountdownSeconds)
+				if (phase == Phases.Countdown && countdownSeconds > 0 && countdownSeconds <= ap.Settings.CountdownWarningSeconds && countdownSeconds != lastCountdownSeconds)
 				{
 					lastCountdownSeconds = countdownSeconds;
 					countdownWarningSound.Play();
 				}
 			}
 
-			if (rc.CurrentPhase == Phases.Start)
+			if (rc.CurrentPhase == Phases.Started)
 			{
 				var ct = rc.CurrentRuntime;
-				if (rc.Status == RoundCompetitorStatus.Started)
+				if (rc.Status == RoundCompetitorStatus.NotStarted)
 				{
 
 					PlaySound(idealTimeWarningSound, ct, rc, rc.Round.Settings.IdealTime, ap.Settings.IdealTimeWarningSeconds);
@@ -585,7 +587,7 @@ namespace ShowJumping.Timing.Views
 			if (rc.Finish.Value > 0)
 			{
 				rc.Finish = Time.Zero;
-				rc.Status = RoundCompetitorStatus.Started;
+				rc.Status = RoundCompetitorStatus.NotStarted;
 				return;
 			}
 
@@ -620,7 +622,7 @@ namespace ShowJumping.Timing.Views
 					
 			// The amount comes from the round default, with the sign flipped for negative. Holding
 			// left Shift on the button subtracts.
-			rc.TimeCorrection += new Time((positive ? 1 : -1) * rc.Round.Settings.DefaultTimeCorrection.Value, Precision.PrecisionTenths);
+			rc.TimeCorrection += new Time((positive ? 1 : -1) * rc.Round.Settings.DefaultTimeCorrection.Value, Precision.p1_10);
 		}
 
 		internal void OnReleaseSection()
@@ -632,8 +634,8 @@ namespace ShowJumping.Timing.Views
 
 			rc.IsTableCTotalReleased = true;
 
-			if (rc.Status == RoundCompetitorStatus.Started)
-				rc.Status = RoundCompetitorStatus.Finished;
+			if (rc.Status == RoundCompetitorStatus.NotStarted)
+				rc.Status = RoundCompetitorStatus.Classified;
 		}
 
 		private void RestoreDisplay_Click(object sender, RoutedEventArgs e)
@@ -763,19 +765,19 @@ namespace ShowJumping.Timing.Views
 			// made, and Ready and Finish do nothing.
 			switch (rt.CurrentPhase)
 			{
-				case Phases.CountdownStart:
+				case Phases.Countdown:
 					var ct1 = new Timestamp { Channel = ap.Settings.ChannelPause, Source = TimestampSources.System, Time = Clock.CurrentTime };
 					AssignCountdownPause(ct1, rt);
 					break;
-				case Phases.CountdownPause:
+				case Phases.CountdownPaused:
 					var ct2 = new Timestamp { Channel = ap.Settings.ChannelResume, Source = TimestampSources.System, Time = Clock.CurrentTime };
 					AssignCountdownResume(ct2, rt);
 					break;
-				case Phases.Start:
+				case Phases.Started:
 					var ct3 = new Timestamp { Channel = ap.Settings.ChannelPause, Source = TimestampSources.System, Time = Clock.CurrentTime };
 					AssignPause(ct3, rt, false);
 					break;
-				case Phases.Pause:
+				case Phases.Paused:
 					var ct4 = new Timestamp { Channel = ap.Settings.ChannelResume, Source = TimestampSources.System, Time = Clock.CurrentTime };
 					AssignResume(ct4, rt);
 					break;
@@ -857,15 +859,15 @@ namespace ShowJumping.Timing.Views
 			{
 				switch (rc.CurrentPhase)
 				{
-					case Phases.CountdownStart:
+					case Phases.Countdown:
 						matched = true;
 						ClearCountdownStart(ct, rc);
 						break;
-					case Phases.Start:
+					case Phases.Started:
 						matched = true;
 						ClearStart(ct, rc);
 						break;
-					case Phases.Finish:
+					case Phases.Finished:
 						matched = true;
 						ClearFinish(ct, rc);
 						break;
@@ -877,10 +879,10 @@ namespace ShowJumping.Timing.Views
 
 				switch (phase)
 				{
-					case Phases.Ready:
+					case Phases.BeforeCountdown:
 
 						// With the manual device, the "Runtime" channel also starts the countdown.
-						if (ct.Channel == ap.Settings.ChannelCountdownStart || (ap.Settings.Timing.Device == Timing.Devices.Manual && ct.Channel == "Runtime"))
+						if (ct.Channel == ap.Settings.ChannelCountdownStart || (ap.Settings.Timing.Device == evdaro.Communication.Timing.Devices.Manual && ct.Channel == "Runtime"))
 						{
 							matched = true;
 							AssignCountdownStart(ct, rc);
@@ -893,7 +895,7 @@ namespace ShowJumping.Timing.Views
 						}
 
 						break;
-					case Phases.CountdownStart:
+					case Phases.Countdown:
 						if (ct.Channel == ap.Settings.ChannelCountdownStart && allowSpecialRoundMatches)
 						{
 							matched = true;
@@ -911,7 +913,7 @@ namespace ShowJumping.Timing.Views
 						}
 
 						break;
-					case Phases.CountdownPause:
+					case Phases.CountdownPaused:
 						if (ct.Channel == ap.Settings.ChannelResume)
 						{
 							matched = true;
@@ -919,7 +921,7 @@ namespace ShowJumping.Timing.Views
 						}
 
 						break;
-					case Phases.Start:
+					case Phases.Started:
 
 						if (ct.Channel == ap.Settings.ChannelPause)
 						{
@@ -943,14 +945,14 @@ namespace ShowJumping.Timing.Views
 						}
 
 						break;
-					case Phases.Pause:
+					case Phases.Paused:
 						if (ct.Channel == ap.Settings.ChannelResume)
 						{
 							matched = true;
 							AssignResume(ct, rc);
 						}
 						break;
-					case Phases.Finish:
+					case Phases.Finished:
 						// Impulses during Finish are not matched. The timestamp is still stored
 						// and printed below, and logged as invalid if its type stayed None.
 						break;
@@ -1346,7 +1348,7 @@ namespace ShowJumping.Timing.Views
 			rc.Start = new Time();
 			rc.PauseResume.Clear();
 			rc.Finish = new Time(d, false);
-			rc.Status = RoundCompetitorStatus.Finished;
+			rc.Status = RoundCompetitorStatus.Classified;
 		}
 
 		private void AddDisqualifyFaultsPenaltyButton_Click(object sender, RoutedEventArgs e)
@@ -1391,12 +1393,12 @@ namespace ShowJumping.Timing.Views
 
 				switch (phase)
 				{
-					case Phases.CountdownStart:
-						if (phase == Phases.CountdownStart)
+					case Phases.Countdown:
+						if (phase == Phases.Countdown)
 							AssignStart(cmt, rc, false);
 						break;
-					case Phases.Start:
-						if (phase == Phases.Start)
+					case Phases.Started:
+						if (phase == Phases.Started)
 							AssignFinish(cmt, rc, false);
 						break;
 				}

@@ -154,7 +154,7 @@ namespace ShowJumping.Timing.Views
             FaultsTextBlock.Text = AppInst.DaldemexDisplay.FaultsRuntimeString;
             OldRankRuntimeTextBlock.Text = AppInst.OldDaldemexDisplay.RankRuntimeString;
             OldBibFaultsTextBlock.Text = AppInst.OldDaldemexDisplay.BibFaultsString;
-            AppInst.ActDisplay.UpdateLines();
+            AppInst.ActDisplay.TrimAndClean();
             for (int i = 0; i < AppInst.ActDisplay.LinesToSend.Length; i++)
             {
                 (((ActDisplayPanel.Children[i] as Panel).Children[0]) as TextBlock).Text = AppInst.ActDisplay.LinesToSend[i];
@@ -214,7 +214,7 @@ namespace ShowJumping.Timing.Views
             AppInst.Settings.DisplayMode = ShowJumping.Timing.Communication.DaldemexDisplay.DisplayModes.Clear;
             TimingTeamWindow timingTeamWindow = TimingTeamWindow.Instance;
             // Every mode change closes TimingTeamWindow if it is open.
-            if (!(timingTeamWindow == null)) timingTeamWindow.closert();
+            if (!(timingTeamWindow == null)) timingTeamWindow.CloseWindow();
             AppInst.Videowall.UnloadAllWindows();
         }
 
@@ -222,7 +222,7 @@ namespace ShowJumping.Timing.Views
         {
             AppInst.Settings.DisplayMode = ShowJumping.Timing.Communication.DaldemexDisplay.DisplayModes.Clock;
             TimingTeamWindow timingTeamWindow = TimingTeamWindow.Instance;
-            if (!(timingTeamWindow == null)) timingTeamWindow.closert();
+            if (!(timingTeamWindow == null)) timingTeamWindow.CloseWindow();
             AppInst.Videowall.LoadAndShowLayout(AppInst.Settings.VideowallClockLayout);
         }
 
@@ -230,7 +230,7 @@ namespace ShowJumping.Timing.Views
         {
             AppInst.Settings.DisplayMode = ShowJumping.Timing.Communication.DaldemexDisplay.DisplayModes.Live;
             TimingTeamWindow timingTeamWindow = TimingTeamWindow.Instance;
-            if (!(timingTeamWindow == null)) timingTeamWindow.closert();
+            if (!(timingTeamWindow == null)) timingTeamWindow.CloseWindow();
             AppInst.Videowall.ShowLive();
         }
 
@@ -251,7 +251,7 @@ namespace ShowJumping.Timing.Views
         {
             AppInst.Settings.DisplayMode = ShowJumping.Timing.Communication.DaldemexDisplay.DisplayModes.Freetext;
             TimingTeamWindow timingTeamWindow = TimingTeamWindow.Instance;
-            if (!(timingTeamWindow == null)) timingTeamWindow.closert();
+            if (!(timingTeamWindow == null)) timingTeamWindow.CloseWindow();
             FreetextAll();
         }
 
@@ -320,37 +320,37 @@ namespace ShowJumping.Timing.Views
         private void StartlistRadioButton_Checked(object sender, RoutedEventArgs e)
         {
             // List modes start again from the first page each time they are chosen.
-            AppInst.ActDisplay.PageIndex = 0;
+            AppInst.ActDisplay.listOffset = 0;
             AppInst.Settings.DisplayMode = ShowJumping.Timing.Communication.DaldemexDisplay.DisplayModes.Startlist;
             TimingTeamWindow timingTeamWindow = TimingTeamWindow.Instance;
-            if (!(timingTeamWindow == null)) timingTeamWindow.closert();
+            if (!(timingTeamWindow == null)) timingTeamWindow.CloseWindow();
             AppInst.Videowall.ShowStartlist();
         }
 
         private void ReultlistRadioButton_Checked(object sender, RoutedEventArgs e)
         {
-            AppInst.ActDisplay.PageIndex = 0;
+            AppInst.ActDisplay.listOffset = 0;
             AppInst.Settings.DisplayMode = ShowJumping.Timing.Communication.DaldemexDisplay.DisplayModes.Resultlist;
             TimingTeamWindow timingTeamWindow = TimingTeamWindow.Instance;
-            if (!(timingTeamWindow == null)) timingTeamWindow.closert();
+            if (!(timingTeamWindow == null)) timingTeamWindow.CloseWindow();
             AppInst.Videowall.ShowResultlist();
         }
 
         private void TeamResultlistRadioButton_Checked(object sender, RoutedEventArgs e)
         {
-            AppInst.ActDisplay.PageIndex = 0;
+            AppInst.ActDisplay.listOffset = 0;
             AppInst.Settings.DisplayMode = ShowJumping.Timing.Communication.DaldemexDisplay.DisplayModes.TeamResultlist;
             TimingTeamWindow timingTeamWindow = TimingTeamWindow.Instance;
-            if (!(timingTeamWindow == null)) timingTeamWindow.closert();
+            if (!(timingTeamWindow == null)) timingTeamWindow.CloseWindow();
             AppInst.Videowall.ShowTeamResultlist();
         }
 
         private void PodiumRadioButton_Checked_1(object sender, RoutedEventArgs e)
         {
-            AppInst.ActDisplay.PageIndex = 0;
+            AppInst.ActDisplay.listOffset = 0;
             AppInst.Settings.DisplayMode = ShowJumping.Timing.Communication.DaldemexDisplay.DisplayModes.Podium;
             TimingTeamWindow timingTeamWindow = TimingTeamWindow.Instance;
-            if (!(timingTeamWindow == null)) timingTeamWindow.closert();
+            if (!(timingTeamWindow == null)) timingTeamWindow.CloseWindow();
             AppInst.Videowall.ShowPodium();
         }
     }

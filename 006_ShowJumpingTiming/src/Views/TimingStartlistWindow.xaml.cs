@@ -1,3 +1,4 @@
+using Localization = ShowJumping.Exchange.Localization.Localization;
 using System;
 using System.ComponentModel;
 using System.Windows;
@@ -75,7 +76,7 @@ namespace ShowJumping.Timing.Views
 
 		private void RefreshStartlist()
 		{
-			this.ap.InfosystemExchange.ts(this.ds.SelectedClass);
+			this.ap.InfosystemExchange.ClassChanged(this.ds.SelectedClass);
 		}
 
 		private void ListBox_MouseDoubleClick(object a, MouseButtonEventArgs b)

@@ -81,7 +81,7 @@ namespace ShowJumping.Timing.Views
 			//Update the result list
 			if (c != null) c.Update(true);
 			// Publishing happens even when no class is selected, passing null in that case.
-			this.app.InfosystemExchange.UpdateResultlistTeam(this.tournament.SelectedClass);
+			this.app.InfosystemExchange.ClassChanged(this.tournament.SelectedClass);
 			
 		}
 		#endregion

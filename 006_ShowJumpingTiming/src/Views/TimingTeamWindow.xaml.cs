@@ -1,5 +1,3 @@
-using evdaro.Display.Exchange;
-using evdaro.Timing.Usb;
 using ShowJumping.Timing.Competition;
 using evdaro.Wpf;
 using Screens.Exchange;
@@ -149,6 +147,18 @@ namespace ShowJumping.Timing.Views
             }
         }
         #region Private methods
+        /// <summary>
+        /// A team shown on the videowall is shown again with the updated results.
+        /// </summary>
+        private void Tournament_RoundUpdated(object sender, RoundUpdatedEventArgs e)
+        {
+            if (this.window != null)
+            {
+                this.CloseWindow();
+                this.UpdateResultWindow();
+            }
+        }
+
         /// <summary>
         /// Unloading only happens when a layout was loaded; the field is cleared afterwards either
         /// way.

@@ -48,7 +48,7 @@ namespace ShowJumping.Timing.Views
             new ResultlistReport(null, this.ResultlistReportButton).Refresh += ReportButtonRefresh;
         }
 
-        private void ReportButtonRefresh(object sender, RefreshEventArgs e)
+        private void ReportButtonRefresh(object sender, evdaro.Reports.RefreshEventArgs e)
         {
             // This reads the class from the database's currently selected tournament, not from the
             // cached ds. A report with no class selected is cancelled.
@@ -74,7 +74,7 @@ namespace ShowJumping.Timing.Views
         {
             // Refreshing means reopening the result list of the selected class in the infosystem
             // exchange.
-            this.ap.InfosystemExchange.OpenClassResultlist(this.ds.SelectedClass);
+            this.ap.InfosystemExchange.ClassChanged(this.ds.SelectedClass);
         }
 
         private void ExportTvsButton_Click(object sender, RoutedEventArgs e)
@@ -114,7 +114,7 @@ namespace ShowJumping.Timing.Views
             else
             {
                 MessageBox.Show(
-                    Strings.ExportFinished + Environment.NewLine +
+                    Strings.ExportFinished + System.Environment.NewLine +
                     Strings.DemoModeScrambled,
                     Strings.Finished,
                     MessageBoxButton.OK,
@@ -166,7 +166,7 @@ namespace ShowJumping.Timing.Views
             this.ap.RideExchange.Send(send);
             foreach (Round r in category.Rounds)
             {
-                TimingResultlistWindow.Activate(r);
+                TimingResultlistWindow.SendRoundToRideExchange(r);
             }
         }
 
@@ -223,7 +223,7 @@ namespace ShowJumping.Timing.Views
                 if (this.ap.IsDemo == true)
                 {
                     MessageBox.Show(
-                        Strings.ExportFinished + Environment.NewLine + Environment.NewLine +
+                        Strings.ExportFinished + System.Environment.NewLine + System.Environment.NewLine +
                         Strings.DemoModeScrambled,
                         Strings.Finished,
                         MessageBoxButton.OK,
@@ -242,7 +242,7 @@ namespace ShowJumping.Timing.Views
             {
                 this.ap.Log.Log("EER-1", ex, null, true);
                 MessageBox.Show(
-                    "Error" + Environment.NewLine + ex.Message,
+                    "Error" + System.Environment.NewLine + ex.Message,
                     "EER-1",
                     MessageBoxButton.OK,
                     MessageBoxImage.Error);
@@ -271,7 +271,7 @@ namespace ShowJumping.Timing.Views
                 if (this.ap.IsDemo == true)
                 {
                     MessageBox.Show(
-                        Strings.ExportFinished + Environment.NewLine + Environment.NewLine +
+                        Strings.ExportFinished + System.Environment.NewLine + System.Environment.NewLine +
                         Strings.DemoModeScrambled,
                         Strings.Finished,
                         MessageBoxButton.OK,
@@ -290,7 +290,7 @@ namespace ShowJumping.Timing.Views
             {
                 this.ap.Log.Log("EER-2", ex, null, true);
                 MessageBox.Show(
-                    "Error" + Environment.NewLine + ex.Message,
+                    "Error" + System.Environment.NewLine + ex.Message,
                     "EER-2",
                     MessageBoxButton.OK,
                     MessageBoxImage.Error);
@@ -319,7 +319,7 @@ namespace ShowJumping.Timing.Views
                 if (this.ap.IsDemo == true)
                 {
                     MessageBox.Show(
-                        Strings.ExportFinished + Environment.NewLine +
+                        Strings.ExportFinished + System.Environment.NewLine +
                         Strings.DemoModeScrambled,
                         Strings.Finished,
                         MessageBoxButton.OK,
@@ -338,7 +338,7 @@ namespace ShowJumping.Timing.Views
             {
                 this.ap.Log.Log("OACE-1", ex, null, true);
                 MessageBox.Show(
-                    "Fehler beim Exportieren" + Environment.NewLine + ex.Message,
+                    "Fehler beim Exportieren" + System.Environment.NewLine + ex.Message,
                     "Export",
                     MessageBoxButton.OK,
                     MessageBoxImage.Error);
@@ -367,7 +367,7 @@ namespace ShowJumping.Timing.Views
                 if (this.ap.IsDemo == true)
                 {
                     MessageBox.Show(
-                        Strings.ExportFinished + Environment.NewLine +
+                        Strings.ExportFinished + System.Environment.NewLine +
                         Strings.DemoModeScrambled,
                         Strings.Finished,
                         MessageBoxButton.OK,
@@ -386,7 +386,7 @@ namespace ShowJumping.Timing.Views
             {
                 this.ap.Log.Log("OSF-1", ex, null, true);
                 MessageBox.Show(
-                    "Fehler beim Exportieren" + Environment.NewLine + ex.Message,
+                    "Fehler beim Exportieren" + System.Environment.NewLine + ex.Message,
                     "Export",
                     MessageBoxButton.OK,
                     MessageBoxImage.Error);

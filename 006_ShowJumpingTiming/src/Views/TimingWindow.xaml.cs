@@ -1,8 +1,7 @@
-using ShowJumping.Exchange.Commands;
 using ShowJumping.Exchange.Localization;
 using ShowJumping.Timing;
 using ShowJumping.Timing.Communication;
-using ShowJumping.Timing.Communication.DaldemexDisplay;
+using static ShowJumping.Timing.Communication.DaldemexDisplay;
 using ShowJumping.Timing.Competition;
 using ShowJumping.Timing.Reports;
 using ShowJumping.Timing.Views;
@@ -73,7 +72,7 @@ public partial class TimingWindow : WindowBase
 
       this.DataContext = this.tournament;
 
-      AgilityPanel.Visibility = app.Settings.SportsType == SportsTypes.TriathlonAgility ? Visibility.Visible : Visibility.Collapsed;
+      AgilityPanel.Visibility = app.Settings.SportsType == SportsTypes.Agility ? Visibility.Visible : Visibility.Collapsed;
 
       this.app.Printer.DisableTimyPrintImpulses();
 
@@ -172,7 +171,7 @@ public partial class TimingWindow : WindowBase
 
       // The obstacles button is shown only for rounds scored with the agility table.
       this.ObstacleButton.Visibility =
-         this.tournament.SelectedClass?.SelectedRound != null && this.tournament.SelectedClass?.SelectedRound.Settings.Table == Tables.Agility
+         this.tournament.SelectedClass?.SelectedRound != null && this.app.Settings.SportsType == SportsTypes.Agility
             ? Visibility.Visible
             : Visibility.Collapsed;
    }
@@ -185,7 +184,7 @@ public partial class TimingWindow : WindowBase
       // The ">>" button appears only for rounds that follow another round, phase or American-style
       // jump-off, where a previous-round competitor can exist.
       this.PreviousRoundNextCompetitorButton.Visibility = this.tournament.SelectedClass?.SelectedRound != null
-                                                             && this.tournament.SelectedClass?.SelectedRound.IsSecondRoundOrPhaseOrAmericanStyleJumpOff
+                                                             && this.tournament.SelectedClass?.SelectedRound.IsSecondRoundOrPhaseOrAmericanStyleJumpOff == true
                                                              ? Visibility.Visible
                                                              : Visibility.Collapsed;
    }
@@ -236,7 +235,7 @@ public partial class TimingWindow : WindowBase
       {
          if (index < competitors.Count - 1)
          {
-            var newCompetitor = competitors.Skip(index+1).FirstOrDefault(c => c.Status == RoundCompetitorStatus.Initialized);
+            var newCompetitor = competitors.Skip(index+1).FirstOrDefault(c => c.Status == RoundCompetitorStatus.NotStarted);
             if (newCompetitor != null)
             {
                newCompetitor.Round.SelectedCompetitor = newCompetitor;
@@ -254,7 +253,7 @@ public partial class TimingWindow : WindowBase
       }
       else if (index > 0)
       {
-         var newCompetitor = competitors.Take(index).LastOrDefault(c => c.Status == RoundCompetitorStatus.Initialized);
+         var newCompetitor = competitors.Take(index).LastOrDefault(c => c.Status == RoundCompetitorStatus.NotStarted);
          if (newCompetitor != null)
          {
             newCompetitor.Round.SelectedCompetitor = newCompetitor;
@@ -440,27 +439,27 @@ public partial class TimingWindow : WindowBase
          // key twice leaves the status unchanged.
          case KeyboardMeanings.ToggleInitialized:
             if (currentCompetitor == null) break;
-            currentCompetitor.Status = RoundCompetitorStatus.Initialized;
+            currentCompetitor.Status = RoundCompetitorStatus.NotStarted;
             break;
 
          case KeyboardMeanings.ToggleStarted:
             if (currentCompetitor == null) break;
-            currentCompetitor.Status = RoundCompetitorStatus.Started;
+            currentCompetitor.Status = RoundCompetitorStatus.NotStarted;
             break;
 
          case KeyboardMeanings.ToggleFinished:
             if (currentCompetitor == null) break;
-            currentCompetitor.Status = RoundCompetitorStatus.Finished;
+            currentCompetitor.Status = RoundCompetitorStatus.Classified;
             break;
 
          case KeyboardMeanings.ToggleNoStart:
             if (currentCompetitor == null) break;
-            currentCompetitor.Status = RoundCompetitorStatus.NoStart;
+            currentCompetitor.Status = RoundCompetitorStatus.Withdrawn;
             break;
 
          case KeyboardMeanings.ToggleElimitation:
             if (currentCompetitor == null) break;
-            currentCompetitor.Status = RoundCompetitorStatus.Elimitation;
+            currentCompetitor.Status = RoundCompetitorStatus.Eliminated;
             break;
 
          case KeyboardMeanings.ToggleRetired:

@@ -1,3 +1,4 @@
+using Localization = ShowJumping.Exchange.Localization.Localization;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,6 +2,7 @@ using evdaro.Communication.Timing;
 using evdaro.Communication.Timing.Usb;
 using ShowJumping.Exchange.Localization;
 using ShowJumping.Timing.Usb;
+using evdaro.UserInterface;
 using System;
 using System.ComponentModel;
 using System.Windows;
@@ -100,7 +101,7 @@ namespace ShowJumping.Timing.Windows
         }
         private void ClubCountryCodeLabel_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            var pw = new GenericSettingsWindow(Strings.Settings, ap.Settings, nameof(ap.Settings.ClubCountry));
+            var pw = new GenericSettingsWindow(Strings.Settings, ap.Settings, "ClubCountry");
             pw.ShowDialog();
         }
         private void ResetNotFoundTrail_Click(object sender, RoutedEventArgs e)

@@ -82,5 +82,24 @@ namespace evdaro.Assorted
                 // The clipboard may be held by another program; copying is not essential.
             }
         }
+
+        /// <summary>
+        /// The name with every character a file name cannot hold replaced, and the extension
+        /// (with its dot) appended: ("a/b", ".xml", '_') gives "a_b.xml".
+        /// </summary>
+        public static string GetSafeFilename(string name, string extension, char replacement)
+        {
+            char[] invalid = System.IO.Path.GetInvalidFileNameChars();
+            return new string((name ?? "").Select(c => invalid.Contains(c) ? replacement : c).ToArray()) + extension;
+        }
+
+        /// <summary>
+        /// The same with '_' for invalid characters, the extension given without its separator:
+        /// ("a/b", "xml", '.') gives "a_b.xml".
+        /// </summary>
+        public static string ToSafeFilename(string name, string extension, char separator)
+        {
+            return GetSafeFilename(name, separator + extension, '_');
+        }
     }
 }

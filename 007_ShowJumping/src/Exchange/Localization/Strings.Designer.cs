@@ -941,6 +941,18 @@ namespace ShowJumping.Exchange.Localization {
             }
         }
         
+        public static string ExcelExportFilter {
+            get {
+                return ResourceManager.GetString("ExcelExportFilter", resourceCulture);
+            }
+        }
+        
+        public static string ExportOES {
+            get {
+                return ResourceManager.GetString("ExportOES", resourceCulture);
+            }
+        }
+        
         public static string Exchange {
             get {
                 return ResourceManager.GetString("Exchange", resourceCulture);
