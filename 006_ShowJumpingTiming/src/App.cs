@@ -77,6 +77,14 @@ namespace ShowJumping.Timing
 
 		private bool _contentLoaded;
 
+		/// <summary>The running program (Timing and the licence check read it off the UI thread).</summary>
+		public static App Instance => (App)Current;
+
+		/// <summary>Set by the licence check: no licence (demo), so names are scrambled for the screens.</summary>
+		internal bool al = true;
+
+		public bool ShuffleTextes => al;
+
 		public string DocumentsPath
 		{
 			get

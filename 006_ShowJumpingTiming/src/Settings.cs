@@ -1,5 +1,5 @@
 using ShowJumping.Exchange.Localization;
-using ShowJumping.Timing.Communication.DaldemexDisplay;
+using DisplayModes = ShowJumping.Timing.Communication.DaldemexDisplay.DisplayModes;
 using System;
 using System.ComponentModel;
 using System.IO;
@@ -302,7 +302,7 @@ namespace ShowJumping.Timing
 
             // A Time of 50000 at Seconds precision; its unit and meaning are defined by
             // evdaro.Competition.Time.
-            IgnoreTimingActivationAfterStartDuration = new evdaro.Competition.Time(50000, evdaro.Competition.Precision.Seconds);
+            IgnoreTimingActivationAfterStartDuration = new evdaro.Competition.Time(50000, evdaro.Competition.Precision.p1_1);
 		}
 
         /// <summary>

@@ -265,17 +265,10 @@ namespace ShowJumping.Timing.Communication
             var faults = "";
             if (competitor != null)
             {
-                var phase = competitor.CurrentPhase;
-                switch (phase)
-                {
-                    // Faults are shown only in jump-off phases; in other phases the faults field
-                    // stays empty.
-                    case Phases.Jumpoff1:
-                    case Phases.Jumpoff2:
-                    case Phases.Jumpoff3:
-                        faults = competitor.TotalPointsOrFaultsForDisplayString;
-                        break;
-                }
+                // Faults are shown only in jump-off rounds; in other rounds the faults field
+                // stays empty.
+                if (competitor.Round.Settings.IsJumpOff)
+                    faults = competitor.TotalPointsOrFaultsForDisplayString;
                 // A negative runtime is shown as a zero time in the class's precision instead of a
                 // negative value.
                 if (competitor.RuntimeInCurrentPhaseForDisplay.Value >= 0)
@@ -287,7 +280,7 @@ namespace ShowJumping.Timing.Communication
                     runtime = new evdaro.Competition.Time().ToSecondsString(competitor.Round.Class.Settings.TimePrecision);
                 }
                 // A retired competitor gets an empty rank line.
-                if (competitor.Status != enumStatus.Retired)
+                if (competitor.Status != RoundCompetitorStatus.Retired)
                 {
                     rank = competitor.RankOrStateForDisplayString;
                 }
@@ -299,9 +292,9 @@ namespace ShowJumping.Timing.Communication
                 return;
             }
             var info = "";
-            // For Table2 and Table3 classes the info line carries the round name, for team classes
+            // For two-round and two-phase classes the info line carries the round name, for team classes
             // the team; otherwise it is empty.
-            if (tournament.SelectedClass.Settings.Type == ClassTypes.Table3 || tournament.SelectedClass.Settings.Type == ClassTypes.Table2)
+            if (tournament.SelectedClass.Settings.Type == ClassTypes.TwoRounds || tournament.SelectedClass.Settings.Type == ClassTypes.TwoPhase)
             {
                 info = competitor.Round.Name;
             }

@@ -51,6 +51,24 @@ namespace ShowJumping.Timing.Communication
         private string lastRuntime;
         private static CultureInfo _enUsCulture = new CultureInfo("en-US");
 
+        /// <summary>
+        /// Starts the send thread at once. It idles until the port is communicating (or D-Line
+        /// text goes to the timing device) and a tournament has loaded.
+        /// </summary>
+        public DaldemexDisplay()
+            : base(new SynchronizeInvokeWrapper(System.Windows.Application.Current.Dispatcher),
+                ((App)System.Windows.Application.Current).Settings.DaldemexDisplay)
+        {
+            this.app = (App)System.Windows.Application.Current;
+            this.testArray = new int[15];
+            this.previousTime = DateTime.Now;
+            evdaro.Application.Entity.DatabaseContext.LoadingChanged += new EventHandler<DatabaseContextLoadingChanged>(this.OnTournamentChanged);
+            this.onDisplayThread = new Thread(new ThreadStart(this.OnDisplay));
+            this.onDisplayThread.IsBackground = true;
+            this.onDisplayThread.Name = "Daldemex Display";
+            this.onDisplayThread.Start();
+        }
+
 
 
         /// <summary>
@@ -201,9 +219,9 @@ namespace ShowJumping.Timing.Communication
                 num1 = selectedCompetitor.Bib;
                 switch (selectedCompetitor.CurrentPhase)
                 {
-                    case Competition.Phases.FirstJudgedPhase:
-                    case Competition.Phases.FirstJudgedPhaseViaFaultsTime:
-                    case Competition.Phases.SecondJudgedPhase:
+                    case Phases.Started:
+                    case Phases.Paused:
+                    case Phases.Finished:
                         nullable1 = new decimal?(selectedCompetitor.TotalPointsOrFaultsForDisplay);
                         // decimal.MinValue means there is no value and is shown as blank.
                         if (nullable1.Value == decimal.MinValue)
@@ -213,7 +231,7 @@ namespace ShowJumping.Timing.Communication
                 Time timeForDisplay = selectedCompetitor.RuntimeInCurrentPhaseForDisplay;
                 if (timeForDisplay.Value >= 0)
                 {
-                    runtimeString = selectedCompetitor.GetRuntimeInCurrentPhaseForDaldemexDisplayString(timeForDisplay, runningTenths ? Precision.Tenths : Precision.Seconds);
+                    runtimeString = selectedCompetitor.GetRuntimeInCurrentPhaseForDaldemexDisplayString(timeForDisplay, runningTenths ? Precision.p1_10 : Precision.p1_1);
                     // A runtime ending in ":00" has four characters cut, then ":0" or ":00" added
                     // depending on the display version.
                     if (runtimeString.EndsWith(":00"))
@@ -225,7 +243,7 @@ namespace ShowJumping.Timing.Communication
                 // are shown with no rank, and so are eliminated ones.
                 if (selectedCompetitor.Round.IsFirstPhase && selectedCompetitor.QualifyForSecondPhase)
                     num2 = 0;
-                else if (selectedCompetitor.Status != CompetitorStatuses.Eliminated)
+                else if (selectedCompetitor.Status != RoundCompetitorStatus.Eliminated)
                     num2 = selectedCompetitor.RankForDisplay.Value;
             }
             string bib = evdaro.Assorted.StringExtensions.Trim(0 < num1 ? num1.ToString() : "", 3, evdaro.Assorted.StringExtensions.enumAlignment.Right, "0", false);

@@ -36,7 +36,7 @@ namespace ShowJumping.Timing.Communication
             // As a background thread it does not keep the process alive on exit.
             this.onDisplayThread.IsBackground = true;
             this.onDisplayThread.Name = "Daldemex Old Display";
-            DatabaseContext.LoadingChanged += new EventHandler<DatabaseContextLoadingChanged>(this.OnTournamentChanged);
+            evdaro.Application.Entity.DatabaseContext.LoadingChanged += new EventHandler<DatabaseContextLoadingChanged>(this.OnTournamentChanged);
             this.onDisplayThread.Start();
         }
 

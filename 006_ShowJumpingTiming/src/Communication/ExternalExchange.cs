@@ -1,8 +1,6 @@
 using Newtonsoft.Json;
 using ShowJumping.Exchange.Exchange;
 using ShowJumping.Timing.Competition;
-using ShowJumping.Timing.Views;
-using ShowJumping.Timing.Windows;
 using System;
 using System.Threading;
 using System.Windows;
@@ -90,7 +88,7 @@ namespace ShowJumping.Timing.Communication
             // are sent as 0.
             ExchangeLivePacket packet = new ExchangeLivePacket()
             {
-                Rank = (rc.RankForDisplay.HasValue && rc.RankForDisplay.Value > 0 && rc.RankForDisplay.Value < 10) ? rc.RankForDisplay.Value : (int?)null,
+                Rank = (rc.RankForDisplay != null && rc.RankForDisplay.Value > 0 && rc.RankForDisplay.Value < 10) ? rc.RankForDisplay.Value : (int?)null,
                 Bib = rc.BibString,
                 Faults = rc.TotalPointsOrFaults > 0 ? rc.TotalPointsOrFaults : 0,
                 HeadNr = rc.HorseHeadNr,
@@ -103,7 +101,7 @@ namespace ShowJumping.Timing.Communication
             };
             // In planning and end phases time is cut to whole seconds, e.g. 45.8 s becomes 45.
             // Other phases keep the fraction.
-            if (packet.TimingPhase == Timing.PlanningPhase || packet.TimingPhase == Timing.EndPhase)
+            if (packet.TimingPhase == Phases.Countdown || packet.TimingPhase == Phases.Finished)
             {
                 packet.Time = (int)rc.RuntimeInCurrentPhaseForDisplay.TotalSeconds;
             }
@@ -115,7 +113,7 @@ namespace ShowJumping.Timing.Communication
             // sent one. A countdown is then sent at most once per second.
             if(_lastPacket != null)
             {
-                if (packet.TimingPhase == Timing.PlanningPhase || packet.TimingPhase == Timing.EndPhase)
+                if (packet.TimingPhase == Phases.Countdown || packet.TimingPhase == Phases.Finished)
                 {
                     if(packet.Time == _lastPacket.Time)
                     {

@@ -107,7 +107,7 @@ namespace ShowJumping.Timing.Communication
         /// Stopwatch ticks scaled to units of 1/30 s. For example, with a Frequency of 10,000,000,
         /// a count of 20,000,000 gives 60.
         /// </summary>
-        private static long CurrentRiderUpdateTimestamp => Stopwatch.GetTimestamp() * 30 / Stopwatch.Frequency;
+        private static long CurrentRiderUpdateTimestamp => System.Diagnostics.Stopwatch.GetTimestamp() * 30 / System.Diagnostics.Stopwatch.Frequency;
 
         /// <summary>
         /// Returns null when the clock is stopped or the time is unknown. Otherwise it gives the

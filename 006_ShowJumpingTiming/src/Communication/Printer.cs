@@ -85,7 +85,7 @@ namespace ShowJumping.Timing.Communication
         internal void PrintTimestamp(Timestamp timestamp)
         {
             // Source letter is T for timestamps from Timy and A for every other source.
-            PrintLine("V," + (timestamp.Source == TimestampSources.Timy ? "T" : "A") + ",C," +
+            PrintLine("V," + (timestamp.Source == evdaro.Communication.Timing.TimestampSources.Timy ? "T" : "A") + ",C," +
                       timestamp.Channel + ",Z," + timestamp.Time);
         }
     }

@@ -117,10 +117,11 @@ namespace ShowJumping.Timing.Communication
 
         private void Timing_Channel(object sender, ChannelEventArgs e)
         {
-            // Competition start impulses also carry device time and are used like a heartbeat
-            // before being forwarded.
+            // Competition start impulses (with SyncClockAllInputs every impulse) also carry device
+            // time and are used like a heartbeat before being forwarded.
             if ((e.ChannelType == ChannelTypes.Competition1Start)
-                || (e.ChannelType == ChannelTypes.Competition2Start))
+                || (e.ChannelType == ChannelTypes.Competition2Start)
+                || SyncClockAllInputs)
             {
                 ProcessHeartbeat(e.Time);
             }
@@ -163,7 +164,7 @@ namespace ShowJumping.Timing.Communication
                 App.Instance.Log.Log(
                     string.Format(Strings.SyncInitialized0, DateTime.Now,
                         time.ToString(
-                            Precision.SecondPrecision, utc: true)));
+                            Precision.p1_1, true)));
                 WasInSync = false;
             }
             else
@@ -175,7 +176,7 @@ namespace ShowJumping.Timing.Communication
                     App.Instance.Log.Log(
                         string.Format(Strings.SyncRenewed10, DateTime.Now,
                             time.ToString(
-                                Precision.SecondPrecision, utc: true)));
+                                Precision.p1_1, true)));
                     IsInSync = false;
                 }
                 else
@@ -194,7 +195,7 @@ namespace ShowJumping.Timing.Communication
                                 LogTypes.Warning,
                                 string.Format(Strings.InSyncNoClockAdjustment01,
                                     App.Instance.Settings.SyncIntervalMinutes,
-                                    DateTime.Now, time.ToString(Precision.SecondPrecision, utc: true)));
+                                    DateTime.Now, time.ToString(Precision.p1_1, true)));
                         return;
                     }
                     Clock.Set(time);
@@ -202,7 +203,7 @@ namespace ShowJumping.Timing.Communication
                         .LogLine(
                             string.Format(Strings.InSyncClockAdjustment010,
                                 App.Instance.Settings.SyncIntervalMinutes,
-                                DateTime.Now, time.ToString(Precision.SecondPrecision, utc: true)));
+                                DateTime.Now, time.ToString(Precision.p1_1, true)));
                 }
             }
             LastSync = DateTime.Now;
@@ -442,7 +443,7 @@ namespace ShowJumping.Timing.Communication
                 && TimyUsb.CountConnectedDevices > 0)
             {
                 AddTimeStampToDlineRequests(_dlineRequestsUsb,
-                    dlineRequest + Environment.NewLine);
+                    dlineRequest + System.Environment.NewLine);
             }
         }
 
@@ -607,6 +608,54 @@ namespace ShowJumping.Timing.Communication
                     _lastDlineSentUsb = DateTime.Now;
                 }
             }
+        }
+
+        /// <summary>Every impulse, not only a competition start, also sets the clock.</summary>
+        public bool SyncClockAllInputs { get; set; }
+
+        /// <summary>
+        /// After the program's start: asks the devices to forward D-Line text (serial at once,
+        /// USB after the delay of SynchronizeTiming).
+        /// </summary>
+        public void Initialize()
+        {
+            SynchronizeSerialTim();
+            SynchronizeTiming();
+        }
+
+        /// <summary>
+        /// A competition was (re)loaded: the queued D-Line lines of the previous one are dropped
+        /// and the clock is set again by the next heartbeat.
+        /// </summary>
+        public void ResetToIdle()
+        {
+            lock (_dlineRequests)
+                _dlineRequests.Clear();
+            lock (_dlineRequestsUsb)
+                _dlineRequestsUsb.Clear();
+            IsInSync = true;
+        }
+
+        /// <summary>Queues a D-Line line for the timing devices; the send loop sends it.</summary>
+        public void SendToUsbOnThread(string dlineRequest)
+        {
+            SendDlineRequest(dlineRequest);
+        }
+
+        public void StartDLineTransferToTiming()
+        {
+            SynchronizeSerialTim();
+        }
+
+        public void StartDLineTransferToTimyUsb()
+        {
+            SynchronizeDevice();
+        }
+
+        /// <summary>Queues the D-Line brightness command for the timing devices.</summary>
+        public void BrightnessQ(string brightnessCommand)
+        {
+            SendDlineRequest(brightnessCommand);
         }
 
         private void SynchronizeDeviceDelayed()

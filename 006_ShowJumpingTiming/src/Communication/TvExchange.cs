@@ -1,8 +1,6 @@
 using evdaro.Communication;
 using ShowJumping.Exchange.Tv;
 using ShowJumping.Timing.Competition;
-using ShowJumping.Timing.Views;
-using ShowJumping.Timing.Windows;
 using System;
 using System.Data.Entity;
 using System.Linq;
@@ -48,8 +46,9 @@ namespace ShowJumping.Timing.Communication
         /// <summary>
         /// Only the three request types are answered. Any other received object is ignored.
         /// </summary>
-        private void TvExchange_ObjectReceived(object sender, object e)
+        private void TvExchange_ObjectReceived(object sender, ObjectReceivedEventArgs args)
         {
+            object e = args.Object;
             if(e is RequestTvEvent)
             {
                 Event(e as RequestTvEvent);
@@ -216,7 +215,6 @@ namespace ShowJumping.Timing.Communication
             tvLive.Faults = rc.TotalPointsOrFaultsForDisplay;
             tvLive.Phase = rc.CurrentPhase;
             tvLive.IsQualifiedForNextRound = rc.IsQualifiedForNextRoundAndNextRoundIsJumpOff;
-            Send(tvLive);
             tvLive.Status = rc.Status;
             tvLive.Time = rc.RuntimeInCurrentPhaseForDisplay;
             InitializeTvCompetitor(tvLive, rc);
@@ -225,6 +223,7 @@ namespace ShowJumping.Timing.Communication
             tvLive.Rank = rc.RankForDisplay.Value;
             tvLive.TimeOfDayForStartRuntime = rc.TimeOfDayForRuntime;
             tvLive.TimeAllowed = ((int)rc.Round.Settings.TimeAllowed.TotalSeconds).ToString();
+            Send(tvLive);
         }
     }
 }

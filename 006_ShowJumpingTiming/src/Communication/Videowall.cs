@@ -10,17 +10,9 @@ using evdaro;
 using evdaro.Assorted;
 using evdaro.Reports;
 using evdaro.Competition;
-using evdaro.Timing;
-using evdaro.Timing.Usb;
-using ShowJumping.Timing.Windows;
 using ShowJumping.Timing;
-using ShowJumping.Timing.Interaction;
 using ShowJumping.Timing.Competition;
-using ShowJumping.Timing.Commands;
 using ShowJumping.Timing.Communication;
-using ShowJumping.Timing.Licensing;
-using ShowJumping.Timing.Localization;
-using ShowJumping.Timing.Settings;
 using ShowJumping.Timing.Reports;
 
 using System.Threading;
@@ -72,7 +64,7 @@ namespace ShowJumping.Timing.Communication
 				{
 					// The tournament stays null until a database load finishes, so the loop idles
 					// until then.
-					if (Ports.Any((port) => (port.ConnectionState == evdaro.Communication.ConnectionState.Connected)) && tournament != null && app.Settings.DisplayMode == ProgramDisplayMode.Timing)
+					if (Ports.Any((port) => (port.ConnectionState == evdaro.Communication.enumConnectionState.Connected)) && tournament != null && app.Settings.DisplayMode == DaldemexDisplay.DisplayModes.Live)
 					{
 						// A flush happens when a value changed, and otherwise at least once a
 						// second, so the wall is re-sent regularly even with nothing new. Example:
@@ -239,8 +231,8 @@ namespace ShowJumping.Timing.Communication
 			timingLayout.SetProperty("wMain", "Text", currentActiveRoundCompetitor == null ? "" : currentActiveRoundCompetitor.Round.Class.Name);
 
             // Phase
-            timingLayout.SetProperty("wJump", "Hide", currentActiveRoundCompetitor != null && currentActiveRoundCompetitor.CurrentPhase > Phases.JumpOff);
-            timingLayout.SetProperty("wJumpOff", "Hide", (currentActiveRoundCompetitor == null || currentActiveRoundCompetitor.CurrentPhase > Phases.JumpOff) == (false ? true : false));
+            timingLayout.SetProperty("wJump", "Hide", currentActiveRoundCompetitor != null && currentActiveRoundCompetitor.Round.Settings.IsJumpOff);
+            timingLayout.SetProperty("wJumpOff", "Hide", (currentActiveRoundCompetitor == null || currentActiveRoundCompetitor.Round.Settings.IsJumpOff) == (false ? true : false));
 
             // Data current
             timingLayout.SetProperty("wBib", "Text", currentActiveRoundCompetitor != null ? currentActiveRoundCompetitor.BibString : "");
@@ -262,15 +254,15 @@ namespace ShowJumping.Timing.Communication
             timingLayout.SetProperty("wRankBox", "Hide", newRank > 0);
 
             // Round and team
-            timingLayout.SetProperty("wRound", "Text", (tournament.SelectedClass.Settings.Type == ClassType.NightAnouncement || tournament.SelectedClass.Settings.Type == ClassType.TwoPhases) ? currentActiveRoundCompetitor.Round.Name : "");
+            timingLayout.SetProperty("wRound", "Text", (tournament.SelectedClass.Settings.Type == ClassTypes.TwoRounds || tournament.SelectedClass.Settings.Type == ClassTypes.TwoPhase) ? currentActiveRoundCompetitor.Round.Name : "");
             timingLayout.SetProperty("wTeam", "Text", currentActiveRoundCompetitor != null ? currentActiveRoundCompetitor.Team : "");
-            timingLayout.SetProperty("wPhaseTeams", "Hide", currentActiveRoundCompetitor != null && currentActiveRoundCompetitor.CurrentPhase == Phases.Teams);
-            timingLayout.SetProperty("wPhaseJumpOff", "Hide", currentActiveRoundCompetitor != null && currentActiveRoundCompetitor.CurrentPhase == Phases.JumpOff);
+            timingLayout.SetProperty("wPhaseTeams", "Hide", currentActiveRoundCompetitor != null && currentActiveRoundCompetitor.Round.Class.Settings.Type == ClassTypes.Team);
+            timingLayout.SetProperty("wPhaseJumpOff", "Hide", currentActiveRoundCompetitor != null && currentActiveRoundCompetitor.Round.Settings.IsJumpOff);
 
 			// Data prepared (first of the resultlist)
             RoundCompetitor preparedRoundCompetitor = null;
 
-            if (currentActiveRoundCompetitor.Round.Class.Settings.Type == ClassType.NightAnouncement)
+            if (currentActiveRoundCompetitor.Round.Class.Settings.Type == ClassTypes.TwoRounds)
             {
                 preparedRoundCompetitor = currentActiveRoundCompetitor.Round.Class.Resultlist.FirstOrDefault()?.LatestRoundCompetitor;
                 // The same variables are reused for the prepared competitor, so every
@@ -308,16 +300,8 @@ namespace ShowJumping.Timing.Communication
             {
                 newBib = element.Bib;
 
-                // Faults are set only in the Teams, Jump and JumpOff phases. In any other phase
-                // the previous faults text stays.
-                switch (element.CurrentPhase)
-                {
-                    case Phases.Teams:
-                    case Phases.Jump:
-                    case Phases.JumpOff:
-                        newFaults = element.TotalPointsOrFaultsForDisplayString;
-                        break;
-                }
+                // Faults are set for team, normal and jump-off rounds alike.
+                newFaults = element.TotalPointsOrFaultsForDisplayString;
 
                 // A negative display runtime is replaced by a zero Time, formatted with the class
                 // precision and the tournament's minutes/seconds setting.
@@ -340,11 +324,11 @@ namespace ShowJumping.Timing.Communication
                 }
                 else
                 {
-                    // For a Started competitor, newNation is left as it was. Any other status
+                    // For a competitor without a status yet, newNation is left as it was. Any other status
                     // writes the rank-or-state text into it.
                     switch (element.Status)
                     {
-                        case RoundCompetitorStatus.Started:
+                        case RoundCompetitorStatus.None:
                             break;
                         default:
                             newNation = element.RankOrStateForDisplayString;
@@ -614,7 +598,7 @@ namespace ShowJumping.Timing.Communication
 
                         // When the result list has fewer than three entries, the missing cards get
                         // empty text rather than leftover content.
-                        RoundCompetitor element = (currentClass.Resultlist.Count > counter ? currentClass.Resultlist[counter] : null);
+                        RoundCompetitor element = (currentClass.Resultlist.Count > counter ? currentClass.Resultlist[counter].LatestRoundCompetitor : null);
 
                         layout.SetProperty("wCard" + (counter + 1).ToString(), "Content", (element != null ? description : ""));
                         layout.SetProperty("wName" + (counter + 1).ToString(), "Text", getCorrectContent(element != null ? element.RiderNameForOutput : ""));

@@ -1,4 +1,3 @@
-using ShowJumping.Timing.Library.Data;
 using System.Windows.Input;
 
 namespace evdaro.ElneLia

@@ -173,6 +173,11 @@ namespace ShowJumping.Exchange.Localization {
             }
         }
         
+        public static string ConnectedEvent {
+            get {
+                return ResourceManager.GetString("ConnectedEvent", resourceCulture);
+            }
+        }
         public static string DaldemexDisplay {
             get {
                 return ResourceManager.GetString("DaldemexDisplay", resourceCulture);
@@ -197,6 +202,11 @@ namespace ShowJumping.Exchange.Localization {
             }
         }
         
+        public static string DaldemexStatusAnswerForDline {
+            get {
+                return ResourceManager.GetString("DaldemexStatusAnswerForDline", resourceCulture);
+            }
+        }
         public static string DaldemexTitle {
             get {
                 return ResourceManager.GetString("DaldemexTitle", resourceCulture);
@@ -713,6 +723,11 @@ namespace ShowJumping.Exchange.Localization {
             }
         }
         
+        public static string DaldemexUSBChanged {
+            get {
+                return ResourceManager.GetString("DaldemexUSBChanged", resourceCulture);
+            }
+        }
         public static string Database {
             get {
                 return ResourceManager.GetString("Database", resourceCulture);
@@ -821,6 +836,11 @@ namespace ShowJumping.Exchange.Localization {
             }
         }
         
+        public static string DisconnectedEvent {
+            get {
+                return ResourceManager.GetString("DisconnectedEvent", resourceCulture);
+            }
+        }
         public static string Display {
             get {
                 return ResourceManager.GetString("Display", resourceCulture);
@@ -893,6 +913,11 @@ namespace ShowJumping.Exchange.Localization {
             }
         }
         
+        public static string DuatronStatusAnswerForDline {
+            get {
+                return ResourceManager.GetString("DuatronStatusAnswerForDline", resourceCulture);
+            }
+        }
         public static string Edit {
             get {
                 return ResourceManager.GetString("Edit", resourceCulture);
@@ -1307,6 +1332,16 @@ namespace ShowJumping.Exchange.Localization {
             }
         }
         
+        public static string InSyncClockAdjustment010 {
+            get {
+                return ResourceManager.GetString("InSyncClockAdjustment010", resourceCulture);
+            }
+        }
+        public static string InSyncNoClockAdjustment01 {
+            get {
+                return ResourceManager.GetString("InSyncNoClockAdjustment01", resourceCulture);
+            }
+        }
         public static string InverseResult {
             get {
                 return ResourceManager.GetString("InverseResult", resourceCulture);
@@ -1913,6 +1948,16 @@ namespace ShowJumping.Exchange.Localization {
             }
         }
         
+        public static string SyncInitialized0 {
+            get {
+                return ResourceManager.GetString("SyncInitialized0", resourceCulture);
+            }
+        }
+        public static string SyncRenewed10 {
+            get {
+                return ResourceManager.GetString("SyncRenewed10", resourceCulture);
+            }
+        }
         public static string Tallalio {
             get {
                 return ResourceManager.GetString("Tallalio", resourceCulture);

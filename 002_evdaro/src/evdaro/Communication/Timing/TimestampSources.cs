@@ -1,11 +1,15 @@
 namespace evdaro.Communication.Timing
 {
     /// <summary>
-    /// Where a timestamp came from: the timing device or a manual entry.
+    /// Where a timestamp came from: the timing device (Timing: the serial/TCP port, Timy: the USB
+    /// device), a manual entry, or the program itself (System: a button or key at the PC clock).
     /// </summary>
     public enum TimestampSources
     {
         TimingDevice,
-        Manual
+        Manual,
+        System,
+        Timing,
+        Timy
     }
 }

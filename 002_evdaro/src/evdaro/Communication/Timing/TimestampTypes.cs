@@ -6,6 +6,12 @@ namespace evdaro.Communication.Timing
     /// </summary>
     public enum TimestampTypes
     {
-        Unknown
+        Unknown,
+        None,
+        CountdownStart,
+        Start,
+        Pause,
+        Resume,
+        Finish
     }
 }
