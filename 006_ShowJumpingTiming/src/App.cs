@@ -77,6 +77,14 @@ namespace ShowJumping.Timing
 
 		private bool _contentLoaded;
 
+		/// <summary>The running program (Timing and the licence check read it off the UI thread).</summary>
+		public static App Instance => (App)Current;
+
+		/// <summary>Set by the licence check: no licence (demo), so names are scrambled for the screens.</summary>
+		internal bool al = true;
+
+		public bool ShuffleTextes => al;
+
 		public string DocumentsPath
 		{
 			get
@@ -403,11 +411,6 @@ namespace ShowJumping.Timing
 		private const string DaldemexUsbVendorId = "Daldemex";
 
 		/// <summary>
-		/// The running program; the device classes reach its settings and log through it.
-		/// </summary>
-		public static App Instance => Current as App;
-
-		/// <summary>
 		/// The external exchange, as the main window's status bar names it.
 		/// </summary>
 		internal ExternalExchange Exchange => ExternalExchange;
@@ -422,14 +425,9 @@ namespace ShowJumping.Timing
 		internal KeyboardCommandSupervisor KeyboardCommandSupervisor { get; private set; }
 
 		/// <summary>
-		/// No licence: set by the licence providers, true until one of their checks passes. Exports
-		/// scramble, the videowall and Infosystem shuffle names, and report exports are disabled.
+		/// No licence (al): exports scramble names and report exports are disabled.
 		/// </summary>
-		internal bool al = true;
-
 		public bool IsDemo => al;
-
-		internal bool ShuffleTextes => al;
 
 		internal bool StartWithDemoData => al;
 
