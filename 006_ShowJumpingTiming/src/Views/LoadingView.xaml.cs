@@ -57,8 +57,8 @@ namespace ShowJumping.Timing.Views
             catch (Exception ex)
             {
                 System.Windows.MessageBox.Show(
-                    Exchange.Localization.Strings.InvalidFile + @" (" + System.IO.Path.GetFileNameWithoutExtension(DatabaseFilename) + @"): " + ex.Message,
-                    Exchange.Localization.Strings.Error,
+                    global::ShowJumping.Exchange.Localization.Strings.InvalidFile + @" (" + System.IO.Path.GetFileNameWithoutExtension(DatabaseFilename) + @"): " + ex.Message,
+                    global::ShowJumping.Exchange.Localization.Strings.Error,
                     System.Windows.MessageBoxButton.OK,
                     System.Windows.MessageBoxImage.Hand);
                 // Clearing the last competition keeps a failing file from being loaded again on

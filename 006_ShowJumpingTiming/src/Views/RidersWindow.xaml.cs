@@ -36,8 +36,8 @@ namespace ShowJumping.Timing.Views
             ds = app.Database.SelectedTournament;
 
             Title = app.Settings.SportsType == SportsTypes.ShowJumping
-                ? Exchange.Localization.Strings.Riders
-                : Exchange.Localization.Strings.DogGuide;
+                ? global::ShowJumping.Exchange.Localization.Strings.Riders
+                : global::ShowJumping.Exchange.Localization.Strings.DogGuide;
 
             DataContext = ds;
         }

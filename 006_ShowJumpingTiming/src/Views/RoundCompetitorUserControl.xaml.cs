@@ -742,6 +742,81 @@ namespace ShowJumping.Timing.Views
 			AssignFinish();
 		}
 		
+		/// <summary>
+		/// Keyboard command: the current competitor does not start (withdrawn); the next one in the
+		/// start list is selected.
+		/// </summary>
+		internal void NextCompetitorNoStart()
+		{
+			RoundCompetitor rc = CurrentCompetitor;
+			if (rc == null)
+				return;
+			rc.Status = RoundCompetitorStatus.Withdrawn;
+			SelectNextCompetitor(rc);
+		}
+
+		/// <summary>
+		/// Keyboard command: the next competitor in the start list is selected, the current one
+		/// keeps what it has.
+		/// </summary>
+		internal void NextCompetitorAsStarted()
+		{
+			RoundCompetitor rc = CurrentCompetitor;
+			if (rc == null)
+				return;
+			SelectNextCompetitor(rc);
+		}
+
+		private static void SelectNextCompetitor(RoundCompetitor rc)
+		{
+			RoundCompetitor next = rc.Round.Startlist.SkipWhile(c => c != rc).Skip(1).FirstOrDefault();
+			if (next != null)
+				rc.Round.SelectedCompetitor = next;
+		}
+
+		/// <summary>
+		/// Keyboard command: selects the competitor whose bib is one higher or lower than the current
+		/// one's (as a staged bib does); nothing changes when there is none.
+		/// </summary>
+		internal void ProcessManualBibCorrection(bool isPlus)
+		{
+			RoundCompetitor rc = CurrentCompetitor;
+			if (rc == null)
+				return;
+			int bib = rc.Bib + (isPlus ? 1 : -1);
+			RoundCompetitor other = rc.Round.OriginalStartlist.FirstOrDefault(c => c.Bib == bib);
+			if (other != null)
+				rc.Round.SelectedCompetitor = other;
+		}
+
+		/// <summary>
+		/// Keyboard command: the current competitor rides again, its timing and scores cleared.
+		/// </summary>
+		internal void Repeat()
+		{
+			FalseImpulse();
+			ClearAllScores();
+		}
+
+		/// <summary>
+		/// Keyboard command: the round's settings, at the time correction a manual correction adds.
+		/// </summary>
+		internal void ConfigureTimeCorrectionTiming()
+		{
+			RoundCompetitor rc = CurrentCompetitor;
+			if (rc == null)
+				return;
+			new evdaro.UserInterface.GenericSettingsWindow(rc.Round.Name, rc.Round.Settings, nameof(rc.Round.Settings.DefaultTimeCorrection)).ShowDialog();
+		}
+
+		/// <summary>
+		/// Keyboard command: switches printing every impulse on the timing device on or off.
+		/// </summary>
+		internal void ToggleImmediatePrint()
+		{
+			ap.Settings.PrintToTimingDevice = !ap.Settings.PrintToTimingDevice;
+		}
+
 		internal void ProcessManualCountdownStart()
 		{
 			var rt = CurrentCompetitor;

@@ -1,3 +1,4 @@
+using evdaro.Assorted;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -231,7 +232,7 @@ namespace ShowJumping.Timing.Views
             AppInst.Settings.DisplayMode = ShowJumping.Timing.Communication.DaldemexDisplay.DisplayModes.Live;
             TimingTeamWindow timingTeamWindow = TimingTeamWindow.Instance;
             if (!(timingTeamWindow == null)) timingTeamWindow.CloseWindow();
-            AppInst.Videowall.ShowLive();
+            AppInst.Videowall.ShowTiming();
         }
 
         /// <summary>
@@ -240,10 +241,10 @@ namespace ShowJumping.Timing.Views
         /// </summary>
         private void LiveRadioButton_Unchecked(object sender, RoutedEventArgs e)
         {
-            if (AppInst.Videowall.MainWindow != null)
+            if (AppInst.Videowall.timingLayout != null)
             {
-                AppInst.Videowall.MainWindow.EndSetProperties();
-                AppInst.Videowall.MainWindow = null;
+                AppInst.Videowall.timingLayout.EndSetProperties();
+                AppInst.Videowall.timingLayout = null;
             }
         }
 

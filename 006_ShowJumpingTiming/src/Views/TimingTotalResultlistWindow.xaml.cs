@@ -19,6 +19,7 @@ namespace ShowJumping.Timing.Views
     using ShowJumping.Timing.Reports;
     using ShowJumping.Timing.Windows;
     using Strings = ShowJumping.Exchange.Localization.Strings;
+    using Localization = ShowJumping.Exchange.Localization.Localization;
     using Round = ShowJumping.Timing.Competition.Round;
     using ExchangeRound = ShowJumping.Timing.Exchange.Round;
 

@@ -135,7 +135,7 @@ public partial class TimingWindow : WindowBase
 
    public void OnTimestampReceived(Timestamp timestamp, bool isNew, bool forceAssignment = false)
    {
-      this.CompetitorUserControl.OnTimestampReceived(timestamp, isNew, forceAssignment);
+      this.CompetitorUserControl.LinkTimestamp(timestamp, isNew, forceAssignment);
    }
 
    private void Timing_SecondsOrPoints(object sender, SecondsOrPointsEventArgs e)
@@ -144,7 +144,7 @@ public partial class TimingWindow : WindowBase
       switch (e.Type)
       {
          case SecondsOrPointsEventArgs.Types.Points:
-            this.CompetitorUserControl.OnPointsReceived(e.Value);
+            this.CompetitorUserControl.AssignFaultsPenaltyPoints(e.Value);
             return;
 
          case SecondsOrPointsEventArgs.Types.Seconds:
@@ -326,9 +326,9 @@ public partial class TimingWindow : WindowBase
       // Saved whether the dialog was confirmed or cancelled, because the dialog edits the settings
       // object directly.
       this.app.Database.SaveChanges();
-      // IsAccumulatedRanking is derived from the settings, so it has to be raised again by hand
-      // for bound views to refresh.
-      @class.OnPropertyChanged(nameof(Class.IsAccumulatedRanking));
+      // What is derived from the settings has to be raised again by hand for bound views to
+      // refresh.
+      @class.OnPropertyChanged(nameof(Class.Settings));
    }
 
    private void RoundSettingsButton_Click(object sender, RoutedEventArgs e)
@@ -340,14 +340,13 @@ public partial class TimingWindow : WindowBase
       form.ShowDialog();
 
       this.app.Database.SaveChanges();
-      // HasAutoAssignInterval is likewise derived from the round settings and must be re-announced
-      // after an edit.
-      round.OnPropertyChanged(nameof(Round.HasAutoAssignInterval));
+      // Likewise for the round settings: re-announced after an edit.
+      round.OnPropertyChanged(nameof(Round.Settings));
    }
 
    private void Timer_Tick(object sender, EventArgs e)
    {
-      this.CompetitorUserControl.RefreshUserControl();
+      this.CompetitorUserControl.Update(this.CurrentCompetitor);
    }
 
    /// <summary>
@@ -368,11 +367,11 @@ public partial class TimingWindow : WindowBase
             break;
 
          case KeyboardMeanings.ActivateTiming:
-            this.CompetitorUserControl.ActivateTiming();
+            this.app.Timing.EnableStartFinish = true;
             break;
 
          case KeyboardMeanings.DeactivateStartandTimingByReload:
-            this.CompetitorUserControl.DeactivateTiming();
+            this.app.Timing.EnableStartFinish = false;
             this.CompetitorUserControl.ClearAllScores();
             break;
 
@@ -389,15 +388,15 @@ public partial class TimingWindow : WindowBase
             break;
 
          case KeyboardMeanings.Finish:
-            this.CompetitorUserControl.Finish();
+            this.CompetitorUserControl.AssignFinish();
             break;
 
          case KeyboardMeanings.CorrectionPlus1Second:
-            this.CompetitorUserControl.ProcessManualTimeCorrection(isPlus: true);
+            this.CompetitorUserControl.ProcessManualTimeCorrection(positive: true);
             break;
 
          case KeyboardMeanings.CorrectionMinus1Second:
-            this.CompetitorUserControl.ProcessManualTimeCorrection(isPlus: false);
+            this.CompetitorUserControl.ProcessManualTimeCorrection(positive: false);
             break;
 
          case KeyboardMeanings.CorrectionPlus1Bib:
@@ -468,27 +467,27 @@ public partial class TimingWindow : WindowBase
             break;
 
          case KeyboardMeanings.TimingDisplay:
-            TimingDisplayWindow.Current.Show(DisplayModes.Timing);
+            TimingDisplayWindow.Instance.Show(DisplayModes.Live);
             break;
 
          case KeyboardMeanings.TimeDisplay:
-            TimingDisplayWindow.Current.Show(DisplayModes.Time);
+            TimingDisplayWindow.Instance.Show(DisplayModes.Clock);
             break;
 
          case KeyboardMeanings.ResultlistDisplay:
-            TimingDisplayWindow.Current.Show(DisplayModes.Resultlist);
+            TimingDisplayWindow.Instance.Show(DisplayModes.Resultlist);
             break;
 
          case KeyboardMeanings.StartlistDisplay:
-            TimingDisplayWindow.Current.Show(DisplayModes.Startlist);
+            TimingDisplayWindow.Instance.Show(DisplayModes.Startlist);
             break;
 
          case KeyboardMeanings.CompetitorDisplay:
-            TimingDisplayWindow.Current.Show(DisplayModes.Competitor);
+            TimingDisplayWindow.Instance.Show(DisplayModes.Live);
             break;
 
          case KeyboardMeanings.ClearDisplay:
-            TimingDisplayWindow.Current.Show(DisplayModes.Clear);
+            TimingDisplayWindow.Instance.Show(DisplayModes.Clear);
             break;
 
          case KeyboardMeanings.ConfigureTimeCorrectionTiming:
@@ -496,7 +495,7 @@ public partial class TimingWindow : WindowBase
             break;
 
          case KeyboardMeanings.AssignObstaclesManually:
-            this.CompetitorUserControl.AssignObstaclesManually();
+            this.ObstacleButton_Onclick(null, null);
             break;
 
          case KeyboardMeanings.ToggleImmediatePrint:

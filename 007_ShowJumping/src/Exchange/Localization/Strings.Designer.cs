@@ -978,6 +978,18 @@ namespace ShowJumping.Exchange.Localization {
             }
         }
         
+        public static string Error {
+            get {
+                return ResourceManager.GetString("Error", resourceCulture);
+            }
+        }
+        
+        public static string InvalidFile {
+            get {
+                return ResourceManager.GetString("InvalidFile", resourceCulture);
+            }
+        }
+        
         public static string Exchange {
             get {
                 return ResourceManager.GetString("Exchange", resourceCulture);

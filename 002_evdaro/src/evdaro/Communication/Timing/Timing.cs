@@ -8,7 +8,7 @@ namespace evdaro.Communication.Timing
     /// impulse, heartbeat, bib staging or points/seconds, to TimingEvents. Commands go out as
     /// encapsulated lines.
     /// </summary>
-    public class Timing : Communication
+    public partial class Timing : Communication
     {
         public Timing(TimingSettings settings) : this(null, settings)
         {
