@@ -32,6 +32,10 @@ namespace ShowJumping.Timing.Tests.ImportExport
             AppDomain.CurrentDomain.AssemblyResolve += (s, e) => (Assembly)resolve.Invoke(null, new object[] { new AssemblyName(e.Name).Name });
             resolve.Invoke(null, new object[] { "PresentationFramework" });
             var module = modules["PresentationFramework"];
+            // The report tests' WpfMembersOnMono gives these names when the module is made (a
+            // MessageBox that throws its text): they are kept then.
+            if (module.GetType("System.Windows.MessageBox") != null)
+                return;
             var result = module.DefineEnum("System.Windows.MessageBoxResult", TypeAttributes.Public, typeof(int));
             result.DefineLiteral("None", 0);
             var resultType = result.CreateType();

@@ -34,7 +34,8 @@ namespace ShowJumping.Timing.Tests.Reports
         Class RankedClass()
         {
             var db = DatabaseJobsTests.Open(Path.Combine(folder, "t.sqlite"));
-            new App { ExportsPath = folder, ReportsPath = folder, Database = db };
+            // al = false: as after a passed licence check (the program starts without a licence).
+            new App { ExportsPath = folder, ReportsPath = folder, Database = db, al = false };
             var settings = db.SelectedTournament.Settings;
             settings.ListLabel.LeftLogo = Path.Combine(folder, "left.png");
             using (var logo = new Bitmap(20, 10)) logo.Save(settings.ListLabel.LeftLogo);
@@ -126,7 +127,7 @@ namespace ShowJumping.Timing.Tests.Reports
                 Assert.Equal(6, ll.Tables().Single(t => t.Key == "Resultlist").Value.Count);
                 Assert.True(ll.IsDisposed);
             }
-            app.StartWithDemoData = true;
+            app.al = true;   // no licence
             report.Process(OutputTypes.Preview);
             Assert.Equal("Preview", report.LL.PrintRuns.Single().ToString());
         }
