@@ -256,10 +256,12 @@ namespace ShowJumping.Timing.Views
 		/// <summary>
 		/// Items are sorted by paragraph, and templates that are not available are shown but
 		/// disabled. Each Tag holds the template instance that AddTemplateMenuItem_Click fills in.
+		/// The templates are those of the default federation (Fei): the settings path names no
+		/// federation.
 		/// </summary>
 		private void AddRuleMenuItems(ContextMenu contextMenu, string settingsPath)
 		{
-			List<RuleTemplateBase> ruleTemplates = RuleTemplateHelper.GetRuleTemplates(settingsPath);
+			List<RuleTemplateBase> ruleTemplates = RuleTemplateHelper.GetRuleTemplates();
 			foreach (RuleTemplateBase template in ruleTemplates.OrderBy(r => r.Paragraph))
 			{
 				MenuItem item = new MenuItem() { Header = $"{Localization.TryGetText(template.Paragraph)}: {Localization.TryGetText(template.Name)}", Tag = template, IsEnabled = template.Available };
