@@ -1,3 +1,4 @@
+using Localization = ShowJumping.Exchange.Localization.Localization;
 using evdaro.Application.Entity;
 using evdaro.Assorted;
 using evdaro.Communication;
@@ -50,7 +51,7 @@ namespace ShowJumping.Timing {
 			settingsApp = Application.Current as App;
 			DataContext = settingsApp;
 
-			Icon = new BitmapImage(new Uri("ApplicationLogo" + (settingsApp.Settings.IsDaldemexVersion ? "Daldemex" : "") + ".ico", UriKind.Absolute));
+			Icon = new BitmapImage(new Uri("pack://application:,,,/ApplicationLogo" + (settingsApp.Settings.IsDaldemexVersion ? "Daldemex" : "") + ".ico", UriKind.Absolute));
 			Title = Localization.GetText(settingsApp.Settings.IsDaldemexVersion ? "ShowJumpingTimingDaldemex#AmpersandTitle" : "ShowJumpingTiming#AmpersandTitle");
 
 			settingsApp.DockingManager = DockingManager;
@@ -79,17 +80,17 @@ namespace ShowJumping.Timing {
 			new evdaro.Settings.WindowPosition(settingsApp.Settings.WindowPosition, this);
 
 			DaldemexLicenseMenuItem.Visibility = settingsApp.Settings.IsDaldemexVersion ? Visibility.Visible : Visibility.Collapsed;
-			ReitergebnisseAtLicenseMenuItem.Visibility = !settingsApp.Settings.IsDaldemexVersion ? Visibility.Visible : Visibility.Collapsed;
+			CyreniaAtLicenseMenuItem.Visibility = !settingsApp.Settings.IsDaldemexVersion ? Visibility.Visible : Visibility.Collapsed;
 
 			ActDisplayControl.Visibility = settingsApp.Settings.IsDaldemexVersion ? Visibility.Collapsed : Visibility.Visible;
 			RideControl.Visibility = settingsApp.Settings.IsDaldemexVersion ? Visibility.Collapsed : Visibility.Visible;
 
 			DebugMenuIterm.Visibility = Debugger.IsAttached ? Visibility.Visible : Visibility.Collapsed;
-			ImportLegacyMenuItem.Visibility = settingsApp.Settings.Database.ConnectionType == DatabaseContextConnectionType.SQLite ? Visibility.Visible : Visibility.Collapsed;
+			ImportLegacyMenuItem.Visibility = settingsApp.Settings.Database.ConnectionType == DatabaseContext.DatabaseConnectionTypes.SQLiteLocalFile ? Visibility.Visible : Visibility.Collapsed;
 			ImportLegacySeparator.Visibility = ImportLegacyMenuItem.Visibility;
 
-			RidersMenuItem.Header = settingsApp.Settings.SportsType == SportsType.Showjumping ? Strings.Riders : Strings.DogGuide;
-			HorsesMenuItem.Header = settingsApp.Settings.SportsType == SportsType.Showjumping ? Strings.Horses : Strings.Dog;
+			RidersMenuItem.Header = settingsApp.Settings.SportsType == SportsTypes.ShowJumping ? Strings.Riders : Strings.DogGuide;
+			HorsesMenuItem.Header = settingsApp.Settings.SportsType == SportsTypes.ShowJumping ? Strings.Horses : Strings.Dog;
 
 			try {
 				SoftwareUpdateServiceSettings updateSettings = settingsApp.Settings.IsDaldemexVersion ? SoftwareUpdateServiceSettings.ForDaldemex("SJV") : SoftwareUpdateServiceSettings.ForEvdaroAppService("SJT");
@@ -127,7 +128,7 @@ namespace ShowJumping.Timing {
 				LoadingView.DatabaseFilename = settingsApp.Settings.LastLoadedCompetition;
 				DockingManager.Show(DockingManager.Layouts.Loading);
 			} else {
-				DockingManager.Show(DockingManager.Layouts.Default);
+				DockingManager.Show(DockingManager.Layouts.MainMenu);
 				settingsApp.Timing.Initialize();
 			}
 
@@ -169,7 +170,7 @@ namespace ShowJumping.Timing {
 		private void Window_Window_KeyDown(object sender, KeyEventArgs e) {
 			var timingWindow = settingsApp.DockingManager.TimingWindow;
 			if (timingWindow != null) {
-				timingWindow.MainWindow_OnPreviewKeyDown(e);
+				timingWindow.OnKeyDown(e);
 			}
 		}
 
@@ -208,7 +209,7 @@ namespace ShowJumping.Timing {
 		}
 
 		private void ClassesMenuItem_Click(object sender, RoutedEventArgs e) {
-			DockingManager.Show(DockingManager.Layouts.Competition);
+			DockingManager.Show(DockingManager.Layouts.Classes);
 		}
 
 		private void NewMenuItem_Click(object sender, RoutedEventArgs e) {
@@ -220,7 +221,7 @@ namespace ShowJumping.Timing {
 				return;
 			}
 
-			DockingManager.Show(DockingManager.Layouts.Default);
+			DockingManager.Show(DockingManager.Layouts.MainMenu);
 
 			try {
 				DatabaseContext.LoadOrCreate<Competition.DatabaseContext>(saveDialog.FileName, true, null, true);
@@ -265,7 +266,7 @@ namespace ShowJumping.Timing {
 				return;
 			}
 
-			DockingManager.Show(DockingManager.Layouts.Default);
+			DockingManager.Show(DockingManager.Layouts.MainMenu);
 
 			DatabaseContext.LoadOrCreate<Competition.DatabaseContext>(loadDialog.FileName, true, null, true);
 			settingsApp.Settings.LastLoadedCompetition = loadDialog.FileName;
@@ -276,7 +277,7 @@ namespace ShowJumping.Timing {
 		}
 
 		private void TimingControl_MouseDown(object sender, MouseButtonEventArgs e) {
-			settingsApp.Timing.TimingPort.ShowWindow("Timing");
+			new CommunicationWindow(new[] { settingsApp.Timing.TimingPort }, "Timing").ShowDialog();
 		}
 
 		private void EnableStartFinishCheckBox_MouseDown(object sender, MouseButtonEventArgs e) {
@@ -360,7 +361,7 @@ namespace ShowJumping.Timing {
 		}
 
 		private void ResetWindowLayout_Click(object sender, RoutedEventArgs e) {
-			DockingManager.Show(DockingManager.Layouts.Default);
+			DockingManager.Show(DockingManager.Layouts.MainMenu);
 			File.Copy(System.IO.Path.Combine(settingsApp.DocumentsPath, "DefaultLayout.xml"), System.IO.Path.Combine(settingsApp.DocumentsPath, "Layout.xml"), true);
 		}
 
@@ -377,7 +378,7 @@ namespace ShowJumping.Timing {
 
 			settingsApp.Settings.InfosystemMessage = result;
 
-			settingsApp.InfosystemExchange.WriteCommandToCLock(settingsApp.Database.SelectedTournament.SelectedClass);
+			settingsApp.InfosystemExchange.ClassChanged(settingsApp.Database.SelectedTournament.SelectedClass);
 		}
 
 		private void ImportLegacyMenuItem_Click(object sender, RoutedEventArgs e) {

@@ -1,3 +1,5 @@
+using Strings = ShowJumping.Exchange.Localization.Strings;
+using Localization = ShowJumping.Exchange.Localization.Localization;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -254,10 +256,12 @@ namespace ShowJumping.Timing.Views
 		/// <summary>
 		/// Items are sorted by paragraph, and templates that are not available are shown but
 		/// disabled. Each Tag holds the template instance that AddTemplateMenuItem_Click fills in.
+		/// The templates are those of the default federation (Fei): the settings path names no
+		/// federation.
 		/// </summary>
 		private void AddRuleMenuItems(ContextMenu contextMenu, string settingsPath)
 		{
-			List<RuleTemplateBase> ruleTemplates = RuleTemplateHelper.GetRuleTemplates(settingsPath);
+			List<RuleTemplateBase> ruleTemplates = RuleTemplateHelper.GetRuleTemplates();
 			foreach (RuleTemplateBase template in ruleTemplates.OrderBy(r => r.Paragraph))
 			{
 				MenuItem item = new MenuItem() { Header = $"{Localization.TryGetText(template.Paragraph)}: {Localization.TryGetText(template.Name)}", Tag = template, IsEnabled = template.Available };
@@ -456,7 +460,7 @@ namespace ShowJumping.Timing.Views
 			for (int i = 0; i < number; i++)
 			{
 				int team = 0;
-				if (round.Class.Settings.Type == TournamentType.OneDay_TwoPhasenNationsCup)
+				if (round.Class.Settings.Type == ClassTypes.Team)
 					AddStartlistEntry(round, (i / 2) + 1);
 				else
 					AddStartlistEntry(round, team);
@@ -483,9 +487,9 @@ namespace ShowJumping.Timing.Views
 			competitor.StartPosition = round.OriginalStartlist.Count + 1;
 			competitor.Bib = competitor.StartPosition;
 			competitor.Group = team;
-			competitor.Rider = new Rider() { Lastname = $"{(ap.Settings.SportsType == SportsType.Jumping ? Strings.Rider : Strings.DogGuide)} {competitor.Bib}" };
+			competitor.Rider = new Rider() { Lastname = $"{(ap.Settings.SportsType == SportsTypes.ShowJumping ? Strings.Rider : Strings.DogGuide)} {competitor.Bib}" };
 			ap.Database.Riders.Add(competitor.Rider);
-			competitor.Horse = new Horse() { Name = $"{(ap.Settings.SportsType == SportsType.Jumping ? Strings.Horse : Strings.Dog)} {competitor.Bib}" };
+			competitor.Horse = new Horse() { Name = $"{(ap.Settings.SportsType == SportsTypes.ShowJumping ? Strings.Horse : Strings.Dog)} {competitor.Bib}" };
 			ap.Database.Horses.Add(competitor.Horse);
 			round.OriginalStartlist.Add(competitor);
 		}

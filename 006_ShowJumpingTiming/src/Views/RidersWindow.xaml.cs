@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using ShowJumping.Timing.Competition;
-using ShowJumping.Timing.Settings;
 
 namespace ShowJumping.Timing.Views
 {
@@ -36,9 +35,9 @@ namespace ShowJumping.Timing.Views
             // The grid binds to this tournament's Riders through the DataContext set below.
             ds = app.Database.SelectedTournament;
 
-            Title = app.Settings.SportsType == SportsType.ShowJumping
-                ? Exchange.Localization.Strings.Riders
-                : Exchange.Localization.Strings.DogGuide;
+            Title = app.Settings.SportsType == SportsTypes.ShowJumping
+                ? global::ShowJumping.Exchange.Localization.Strings.Riders
+                : global::ShowJumping.Exchange.Localization.Strings.DogGuide;
 
             DataContext = ds;
         }

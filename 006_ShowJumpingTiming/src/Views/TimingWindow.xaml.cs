@@ -1,8 +1,7 @@
-using ShowJumping.Exchange.Commands;
 using ShowJumping.Exchange.Localization;
 using ShowJumping.Timing;
 using ShowJumping.Timing.Communication;
-using ShowJumping.Timing.Communication.DaldemexDisplay;
+using static ShowJumping.Timing.Communication.DaldemexDisplay;
 using ShowJumping.Timing.Competition;
 using ShowJumping.Timing.Reports;
 using ShowJumping.Timing.Views;
@@ -73,7 +72,7 @@ public partial class TimingWindow : WindowBase
 
       this.DataContext = this.tournament;
 
-      AgilityPanel.Visibility = app.Settings.SportsType == SportsTypes.TriathlonAgility ? Visibility.Visible : Visibility.Collapsed;
+      AgilityPanel.Visibility = app.Settings.SportsType == SportsTypes.Agility ? Visibility.Visible : Visibility.Collapsed;
 
       this.app.Printer.DisableTimyPrintImpulses();
 
@@ -136,7 +135,7 @@ public partial class TimingWindow : WindowBase
 
    public void OnTimestampReceived(Timestamp timestamp, bool isNew, bool forceAssignment = false)
    {
-      this.CompetitorUserControl.OnTimestampReceived(timestamp, isNew, forceAssignment);
+      this.CompetitorUserControl.LinkTimestamp(timestamp, isNew, forceAssignment);
    }
 
    private void Timing_SecondsOrPoints(object sender, SecondsOrPointsEventArgs e)
@@ -145,7 +144,7 @@ public partial class TimingWindow : WindowBase
       switch (e.Type)
       {
          case SecondsOrPointsEventArgs.Types.Points:
-            this.CompetitorUserControl.OnPointsReceived(e.Value);
+            this.CompetitorUserControl.AssignFaultsPenaltyPoints(e.Value);
             return;
 
          case SecondsOrPointsEventArgs.Types.Seconds:
@@ -172,7 +171,7 @@ public partial class TimingWindow : WindowBase
 
       // The obstacles button is shown only for rounds scored with the agility table.
       this.ObstacleButton.Visibility =
-         this.tournament.SelectedClass?.SelectedRound != null && this.tournament.SelectedClass?.SelectedRound.Settings.Table == Tables.Agility
+         this.tournament.SelectedClass?.SelectedRound != null && this.app.Settings.SportsType == SportsTypes.Agility
             ? Visibility.Visible
             : Visibility.Collapsed;
    }
@@ -185,7 +184,7 @@ public partial class TimingWindow : WindowBase
       // The ">>" button appears only for rounds that follow another round, phase or American-style
       // jump-off, where a previous-round competitor can exist.
       this.PreviousRoundNextCompetitorButton.Visibility = this.tournament.SelectedClass?.SelectedRound != null
-                                                             && this.tournament.SelectedClass?.SelectedRound.IsSecondRoundOrPhaseOrAmericanStyleJumpOff
+                                                             && this.tournament.SelectedClass?.SelectedRound.IsSecondRoundOrPhaseOrAmericanStyleJumpOff == true
                                                              ? Visibility.Visible
                                                              : Visibility.Collapsed;
    }
@@ -236,7 +235,7 @@ public partial class TimingWindow : WindowBase
       {
          if (index < competitors.Count - 1)
          {
-            var newCompetitor = competitors.Skip(index+1).FirstOrDefault(c => c.Status == RoundCompetitorStatus.Initialized);
+            var newCompetitor = competitors.Skip(index+1).FirstOrDefault(c => c.Status == RoundCompetitorStatus.NotStarted);
             if (newCompetitor != null)
             {
                newCompetitor.Round.SelectedCompetitor = newCompetitor;
@@ -254,7 +253,7 @@ public partial class TimingWindow : WindowBase
       }
       else if (index > 0)
       {
-         var newCompetitor = competitors.Take(index).LastOrDefault(c => c.Status == RoundCompetitorStatus.Initialized);
+         var newCompetitor = competitors.Take(index).LastOrDefault(c => c.Status == RoundCompetitorStatus.NotStarted);
          if (newCompetitor != null)
          {
             newCompetitor.Round.SelectedCompetitor = newCompetitor;
@@ -327,9 +326,9 @@ public partial class TimingWindow : WindowBase
       // Saved whether the dialog was confirmed or cancelled, because the dialog edits the settings
       // object directly.
       this.app.Database.SaveChanges();
-      // IsAccumulatedRanking is derived from the settings, so it has to be raised again by hand
-      // for bound views to refresh.
-      @class.OnPropertyChanged(nameof(Class.IsAccumulatedRanking));
+      // What is derived from the settings has to be raised again by hand for bound views to
+      // refresh.
+      @class.OnPropertyChanged(nameof(Class.Settings));
    }
 
    private void RoundSettingsButton_Click(object sender, RoutedEventArgs e)
@@ -341,14 +340,13 @@ public partial class TimingWindow : WindowBase
       form.ShowDialog();
 
       this.app.Database.SaveChanges();
-      // HasAutoAssignInterval is likewise derived from the round settings and must be re-announced
-      // after an edit.
-      round.OnPropertyChanged(nameof(Round.HasAutoAssignInterval));
+      // Likewise for the round settings: re-announced after an edit.
+      round.OnPropertyChanged(nameof(Round.Settings));
    }
 
    private void Timer_Tick(object sender, EventArgs e)
    {
-      this.CompetitorUserControl.RefreshUserControl();
+      this.CompetitorUserControl.Update(this.CurrentCompetitor);
    }
 
    /// <summary>
@@ -369,11 +367,11 @@ public partial class TimingWindow : WindowBase
             break;
 
          case KeyboardMeanings.ActivateTiming:
-            this.CompetitorUserControl.ActivateTiming();
+            this.app.Timing.EnableStartFinish = true;
             break;
 
          case KeyboardMeanings.DeactivateStartandTimingByReload:
-            this.CompetitorUserControl.DeactivateTiming();
+            this.app.Timing.EnableStartFinish = false;
             this.CompetitorUserControl.ClearAllScores();
             break;
 
@@ -390,15 +388,15 @@ public partial class TimingWindow : WindowBase
             break;
 
          case KeyboardMeanings.Finish:
-            this.CompetitorUserControl.Finish();
+            this.CompetitorUserControl.AssignFinish();
             break;
 
          case KeyboardMeanings.CorrectionPlus1Second:
-            this.CompetitorUserControl.ProcessManualTimeCorrection(isPlus: true);
+            this.CompetitorUserControl.ProcessManualTimeCorrection(positive: true);
             break;
 
          case KeyboardMeanings.CorrectionMinus1Second:
-            this.CompetitorUserControl.ProcessManualTimeCorrection(isPlus: false);
+            this.CompetitorUserControl.ProcessManualTimeCorrection(positive: false);
             break;
 
          case KeyboardMeanings.CorrectionPlus1Bib:
@@ -440,27 +438,27 @@ public partial class TimingWindow : WindowBase
          // key twice leaves the status unchanged.
          case KeyboardMeanings.ToggleInitialized:
             if (currentCompetitor == null) break;
-            currentCompetitor.Status = RoundCompetitorStatus.Initialized;
+            currentCompetitor.Status = RoundCompetitorStatus.NotStarted;
             break;
 
          case KeyboardMeanings.ToggleStarted:
             if (currentCompetitor == null) break;
-            currentCompetitor.Status = RoundCompetitorStatus.Started;
+            currentCompetitor.Status = RoundCompetitorStatus.NotStarted;
             break;
 
          case KeyboardMeanings.ToggleFinished:
             if (currentCompetitor == null) break;
-            currentCompetitor.Status = RoundCompetitorStatus.Finished;
+            currentCompetitor.Status = RoundCompetitorStatus.Classified;
             break;
 
          case KeyboardMeanings.ToggleNoStart:
             if (currentCompetitor == null) break;
-            currentCompetitor.Status = RoundCompetitorStatus.NoStart;
+            currentCompetitor.Status = RoundCompetitorStatus.Withdrawn;
             break;
 
          case KeyboardMeanings.ToggleElimitation:
             if (currentCompetitor == null) break;
-            currentCompetitor.Status = RoundCompetitorStatus.Elimitation;
+            currentCompetitor.Status = RoundCompetitorStatus.Eliminated;
             break;
 
          case KeyboardMeanings.ToggleRetired:
@@ -469,27 +467,27 @@ public partial class TimingWindow : WindowBase
             break;
 
          case KeyboardMeanings.TimingDisplay:
-            TimingDisplayWindow.Current.Show(DisplayModes.Timing);
+            TimingDisplayWindow.Instance.Show(DisplayModes.Live);
             break;
 
          case KeyboardMeanings.TimeDisplay:
-            TimingDisplayWindow.Current.Show(DisplayModes.Time);
+            TimingDisplayWindow.Instance.Show(DisplayModes.Clock);
             break;
 
          case KeyboardMeanings.ResultlistDisplay:
-            TimingDisplayWindow.Current.Show(DisplayModes.Resultlist);
+            TimingDisplayWindow.Instance.Show(DisplayModes.Resultlist);
             break;
 
          case KeyboardMeanings.StartlistDisplay:
-            TimingDisplayWindow.Current.Show(DisplayModes.Startlist);
+            TimingDisplayWindow.Instance.Show(DisplayModes.Startlist);
             break;
 
          case KeyboardMeanings.CompetitorDisplay:
-            TimingDisplayWindow.Current.Show(DisplayModes.Competitor);
+            TimingDisplayWindow.Instance.Show(DisplayModes.Live);
             break;
 
          case KeyboardMeanings.ClearDisplay:
-            TimingDisplayWindow.Current.Show(DisplayModes.Clear);
+            TimingDisplayWindow.Instance.Show(DisplayModes.Clear);
             break;
 
          case KeyboardMeanings.ConfigureTimeCorrectionTiming:
@@ -497,7 +495,7 @@ public partial class TimingWindow : WindowBase
             break;
 
          case KeyboardMeanings.AssignObstaclesManually:
-            this.CompetitorUserControl.AssignObstaclesManually();
+            this.ObstacleButton_Onclick(null, null);
             break;
 
          case KeyboardMeanings.ToggleImmediatePrint:
