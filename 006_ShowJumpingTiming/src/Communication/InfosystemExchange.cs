@@ -162,6 +162,34 @@ namespace ShowJumping.Timing.Communication
             return false;
         }
 
+        /// <summary>
+        /// Sends the current rider (as the CurrentRiders of its arena) when its state changed, its
+        /// running time drifted beyond the tolerance, or stateSendInterval passed since the last
+        /// send. Without an infosystem license the names sent are shuffled.
+        /// </summary>
+        internal void CurrentRiderChanged(RoundCompetitor competitor)
+        {
+            if (competitor == null)
+                return;
+            CurrentRider state = competitor.ToInfosystem();
+            long? elapsedTime = CalculateElapsedTime(state, CurrentRiderUpdateTimestamp);
+            lastState = state;
+            lastElapsedTime = elapsedTime;
+            if (!HaveStatesDiverged(lastSentState, state) && !HaveTimesDiverged(lastSentElapsedTime, elapsedTime)
+                && DateTime.Now - lastStateSendTime < stateSendInterval)
+                return;
+            CurrentRider sent = state.Clone();
+            if (!app.HasInfosystemLicense)
+            {
+                sent.Horse = sent.Horse?.Shuffle() ?? "";
+                sent.Rider = sent.Rider?.Shuffle() ?? "";
+            }
+            Send(new CurrentRiders { ArenaId = GetArenaId(competitor), Riders = new[] { sent } });
+            lastSentState = state;
+            lastSentElapsedTime = elapsedTime;
+            lastStateSendTime = DateTime.Now;
+        }
+
         private string GetArenaId(RoundCompetitor competitor)
         {
             if (competitor == null) return "";

@@ -10,7 +10,8 @@ namespace evdaro.Tests.Entity
     /// Mono has no PresentationFramework or PresentationCore. EF reads every type of the assemblies
     /// its model names (evdaro, for Time), and there a type with a field of a WPF type fails to
     /// load. This resolves those assemblies to empty ones holding an empty class under each WPF
-    /// name an assembly refers to, so its types load; no WPF code runs through them.
+    /// name an assembly refers to, so its types load; no WPF code runs through them, except the
+    /// few members of System.Windows.Application the timing program's device classes call.
     /// </summary>
     internal static class WpfNamesOnMono
     {
@@ -56,6 +57,41 @@ namespace evdaro.Tests.Entity
             }
         }
 
+        /// <summary>
+        /// System.Windows.Application as far as the timing program's devices use it: a
+        /// DispatcherObject (Mono's WindowsBase) whose constructor creates the thread's dispatcher
+        /// and makes it Current, and no MainWindow.
+        /// </summary>
+        private static void DefineApplication(ModuleBuilder module)
+        {
+            var dispatcherObject = Type.GetType("System.Windows.Threading.DispatcherObject, WindowsBase, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35");
+            if (dispatcherObject == null)
+                return;
+            var window = module.DefineType("System.Windows.Window", TypeAttributes.Public | TypeAttributes.Class).CreateType();
+            var application = module.DefineType("System.Windows.Application", TypeAttributes.Public | TypeAttributes.Class, dispatcherObject);
+            var current = application.DefineField("current", application, FieldAttributes.Private | FieldAttributes.Static);
+            var il = application.DefineConstructor(MethodAttributes.Public, CallingConventions.Standard, Type.EmptyTypes).GetILGenerator();
+            il.Emit(OpCodes.Ldarg_0);
+            il.Emit(OpCodes.Call, dispatcherObject.GetConstructor(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public, null, Type.EmptyTypes, null));
+            // The dispatcher of the creating thread (as WPF's Application creates it).
+            il.Emit(OpCodes.Call, dispatcherObject.Assembly.GetType("System.Windows.Threading.Dispatcher").GetProperty("CurrentDispatcher").GetGetMethod());
+            il.Emit(OpCodes.Pop);
+            il.Emit(OpCodes.Ldarg_0);
+            il.Emit(OpCodes.Stsfld, current);
+            il.Emit(OpCodes.Ret);
+            var getCurrent = application.DefineMethod("get_Current", MethodAttributes.Public | MethodAttributes.Static | MethodAttributes.SpecialName | MethodAttributes.HideBySig, application, Type.EmptyTypes);
+            il = getCurrent.GetILGenerator();
+            il.Emit(OpCodes.Ldsfld, current);
+            il.Emit(OpCodes.Ret);
+            application.DefineProperty("Current", PropertyAttributes.None, application, null).SetGetMethod(getCurrent);
+            var getMainWindow = application.DefineMethod("get_MainWindow", MethodAttributes.Public | MethodAttributes.SpecialName | MethodAttributes.HideBySig, window, Type.EmptyTypes);
+            il = getMainWindow.GetILGenerator();
+            il.Emit(OpCodes.Ldnull);
+            il.Emit(OpCodes.Ret);
+            application.DefineProperty("MainWindow", PropertyAttributes.None, window, null).SetGetMethod(getMainWindow);
+            application.CreateType();
+        }
+
         private static Assembly Resolve(string name)
         {
             if (!name.StartsWith("Presentation"))
@@ -63,8 +99,12 @@ namespace evdaro.Tests.Entity
             lock (modules)
             {
                 if (!modules.TryGetValue(name, out var module))
+                {
                     modules[name] = module = AppDomain.CurrentDomain
                         .DefineDynamicAssembly(new AssemblyName(name), AssemblyBuilderAccess.Run).DefineDynamicModule(name);
+                    if (name == "PresentationFramework")
+                        DefineApplication(module);
+                }
                 return module.Assembly;
             }
         }

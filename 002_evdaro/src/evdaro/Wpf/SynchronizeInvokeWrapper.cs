@@ -47,7 +47,23 @@ namespace evdaro.Wpf
         {
             if (dispatcher.CheckAccess())
                 return method.DynamicInvoke(args);
-            return dispatcher.Invoke(DispatcherPriority.Normal, new Func<object>(() => method.DynamicInvoke(args)));
+            // Queued and awaited here rather than through Dispatcher.Invoke, which on Mono's
+            // WindowsBase runs its wait loop on the calling thread and never returns.
+            object result = null;
+            Exception error = null;
+            using (var done = new ManualResetEvent(false))
+            {
+                dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
+                {
+                    try { result = method.DynamicInvoke(args); }
+                    catch (Exception e) { error = e; }
+                    finally { done.Set(); }
+                }));
+                done.WaitOne();
+            }
+            if (error != null)
+                throw error;
+            return result;
         }
 
         private class DispatcherAsyncResult : IAsyncResult

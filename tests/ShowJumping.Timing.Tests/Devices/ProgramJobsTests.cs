@@ -1,0 +1,180 @@
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using evdaro.Communication;
+using evdaro.Communication.Timing;
+using evdaro.Competition;
+using Newtonsoft.Json;
+using ShowJumping.Exchange.Exchange;
+using ShowJumping.Exchange.Tv;
+using ShowJumping.Web.Exchange;
+using Xunit;
+
+namespace ShowJumping.Timing.Tests.Devices
+{
+    /// <summary>The program's device, scoreboard, feed and licence jobs over 127.0.0.1.</summary>
+    public class ProgramJobsTests : IClassFixture<ProgramRun>
+    {
+        private static readonly object deviceLock = new object();
+        private static Socket device;
+        private readonly ProgramRun run;
+
+        public ProgramJobsTests(ProgramRun run)
+        {
+            this.run = run;
+            lock (deviceLock)
+                if (device == null)
+                    device = ProgramRun.Accept(run.Device);
+        }
+
+        private static void Send(Socket socket, string text) => socket.Send(Encoding.ASCII.GetBytes(text));
+
+        private static void WaitFor(Func<bool> condition)
+        {
+            var end = DateTime.Now.AddSeconds(10);
+            while (!condition() && DateTime.Now < end)
+                Thread.Sleep(20);
+            Assert.True(condition());
+        }
+
+        [Fact]
+        public void DeviceImpulseReachesChannelAndHeartbeatSetsTheClock()
+        {
+            var impulses = new BlockingCollection<Tuple<ChannelEventArgs, bool>>();
+            run.OnApp(() => ((App)run.App).Timing.Channel += (s, e) => impulses.Add(Tuple.Create(e, run.Dispatcher.CheckAccess())));
+            Send(device, " 0012 C1  12:34:56.7890 00\r");
+            Assert.True(impulses.TryTake(out var impulse, 10000));
+            Assert.Equal("C1", impulse.Item1.Channel);
+            Assert.Equal(new TimeSpan(0, 12, 34, 56, 789), impulse.Item1.Time.ToTimeSpan());
+            Assert.True(impulse.Item2);                                   // raised on the program's UI thread
+
+            var now = DateTime.Now.TimeOfDay;
+            var deviceTime = now.TotalHours >= 1 ? now - TimeSpan.FromMinutes(30) : now + TimeSpan.FromMinutes(30);
+            try
+            {
+                Send(device, "HB " + new DateTime(deviceTime.Ticks).ToString("HH:mm:ss.ffff") + "\r");
+                WaitFor(() => Math.Abs((Clock.CurrentTime.ToTimeSpan() - (deviceTime + (DateTime.Now.TimeOfDay - now))).TotalSeconds) < 2);
+            }
+            finally
+            {
+                Clock.Set(Time.FromDateTime(DateTime.Now));
+            }
+        }
+
+        [Fact]
+        public void PrinterLineAndDLineTextGoToTheDevice()
+        {
+            run.OnApp(() => ((App)run.App).Printer.PrintLine(12, "C1 12:34:56.78"));
+            string text = ProgramRun.ReadUntil(device, Encoding.ASCII, "12,C1 12:34:56.78\r");
+            Assert.Contains(",12,C1 12:34:56.78\r", text);
+            // The D-Line board's line is forwarded to the timing device too (SendDLineDataToTiming).
+            Assert.Contains("DSET E3322", ProgramRun.ReadUntil(device, Encoding.ASCII, "DSET E3322"));
+        }
+
+        [Fact]
+        public void ScoreboardsShowTheCurrentRider()
+        {
+            // D-Line: rank, "A1000", points, bib 012 between STX and CR.
+            var dline = ProgramRun.Accept(run.DLine);
+            Assert.Matches(new Regex("\u00022\\d{3}A1000\\d{8}012\r"), ProgramRun.ReadUntil(dline, Encoding.ASCII, "012\r"));
+
+            // Older board (UDP here): line 2 is the bib and faults.
+            Assert.StartsWith("\u00022 12", ProgramRun.ReceiveUntil(run.OldDisplay, "\u00022"));
+
+            // ACT board: horse, rider, info and bib/nation after "31<STX>", in ISO-8859-15.
+            var act = ProgramRun.Accept(run.Act);
+            string board = ProgramRun.ReadUntil(act, Encoding.GetEncoding("ISO-8859-15"), "30<STX>");
+            Assert.Contains("31<STX>Horse12", board);
+            Assert.Contains("Rider12", board);
+            Assert.Contains("30<STX>", board);                              // faults and time line
+        }
+
+        [Fact]
+        public void InfosystemGetsClassAndCurrentRiderWithScrambledNamesInDemo()
+        {
+            var received = new BlockingCollection<object>();
+            run.Infosystem.ObjectReceived += (s, e) => received.Add(e.Object);
+            WaitFor(() => ((App)run.App).InfosystemExchange.IsConnected);
+            Assert.False(((App)run.App).HasInfosystemLicense);
+            Assert.True(((App)run.App).ShuffleTextes);
+
+            var klasse = run.Rider.Round.Class;
+            run.OnApp(() => ((App)run.App).InfosystemExchange.ClassChanged(klasse));
+            run.OnApp(() => ((App)run.App).InfosystemExchange.CurrentRiderChanged(run.Rider));
+            Assert.True(received.TryTake(out var first, 10000));
+            Assert.True(received.TryTake(out var second, 10000));
+            var sent = new[] { first, second };
+            var entry = sent.OfType<ShowJumping.Web.Exchange.Class>().Single().RecentStartlist.Entries.Single();
+            Assert.Equal("12", entry.Bib);
+            AssertScrambled("Horse12", entry.Horse);
+            var rider = sent.OfType<CurrentRiders>().Single().Riders.Single();
+            Assert.Equal("12", rider.Bib);
+            AssertScrambled("Horse12", rider.Horse);
+        }
+
+        private static void AssertScrambled(string name, string sent)
+        {
+            Assert.Equal(name.OrderBy(c => c), sent.OrderBy(c => c));
+            Assert.NotEqual(name, sent);
+        }
+
+        [Fact]
+        public void TvRequestsAreAnsweredWithTheLists()
+        {
+            var tv = new evdaro.Communication.Communication(null, CommunicationSettings.CreateTcpClient("127.0.0.1", run.TvPort, true));
+            var received = new BlockingCollection<object>();
+            tv.ObjectReceived += (s, e) => received.Add(e.Object);
+            tv.Connect();
+            try
+            {
+                WaitFor(() => tv.IsConnected);
+                var round = run.Rider.Round;
+                tv.Send(new RequestTvStartlist { RoundId = round.Id });
+                var startlist = Next<TvStartlist>(received);
+                Assert.Equal(round.Id, startlist.RoundId);
+                Assert.Equal("12", startlist.Startlist.Single().Bib);
+                tv.Send(new RequestTvResultlist { ClassId = round.Class.Id });
+                Assert.Equal(round.Class.Id, Next<TvResultlist>(received).ClassId);
+            }
+            finally
+            {
+                tv.Disconnect();
+            }
+        }
+
+        private static T Next<T>(BlockingCollection<object> received)
+        {
+            var end = DateTime.Now.AddSeconds(10);
+            while (received.TryTake(out var obj, end - DateTime.Now > TimeSpan.Zero ? end - DateTime.Now : TimeSpan.Zero))
+                if (obj is T found)
+                    return found;
+            throw new TimeoutException(typeof(T).Name);
+        }
+
+        [Fact]
+        public void ExternalExchangeSendsTheLivePacketByUdp()
+        {
+            string json = ProgramRun.ReceiveUntil(run.External, "Horse12");
+            var packet = JsonConvert.DeserializeObject<ExchangeLivePacket>(json.Trim());
+            Assert.Equal("12", packet.Bib);
+            Assert.Equal("Horse12", packet.HorseName);
+        }
+
+        [Fact]
+        public void WithoutDongleOrKeyFileTheProgramIsADemo()
+        {
+            // The dongle check the licence provider runs (its timer and menu colours are WPF's).
+            var dongles = new evdaro.ElneLia.DaldemexLicenceProvider<ShowjumpingUsbDongle>("0x1234", "0x5678");
+            Assert.Empty(dongles.GetDongles());
+            Assert.False(dongles.LicenceIsEnabled((int)ShowjumpingKeys.InfoSystem));
+            Assert.False(dongles.LicenceIsEnabled((int)ShowjumpingKeys.Algemeeting));
+            Assert.Empty(new NormTafeln(System.IO.Path.GetTempFileName(), "key").GetUsbKeys());
+            Assert.True(((App)run.App).ShuffleTextes);
+            Assert.False(((App)run.App).HasInfosystemLicense);
+        }
+    }
+}
