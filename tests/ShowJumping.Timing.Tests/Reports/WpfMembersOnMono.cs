@@ -5,16 +5,14 @@ using System.Reflection.Emit;
 namespace evdaro.Tests.Entity
 {
     /// <summary>
-    /// The few WPF members a report run calls (evdaro.Reports.ListLabel and the program's
-    /// subclass), on the empty WPF names under Mono: Application.Current (the last App made) with
-    /// a MainWindow, the wait cursor, Keyboard.IsKeyDown (no key is down), and a MessageBox that
+    /// The few WPF members a report run and the device classes call (evdaro.Reports.ListLabel and
+    /// the program's subclass), on the empty WPF names under Mono: Application.Current (the last
+    /// App made, a DispatcherObject of the thread that made it) with a MainWindow, the wait cursor, Keyboard.IsKeyDown (no key is down), and a MessageBox that
     /// throws its text, so an error the report shows fails the test.
     /// </summary>
     internal static partial class WpfNamesOnMono
     {
         const MethodAttributes Accessor = MethodAttributes.Public | MethodAttributes.SpecialName | MethodAttributes.HideBySig;
-
-        static readonly ConstructorInfo ObjectCtor = typeof(object).GetConstructor(Type.EmptyTypes);
 
         static Type cursorType;
 
@@ -44,12 +42,17 @@ namespace evdaro.Tests.Entity
                 AutoProperty(window, "Title", typeof(string));
                 var windowType = window.CreateType();
 
-                var application = module.DefineType("System.Windows.Application", TypeAttributes.Public);
+                // On DispatcherObject, with the dispatcher of the creating thread, as WPF's
+                // Application: the device classes invoke through Application.Current.Dispatcher.
+                var dispatcherObject = Type.GetType("System.Windows.Threading.DispatcherObject, WindowsBase, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35", true);
+                var application = module.DefineType("System.Windows.Application", TypeAttributes.Public, dispatcherObject);
                 var current = application.DefineField("current", application, FieldAttributes.Private | FieldAttributes.Static);
                 var mainWindow = application.DefineField("mainWindow", windowType, FieldAttributes.Private);
                 var il = application.DefineConstructor(MethodAttributes.Public, CallingConventions.Standard, Type.EmptyTypes).GetILGenerator();
                 il.Emit(OpCodes.Ldarg_0);
-                il.Emit(OpCodes.Call, ObjectCtor);
+                il.Emit(OpCodes.Call, dispatcherObject.GetConstructor(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public, null, Type.EmptyTypes, null));
+                il.Emit(OpCodes.Call, dispatcherObject.Assembly.GetType("System.Windows.Threading.Dispatcher").GetProperty("CurrentDispatcher").GetGetMethod());
+                il.Emit(OpCodes.Pop);
                 il.Emit(OpCodes.Ldarg_0);
                 il.Emit(OpCodes.Stsfld, current);
                 il.Emit(OpCodes.Ldarg_0);

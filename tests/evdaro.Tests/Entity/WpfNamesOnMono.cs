@@ -10,7 +10,8 @@ namespace evdaro.Tests.Entity
     /// Mono has no PresentationFramework or PresentationCore. EF reads every type of the assemblies
     /// its model names (evdaro, for Time), and there a type with a field of a WPF type fails to
     /// load. This resolves those assemblies to empty ones holding an empty class under each WPF
-    /// name an assembly refers to, so its types load; no WPF code runs through them.
+    /// name an assembly refers to, so its types load; no WPF code runs through them, except the
+    /// few members a test project defines (DefineMembers).
     /// </summary>
     internal static partial class WpfNamesOnMono
     {
@@ -56,6 +57,11 @@ namespace evdaro.Tests.Entity
             }
         }
 
+        /// <summary>
+        /// System.Windows.Application as far as the timing program's devices use it: a
+        /// DispatcherObject (Mono's WindowsBase) whose constructor creates the thread's dispatcher
+        /// and makes it Current, and no MainWindow.
+        /// </summary>
         private static Assembly Resolve(string name)
         {
             if (!name.StartsWith("Presentation"))
