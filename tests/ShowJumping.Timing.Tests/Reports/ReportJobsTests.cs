@@ -35,7 +35,7 @@ namespace ShowJumping.Timing.Tests.Reports
         {
             var db = DatabaseJobsTests.Open(Path.Combine(folder, "t.sqlite"));
             // al = false: as after a passed licence check (the program starts without a licence).
-            new App { ExportsPath = folder, ReportsPath = folder, Database = db, al = false };
+            new App { ExportsPath = folder, ReportsPath = folder, Database = db, al = false, MainWindow = new System.Windows.Window() };
             var settings = db.SelectedTournament.Settings;
             settings.ListLabel.LeftLogo = Path.Combine(folder, "left.png");
             using (var logo = new Bitmap(20, 10)) logo.Save(settings.ListLabel.LeftLogo);
