@@ -47,7 +47,6 @@ namespace evdaro.Tests.Entity
                 var dispatcherObject = Type.GetType("System.Windows.Threading.DispatcherObject, WindowsBase, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35", true);
                 var application = module.DefineType("System.Windows.Application", TypeAttributes.Public, dispatcherObject);
                 var current = application.DefineField("current", application, FieldAttributes.Private | FieldAttributes.Static);
-                var mainWindow = application.DefineField("mainWindow", windowType, FieldAttributes.Private);
                 var il = application.DefineConstructor(MethodAttributes.Public, CallingConventions.Standard, Type.EmptyTypes).GetILGenerator();
                 il.Emit(OpCodes.Ldarg_0);
                 il.Emit(OpCodes.Call, dispatcherObject.GetConstructor(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public, null, Type.EmptyTypes, null));
@@ -55,12 +54,9 @@ namespace evdaro.Tests.Entity
                 il.Emit(OpCodes.Pop);
                 il.Emit(OpCodes.Ldarg_0);
                 il.Emit(OpCodes.Stsfld, current);
-                il.Emit(OpCodes.Ldarg_0);
-                il.Emit(OpCodes.Newobj, windowType.GetConstructor(Type.EmptyTypes));
-                il.Emit(OpCodes.Stfld, mainWindow);
                 il.Emit(OpCodes.Ret);
                 Property(application, "Current", application, true, g => g.Emit(OpCodes.Ldsfld, current), null);
-                Property(application, "MainWindow", windowType, false, g => { g.Emit(OpCodes.Ldarg_0); g.Emit(OpCodes.Ldfld, mainWindow); }, null);
+                AutoProperty(application, "MainWindow", windowType);
                 application.CreateType();
 
                 var button = module.DefineEnum("System.Windows.MessageBoxButton", TypeAttributes.Public, typeof(int)).CreateType();
