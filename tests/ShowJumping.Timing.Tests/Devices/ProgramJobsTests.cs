@@ -12,7 +12,10 @@ using Newtonsoft.Json;
 using ShowJumping.Exchange.Exchange;
 using ShowJumping.Exchange.Tv;
 using ShowJumping.Web.Exchange;
+using ShowJumping.Timing.Import;
 using Xunit;
+using RideEx = ShowJumping.Timing.Exchange;
+using Screens.Exchange.Packets;
 
 namespace ShowJumping.Timing.Tests.Devices
 {
@@ -162,6 +165,49 @@ namespace ShowJumping.Timing.Tests.Devices
             var packet = JsonConvert.DeserializeObject<ExchangeLivePacket>(json.Trim());
             Assert.Equal("12", packet.Bib);
             Assert.Equal("Horse12", packet.HorseName);
+        }
+
+        [Fact]
+        public void RideExchangeAnswerReachesTheImport()
+        {
+            var app = (App)run.App;
+            var competition = new RideEx.Competition { RideId = 77, Name = "Grand Prix", CompetitionNr = 5 };
+            competition.Rounds.Add(new RideEx.Round { RideId = 1, Name = "Round 1" });
+            competition.Entries.Add(new RideEx.Entry { RideId = 11, Bib = 4, StartPosition = 4,
+                Rider = new RideEx.Rider { RideId = 111, Lastname = "Adler" }, Horse = new RideEx.Horse { RideId = 211, Name = "Horse4" } });
+            run.Ride.ObjectReceived += (s, e) => { if (e.Object is RideEx.EventRequest) run.Ride.Send(new RideEx.Event { Competitions = { competition } }); };
+            var imported = new ManualResetEventSlim();
+            bool onApp = false;
+            // ClassesWindow.RideExchange_ObjectReceived → ProcessRecievedObject (a WPF window, whose
+            // message box can't run on Mono): the same steps here.
+            run.OnApp(() => app.RideExchange.ObjectReceived += (s, e) =>
+            {
+                onApp = run.Dispatcher.CheckAccess();
+                if (e.Object is RideEx.Event ev)
+                    new RideImport(app.Database).Import(ev);
+                imported.Set();
+            });
+            WaitFor(() => app.RideExchange.IsConnected);
+            run.OnApp(() => app.RideExchange.Send(new RideEx.EventRequest()));  // as "Import events from Ride"
+            Assert.True(imported.Wait(10000));
+            Assert.True(onApp);
+            var klasse = run.Database.SelectedTournament.Classes.Single(c => c.RideId == 77);
+            Assert.Equal("Grand Prix", klasse.Name);
+            Assert.Equal("4:Adler:Horse4", klasse.Rounds[0].Startlist.Select(e => $"{e.Bib}:{e.Rider.Lastname}:{e.Horse.Name}").Single());
+        }
+
+        [Fact]
+        public void VideowallShowsTheRiderWithScrambledNamesInDemo()
+        {
+            var app = (App)run.App;
+            var received = new BlockingCollection<object>();
+            run.Screens.ObjectReceived += (s, e) => received.Add(e.Object);
+            WaitFor(() => app.Videowall.Ports.Any(p => p.IsConnected));
+            Assert.True(app.ShuffleTextes);
+            run.OnApp(() => app.Videowall.ShowTiming());                    // TimingDisplayWindow's timing button
+            var horse = Next<BatchPacket>(received).Packets.OfType<SetPropertyPacket>().Single(p => p.ElementName == "wHorse");
+            AssertScrambled("Horse12", (string)horse.Value);
+            Assert.Equal("Text", horse.PropertyName);
         }
 
         [Fact]

@@ -25,7 +25,7 @@ namespace ShowJumping.Timing.Tests.Devices
         public Dispatcher Dispatcher;
         public TcpListener Device, DLine, Act;
         public UdpClient OldDisplay, External;
-        public evdaro.Communication.Communication Infosystem;
+        public evdaro.Communication.Communication Infosystem, Ride, Screens;
         public int TvPort;
         public DatabaseContext Database;
         public RoundCompetitor Rider;
@@ -43,12 +43,19 @@ namespace ShowJumping.Timing.Tests.Devices
             Infosystem = new evdaro.Communication.Communication(null, CommunicationSettings.CreateTcpServer(infosystemPort, true));
             Infosystem.Connect();
             TvPort = FreePort();
+            // The Ride peer and the screens server (Binary objects) the program connects to.
+            var ridePort = FreePort();
+            Ride = new evdaro.Communication.Communication(null, CommunicationSettings.CreateTcpServer(ridePort, true));
+            Ride.Connect();
+            var screensPort = FreePort();
+            Screens = new evdaro.Communication.Communication(null, CommunicationSettings.CreateTcpServer(screensPort, true));
+            Screens.Connect();
 
             Exception error = null;
             var ready = new ManualResetEventSlim();
             var thread = new Thread(() =>
             {
-                try { Start(infosystemPort); }
+                try { Start(infosystemPort, ridePort, screensPort); }
                 catch (Exception e) { error = e; }
                 ready.Set();
                 if (error == null)
@@ -60,7 +67,7 @@ namespace ShowJumping.Timing.Tests.Devices
                 throw error;
         }
 
-        private void Start(int infosystemPort)
+        private void Start(int infosystemPort, int ridePort, int screensPort)
         {
             var App = new App();
             this.App = App;
@@ -84,7 +91,9 @@ namespace ShowJumping.Timing.Tests.Devices
             s.InfosystemExchange.TcpClientSettings.Port = infosystemPort;
             s.TvExchange.TcpServerSettings.LocalPort = TvPort;
             s.ExternalExchange = CommunicationSettings.CreateUdpSender("127.0.0.1", ((IPEndPoint)External.Client.LocalEndPoint).Port, false, false);
-            foreach (var port in new[] { s.Timing, s.DaldemexDisplay, s.DaldemexOldDisplay, s.ActDisplay, s.InfosystemExchange, s.TvExchange, s.ExternalExchange })
+            s.RideExchange = CommunicationSettings.CreateTcpClient("127.0.0.1", ridePort, true);
+            s.Screens.Ports = new[] { CommunicationSettings.CreateTcpClient("127.0.0.1", screensPort, true) };
+            foreach (var port in new[] { s.RideExchange, s.Screens.Ports[0], s.Timing, s.DaldemexDisplay, s.DaldemexOldDisplay, s.ActDisplay, s.InfosystemExchange, s.TvExchange, s.ExternalExchange })
                 port.ReconnectIntervalMilliseconds = 200;
             App.Settings = s;
 
@@ -105,6 +114,7 @@ namespace ShowJumping.Timing.Tests.Devices
             // Daldemex edition's licence warning): left out here.
             var handlers = typeof(evdaro.Communication.Communication).GetField("PortConnectionStateChanged", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
             handlers.SetValue(App.InfosystemExchange, null);
+            App.Videowall = new Videowall();
             App.TvExchange = new TvExchange();
             App.ExternalExchange = new ExternalExchange();
 
@@ -120,8 +130,9 @@ namespace ShowJumping.Timing.Tests.Devices
             klasse.Rounds[0].SelectedCompetitor = Rider;
             Database.SelectedTournament.SelectedClass = klasse;
 
-            foreach (var port in new evdaro.Communication.Communication[] { App.Timing.TimingPort, App.DaldemexDisplay, App.OldDaldemexDisplay, App.ActDisplay, App.InfosystemExchange, App.TvExchange, App.ExternalExchange })
+            foreach (var port in new evdaro.Communication.Communication[] { App.Timing.TimingPort, App.DaldemexDisplay, App.OldDaldemexDisplay, App.ActDisplay, App.InfosystemExchange, App.TvExchange, App.ExternalExchange, App.RideExchange })
                 port.Connect();
+            App.Videowall.Connect();                                        // as MainWindow connects these two
         }
 
         /// <summary>Runs the action on the App's thread (at most 10 s).</summary>
@@ -205,8 +216,9 @@ namespace ShowJumping.Timing.Tests.Devices
         public void Dispose()
         {
             var App = (App)this.App;
-            foreach (var port in new evdaro.Communication.Communication[] { App.Timing.TimingPort, App.DaldemexDisplay, App.OldDaldemexDisplay, App.ActDisplay, App.InfosystemExchange, App.TvExchange, App.ExternalExchange, Infosystem })
+            foreach (var port in new evdaro.Communication.Communication[] { App.Timing.TimingPort, App.DaldemexDisplay, App.OldDaldemexDisplay, App.ActDisplay, App.InfosystemExchange, App.TvExchange, App.ExternalExchange, App.RideExchange, Infosystem, Ride, Screens })
                 port.Disconnect();
+            App.Videowall.Disconnect();
             Device.Stop(); DLine.Stop(); Act.Stop(); OldDisplay.Close(); External.Close();
         }
     }
