@@ -33,7 +33,7 @@ namespace Screens.Tests
             var port = Net.FreePort();
             var settings = new ServerSettings { LayoutsFolder = layoutsFolder };
             settings.ClientsPort.TcpServerSettings.LocalPort = port;
-            renderManager = new RecordingRenderManager(settings);
+            renderManager = LayoutsOnMono.Create(settings);
             server = new ClientsCommunication(renderManager, null, settings.ClientsPort);
             server.ObjectReceived += (s, e) => serverReceived.Enqueue(e.Object);
             server.Connect();
@@ -124,11 +124,7 @@ namespace Screens.Tests
         [Fact]
         public void SequencePacketStartsTheSequenceDispatcher()
         {
-            // Built without its constructor: the constructor starts the thread that shows the
-            // layouts in turn, and that thread reads RenderLayout, which Mono cannot load.
-            var dispatcher = (SequenceDispatcher)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(SequenceDispatcher));
-            typeof(SequenceDispatcher).GetField("innerRenderManager", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(dispatcher, renderManager);
-            renderManager.SequenceDispatcher = dispatcher;
+            var dispatcher = renderManager.SequenceDispatcher;
             Assert.True(Net.WaitUntil(() => client.Ports[0].IsConnected));
 
             client.Send(new SequencePacket
@@ -143,7 +139,9 @@ namespace Screens.Tests
 
             Assert.True(Net.WaitUntil(() => dispatcher.CurrentLayouts?.Count == 2));
             Assert.Equal(new[] { "Sponsors:10:", "Clock::1" }, dispatcher.CurrentLayouts.Select(l => $"{l.LayoutName}:{l.SecondsElapsed}:{l.CountFinished}"));
-            Assert.Null(dispatcher.CurrentSequenceLayout);
+            Assert.True(Net.WaitUntil(() => renderManager.Loaded.Count > 0));
+            Assert.Equal("Sponsors", renderManager.Loaded.First().Layout);
+            dispatcher.RunSequence("None", new List<SequenceLayout>());
         }
 
         [Fact]

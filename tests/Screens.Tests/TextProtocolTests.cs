@@ -13,13 +13,11 @@ namespace Screens.Tests
 {
     /// <summary>
     /// A text client on 127.0.0.1 sends lines of TextPackets to the server's
-    /// TextClientsCommunication, which turns each into the RenderManager call it names. (PlayLayout,
-    /// UnloadLayout and UnloadAll end in RenderManager calls whose signatures hold the WPF type
-    /// RenderLayout, which Mono cannot load: they are followed through the code only.)
+    /// TextClientsCommunication, which turns each into the RenderManager call it names.
     /// </summary>
     public class TextProtocolTests : IDisposable
     {
-        private readonly RecordingRenderManager renderManager = new RecordingRenderManager();
+        private readonly RecordingRenderManager renderManager = LayoutsOnMono.Create();
         private readonly TextClientsCommunication server;
         private readonly TcpClient client;
 
@@ -65,6 +63,25 @@ namespace Screens.Tests
                 new[] { "Main/wClock/Start(5,10)", "Main//Reset(now)" },
                 renderManager.Calls.OfType<CallMethodPacket>().Select(p => $"{p.LayoutName}/{p.ElementName}/{p.MethodName}({string.Join(",", p.Values)})"));
             Assert.All(renderManager.Calls.OfType<CallMethodPacket>().First().Values, v => Assert.IsType<int>(v));
+        }
+
+        [Fact]
+        public void LayoutLinesLoadShowAndUnload()
+        {
+            SendLine(Line("PlayLayout", "Start.xaml", "Start"), Line("PlayLayoutInstantly", "Results\\List.xaml", "List"));
+            SendLine(Line("UnloadLayout", "Start"), Line("UnloadLayout", ""), Line("unloadall"));
+
+            Assert.True(Net.WaitUntil(() => renderManager.Calls.Count >= 6));
+            Assert.Equal(
+                new object[]
+                {
+                    ("Load", "Start.xaml", "Start", false),
+                    ("Load", "Results\\List.xaml", "List", false), ("Show", "List", true),
+                    ("Get", "Start"), ("UnloadAll", (string)null),
+                    ("UnloadAll", (string)null),
+                },
+                renderManager.Calls);
+            Assert.Contains(renderManager.Logs, l => l.Type == LogTypes.Warning && l.Text.Contains("\"Start\", layout not found"));
         }
 
         [Fact]

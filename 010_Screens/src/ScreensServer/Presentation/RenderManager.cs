@@ -78,7 +78,7 @@ namespace ScreensServer.Presentation
             return layouts.Where(l => l.State < LayoutStates.Hiding).ToList();
         }
 
-        public RenderLayout GetLayoutByName(string layoutName)
+        public virtual RenderLayout GetLayoutByName(string layoutName)
         {
             RenderLayout layout = null;
             WindowInvoke(() => layout = GetLayouts().LastOrDefault(l => l.Name == layoutName));
@@ -89,7 +89,7 @@ namespace ScreensServer.Presentation
         /// Loads the layout file (relative names from the layouts folder) under the unique name; a
         /// layout of the same name is unloaded first.
         /// </summary>
-        public RenderLayout LoadLayout(string filename, string layoutName, bool isBackgroundLayout)
+        public virtual RenderLayout LoadLayout(string filename, string layoutName, bool isBackgroundLayout)
         {
             RenderLayout layout = null;
             WindowInvoke(() =>
@@ -128,7 +128,7 @@ namespace ScreensServer.Presentation
         /// <summary>
         /// Unloads every layout but the one given (null: all).
         /// </summary>
-        public void UnloadAllLayouts(RenderLayout except)
+        public virtual void UnloadAllLayouts(RenderLayout except)
         {
             WindowInvoke(() =>
             {
