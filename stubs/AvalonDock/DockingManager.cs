@@ -1,7 +1,9 @@
 // Stand-in for AvalonDock 1.x (namespace AvalonDock), with the members that
-// evdaro.Wpf.DockingManager and evdaro.Application.Docking.DockingPanel call. It keeps the shown
-// panes as tabs of one document pane, writes the layout as an XML list of pane names and, on
-// restore, asks DeserializationCallback for the content of each saved name. Panes do not float.
+// evdaro.Wpf.DockingManager and evdaro.Application.Docking.DockingPanel call. It is kept small: the
+// shown panes sit side by side in one document pane, each under its title, so every pane is laid
+// out and loaded at once, as the docked panes of a real layout are (none is unloaded and loaded
+// again). It writes the layout as an XML list of pane names and, on restore, asks
+// DeserializationCallback for the content of each saved name. Panes do not float.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -9,6 +11,7 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Xml.Linq;
 
 namespace AvalonDock
@@ -103,9 +106,31 @@ namespace AvalonDock
         }
     }
 
-    /// <summary>A tabbed pane that holds the shown contents.</summary>
-    public class DocumentPane : TabControl
+    /// <summary>The pane that holds the shown contents side by side, each in a box headed by its title.</summary>
+    public class DocumentPane : ItemsControl
     {
+        public DocumentPane()
+        {
+            ItemsPanel = new ItemsPanelTemplate(new FrameworkElementFactory(typeof(UniformGrid)));
+        }
+
+        protected override bool IsItemItsOwnContainerOverride(object item)
+        {
+            return false;
+        }
+
+        protected override DependencyObject GetContainerForItemOverride()
+        {
+            return new GroupBox();
+        }
+
+        protected override void PrepareContainerForItemOverride(DependencyObject element, object item)
+        {
+            base.PrepareContainerForItemOverride(element, item);
+            // A pane without a title shows its name.
+            var content = (ManagedContent)item;
+            ((GroupBox)element).Header = content.Title ?? content.Name;
+        }
     }
 
     public class ManagedContent : ContentControl

@@ -58,7 +58,7 @@ public partial class TimingResultlistWindow : WindowBase
         // Nothing is sent while no class is selected.
         if (tournament.SelectedClass != null)
         {
-            app.InfosystemExchange.Send(tournament.SelectedClass);
+            app.InfosystemExchange.ClassChanged(tournament.SelectedClass);
         }
     }
 

@@ -370,13 +370,35 @@ public partial class TimingWindow : WindowBase
             this.app.Timing.EnableStartFinish = true;
             break;
 
+         case KeyboardMeanings.ArmStartFinish:
+            this.app.Timing.EnableStartFinish = !this.app.Timing.EnableStartFinish;
+            break;
+
          case KeyboardMeanings.DeactivateStartandTimingByReload:
             this.app.Timing.EnableStartFinish = false;
             this.CompetitorUserControl.ClearAllScores();
             break;
 
          case KeyboardMeanings.ManualCountdownStart:
+         case KeyboardMeanings.CountdownStart:
             this.CompetitorUserControl.ProcessManualCountdownStart();
+            break;
+
+         case KeyboardMeanings.CountdownPauseResume:
+            this.CompetitorUserControl.AssignCountdownPauseOrResume();
+            break;
+
+         case KeyboardMeanings.Start:
+            this.CompetitorUserControl.AssignStart();
+            break;
+
+         case KeyboardMeanings.FaultsMax:
+         case KeyboardMeanings.FaultsMin:
+            this.CompetitorUserControl.AddFaultsPenaltyPoints(positive: command == KeyboardMeanings.FaultsMax);
+            break;
+
+         case KeyboardMeanings.FalseImpulse:
+            this.CompetitorUserControl.ClearAllFaultsPenaltyPoints();
             break;
 
          case KeyboardMeanings.NextCompetitorNoStart:
@@ -392,10 +414,12 @@ public partial class TimingWindow : WindowBase
             break;
 
          case KeyboardMeanings.CorrectionPlus1Second:
+         case KeyboardMeanings.TimeCorrectionMax:
             this.CompetitorUserControl.ProcessManualTimeCorrection(positive: true);
             break;
 
          case KeyboardMeanings.CorrectionMinus1Second:
+         case KeyboardMeanings.TimeCorrectionMin:
             this.CompetitorUserControl.ProcessManualTimeCorrection(positive: false);
             break;
 
@@ -408,6 +432,7 @@ public partial class TimingWindow : WindowBase
             break;
 
          case KeyboardMeanings.Repeat:
+         case KeyboardMeanings.ClearAllTiming:
             this.CompetitorUserControl.Repeat();
             break;
 

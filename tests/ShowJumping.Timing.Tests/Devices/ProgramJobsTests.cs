@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
+using System.Reflection;
 using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -117,6 +118,23 @@ namespace ShowJumping.Timing.Tests.Devices
             var rider = sent.OfType<CurrentRiders>().Single().Riders.Single();
             Assert.Equal("12", rider.Bib);
             AssertScrambled("Horse12", rider.Horse);
+        }
+
+        [Fact]
+        public void ResultlistRefreshSendsTheClassToTheInfosystem()
+        {
+            var received = new BlockingCollection<object>();
+            run.Infosystem.ObjectReceived += (s, e) => received.Add(e.Object);
+            WaitFor(() => ((App)run.App).InfosystemExchange.IsConnected);
+            run.OnApp(() =>
+            {
+                // The result-list pane as the timing layout shows it: loaded, Refresh clicked, closed.
+                var window = new Views.TimingResultlistWindow();
+                foreach (var handler in new[] { "WindowLoaded", "RefreshButtonClick", "WindowClosing" })
+                    typeof(Views.TimingResultlistWindow).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(window, new object[2]);
+            });
+            WaitFor(() => received.OfType<ShowJumping.Web.Exchange.Class>().Any());
+            Assert.Equal("12", received.OfType<ShowJumping.Web.Exchange.Class>().First().RecentStartlist.Entries.Single().Bib);
         }
 
         private static void AssertScrambled(string name, string sent)

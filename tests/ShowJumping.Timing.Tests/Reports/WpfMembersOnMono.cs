@@ -8,7 +8,8 @@ namespace evdaro.Tests.Entity
     /// The few WPF members a report run and the device classes call (evdaro.Reports.ListLabel and
     /// the program's subclass), on the empty WPF names under Mono: Application.Current (the last
     /// App made, a DispatcherObject of the thread that made it) with a MainWindow, the wait cursor, Keyboard.IsKeyDown (no key is down), and a MessageBox that
-    /// throws its text, so an error the report shows fails the test.
+    /// throws its text, so an error the report shows fails the test; for a docked pane, an
+    /// element's Name and DataContext and a LoadComponent that loads no XAML.
     /// </summary>
     internal static partial class WpfNamesOnMono
     {
@@ -37,7 +38,11 @@ namespace evdaro.Tests.Entity
                 Resolve("PresentationCore");
                 var element = module.DefineType("System.Windows.FrameworkElement", TypeAttributes.Public);
                 AutoProperty(element, "Cursor", cursorType);
+                AutoProperty(element, "Name", typeof(string));
+                AutoProperty(element, "DataContext", typeof(object));
                 var elementType = element.CreateType();
+                // The docked panes (AvalonDock's contents) are elements.
+                module.DefineType("System.Windows.Controls.ContentControl", TypeAttributes.Public, elementType).CreateType();
                 var window = module.DefineType("System.Windows.Window", TypeAttributes.Public, elementType);
                 AutoProperty(window, "Title", typeof(string));
                 var windowType = window.CreateType();
@@ -57,6 +62,8 @@ namespace evdaro.Tests.Entity
                 il.Emit(OpCodes.Ret);
                 Property(application, "Current", application, true, g => g.Emit(OpCodes.Ldsfld, current), null);
                 AutoProperty(application, "MainWindow", windowType);
+                // A pane's InitializeComponent loads its XAML through this; nothing is loaded here.
+                application.DefineMethod("LoadComponent", MethodAttributes.Public | MethodAttributes.Static, null, new[] { typeof(object), typeof(Uri) }).GetILGenerator().Emit(OpCodes.Ret);
                 application.CreateType();
 
                 var button = module.DefineEnum("System.Windows.MessageBoxButton", TypeAttributes.Public, typeof(int)).CreateType();
