@@ -479,6 +479,8 @@ namespace ShowJumping.Timing
 			finally {
 				window.Close();
 			}
+			// The views show the reloaded database, as after a load.
+			DockingManager.Show(DockingManager.CurrentLayout);
 		}
 
 		internal void ShowSplashScreenAtLeast()

@@ -214,7 +214,7 @@ namespace ShowJumping.Timing {
 
 		private void NewMenuItem_Click(object sender, RoutedEventArgs e) {
 			var saveDialog = new Microsoft.Win32.SaveFileDialog();
-			saveDialog.Filter = "Shjuti Competitions (*." + DatabaseContext.GetDatabaseFileExtension() + ")|*." + DatabaseContext.GetDatabaseFileExtension();
+			saveDialog.Filter = "Shjuti Competitions (*" + DatabaseContext.GetDatabaseFileExtension() + ")|*" + DatabaseContext.GetDatabaseFileExtension();
 			saveDialog.InitialDirectory = LastDirectory();
 			var dialogResult = saveDialog.ShowDialog();
 			if (dialogResult != true) {
@@ -259,7 +259,7 @@ namespace ShowJumping.Timing {
 
 		private void LoadMenuItem_Click(object sender, RoutedEventArgs e) {
 			var loadDialog = new Microsoft.Win32.OpenFileDialog();
-			loadDialog.Filter = "Shjuti Competitions (*." + DatabaseContext.GetDatabaseFileExtension() + ")|*." + DatabaseContext.GetDatabaseFileExtension();
+			loadDialog.Filter = "Shjuti Competitions (*" + DatabaseContext.GetDatabaseFileExtension() + ")|*" + DatabaseContext.GetDatabaseFileExtension();
 			loadDialog.InitialDirectory = LastDirectory();
 			var dialogResult = loadDialog.ShowDialog();
 			if (dialogResult != true) {
@@ -362,7 +362,8 @@ namespace ShowJumping.Timing {
 
 		private void ResetWindowLayout_Click(object sender, RoutedEventArgs e) {
 			DockingManager.Show(DockingManager.Layouts.MainMenu);
-			File.Copy(System.IO.Path.Combine(settingsApp.DocumentsPath, "DefaultLayout.xml"), System.IO.Path.Combine(settingsApp.DocumentsPath, "Layout.xml"), true);
+			// Without the saved timing layout, the next Timing shows every pane in the default arrangement.
+			File.Delete(System.IO.Path.Combine(settingsApp.DocumentsPath, "Timing.layout"));
 		}
 
 		private void BindingsMenuItem_Click(object sender, RoutedEventArgs e) {

@@ -127,9 +127,10 @@ namespace AvalonDock
         protected override void PrepareContainerForItemOverride(DependencyObject element, object item)
         {
             base.PrepareContainerForItemOverride(element, item);
-            // A pane without a title shows its name.
+            // Read once the pane is loaded, after its own Loaded handler may have set the title; a
+            // pane without a title shows its name.
             var content = (ManagedContent)item;
-            ((GroupBox)element).Header = content.Title ?? content.Name;
+            content.Loaded += (sender, e) => ((GroupBox)element).Header = content.Title ?? content.Name;
         }
     }
 

@@ -215,7 +215,7 @@ namespace ShowJumping.Timing.Views
         {
 			ContextMenu contextMenu = (sender as Button).ContextMenu;
 			if (contextMenu.Items.Count == 0)
-				AddRuleMenuItems(contextMenu, SettingsPaths.Competition);
+				AddRuleMenuItems(contextMenu, "Fei");
 			contextMenu.IsOpen = true;
 		}
 		
@@ -223,7 +223,7 @@ namespace ShowJumping.Timing.Views
         {
 			ContextMenu contextMenu = (sender as Button).ContextMenu;
 			if (contextMenu.Items.Count == 0)
-				AddRuleMenuItems(contextMenu, SettingsPaths.Round);
+				AddRuleMenuItems(contextMenu, "Oeps");
 			contextMenu.IsOpen = true;
 		}
 
@@ -256,12 +256,11 @@ namespace ShowJumping.Timing.Views
 		/// <summary>
 		/// Items are sorted by paragraph, and templates that are not available are shown but
 		/// disabled. Each Tag holds the template instance that AddTemplateMenuItem_Click fills in.
-		/// The templates are those of the default federation (Fei): the settings path names no
-		/// federation.
+		/// The templates are those of the federation the button names (Fei, Oeps).
 		/// </summary>
-		private void AddRuleMenuItems(ContextMenu contextMenu, string settingsPath)
+		private void AddRuleMenuItems(ContextMenu contextMenu, string federationNamespace)
 		{
-			List<RuleTemplateBase> ruleTemplates = RuleTemplateHelper.GetRuleTemplates();
+			List<RuleTemplateBase> ruleTemplates = RuleTemplateHelper.GetRuleTemplates(federationNamespace);
 			foreach (RuleTemplateBase template in ruleTemplates.OrderBy(r => r.Paragraph))
 			{
 				MenuItem item = new MenuItem() { Header = $"{Localization.TryGetText(template.Paragraph)}: {Localization.TryGetText(template.Name)}", Tag = template, IsEnabled = template.Available };

@@ -104,6 +104,10 @@ namespace ShowJumping.Timing.Windows
             var pw = new GenericSettingsWindow(Strings.Settings, ap.Settings, "ClubCountry");
             pw.ShowDialog();
         }
+        private void ActControl_MouseDown(object sender, MouseButtonEventArgs e)
+        {
+            new EditSettings(ap.Settings.ActDisplay).ShowDialog();
+        }
         private void ResetNotFoundTrail_Click(object sender, RoutedEventArgs e)
         {
         }

@@ -7,7 +7,8 @@ namespace evdaro.Communication.Wpf
 {
     /// <summary>
     /// Shows a communication's connection state on a status-bar element: its text turns green
-    /// while connected and red otherwise, and follows PortConnectionStateChanged.
+    /// while connected or communicating (serial and UDP ports) and red otherwise, and follows
+    /// PortConnectionStateChanged.
     /// </summary>
     public class StatusBarItem
     {
@@ -16,18 +17,18 @@ namespace evdaro.Communication.Wpf
         public StatusBarItem(Communication communication, FrameworkElement control)
         {
             this.control = control;
-            Show(communication.ConnectionState == enumConnectionState.Connected);
+            Show(communication.IsConnected);
             communication.PortConnectionStateChanged += (sender, e) =>
-                Show(e.ConnectionState == enumConnectionState.Connected);
+                Show(e.ConnectionState == enumConnectionState.Connected || e.ConnectionState == enumConnectionState.Communicating);
         }
 
-        /// <summary>For several ports: green while any port is connected.</summary>
+        /// <summary>For several ports: green while any port is connected or communicating.</summary>
         public StatusBarItem(MultipleCommunication<Communication, CommunicationSettings> communication, FrameworkElement control)
         {
             this.control = control;
-            Show(communication.Ports.Any(port => port.ConnectionState == enumConnectionState.Connected));
+            Show(communication.Ports.Any(port => port.IsConnected));
             communication.PortConnectionStateChanged += (sender, e) =>
-                Show(communication.Ports.Any(port => port.ConnectionState == enumConnectionState.Connected));
+                Show(communication.Ports.Any(port => port.IsConnected));
         }
 
         private void Show(bool connected)
