@@ -44,7 +44,16 @@ namespace ShowJumping.Timing.Tests.ImportExport
             // the same class line again: the class is found, a rider left out of the file leaves the start list
             new TvsImport(db).Import(new[] { Tvs(Tournament, ClassLine, "S;9;DE456;Barolo;R2;Schmidt,Ben;;;;;;") });
             Assert.Equal(9, db.SelectedTournament.Classes.Single().Rounds[0].OriginalStartlist.Single().Bib);
+            Assert.Equal("3.1 Springprüfung Kl. L", klasse.NameAndNumber);
+
+            // saved and reopened: the class keeps its number and its entry
+            db.SaveChanges();
             db.Dispose();
+            var reopened = DatabaseJobsTests.Open(db.Filename);
+            klasse = reopened.SelectedTournament.Classes.Single();
+            Assert.Equal(("3.1 Springprüfung Kl. L", 3, 1), (klasse.NameAndNumber, klasse.CompetitionNr, klasse.DepartementNr));
+            Assert.Equal(9, klasse.Rounds[0].OriginalStartlist.Single().Bib);
+            reopened.Dispose();
         }
 
         [Fact]

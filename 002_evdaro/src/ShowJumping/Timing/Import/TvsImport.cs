@@ -141,8 +141,8 @@ namespace ShowJumping.Timing.Import
             SetClassType(kClass, name, paragraph);
 
             kClass.Settings.TvsImportLine = line;
-            kClass.CompetitionNr = int.Parse(parts[1].Trim());
-            kClass.DepartementNr = int.Parse(parts[2].Trim());
+            kClass.CompetitionNrString = parts[1].Trim();
+            kClass.DepartementNrString = parts[2].Trim();
             kClass.Settings.Date = DateTime.ParseExact(parts[3], "dd.MM.yyyy", CultureInfo.InvariantCulture);
             kClass.Name = name;
             kClass.Settings.Class = parts[5].Trim();
