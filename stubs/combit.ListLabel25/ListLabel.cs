@@ -2,7 +2,8 @@
 // renderer. It keeps the project, options, variables and data it is given. Preview, print and
 // designer show nothing here (there is no renderer): they are counted. An export whose
 // ExportTarget is "pdf" writes a PDF of the data through PDFsharp: the title, the variables (pictures
-// and picture files drawn) and one line per data row (the row object's public property values, list properties as child rows).
+// and picture files drawn) and the data rows (the row object's public property values, list properties
+// as child rows), each wrapped between its values to the page width.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -143,7 +144,7 @@ namespace combit.Reporting
             XGraphics g = null;
             PdfPage page = null;
             double y = 0;
-            void Line(string text, XFont f)
+            void Line(string text, XFont f, double x = 40)
             {
                 if (g == null || y > page.Height.Point - 40)
                 {
@@ -155,7 +156,7 @@ namespace combit.Reporting
                         DrawPage?.Invoke(this, new DrawPageEventArgs(graphics));
                     y = 40;
                 }
-                g.DrawString(text, f, XBrushes.Black, new XRect(40, y, page.Width.Point - 80, f.Size * 1.4), XStringFormats.TopLeft);
+                g.DrawString(text, f, XBrushes.Black, new XRect(x, y, page.Width.Point - 40 - x, f.Size * 1.4), XStringFormats.TopLeft);
                 y += f.Size * 1.4;
             }
             Line(doc.Info.Title, bold);
@@ -179,7 +180,25 @@ namespace combit.Reporting
             {
                 Line(table.Key, bold);
                 foreach (var row in table.Value)
-                    Line(string.Join(" | ", row), font);
+                {
+                    // The values follow each other, " | " between them, up to the page width; a line
+                    // that goes on ends with "|" and the next one is indented.
+                    double x = 40;
+                    string text = row[0] + (row.Length > 1 ? " |" : "");
+                    for (int i = 1; i < row.Length; i++)
+                    {
+                        string field = row[i] + (i < row.Length - 1 ? " |" : "");
+                        if (g.MeasureString((text + " " + field).TrimEnd(), font).Width <= page.Width.Point - 40 - x)
+                            text += " " + field;
+                        else
+                        {
+                            Line(text, font, x);
+                            x = 60;
+                            text = field;
+                        }
+                    }
+                    Line(text, font, x);
+                }
             }
             g?.Dispose();
             doc.Save(file);

@@ -6,6 +6,7 @@ using evdaro.Reports;
 using ListLabel = evdaro.Reports.ListLabel;
 using evdaro.Tests.Entity;
 using evdaro.Tests.Printouts;
+using PdfSharp.Drawing;
 using ShowJumping.Timing.Competition;
 using ShowJumping.Timing.Reports;
 using Xunit;
@@ -54,11 +55,12 @@ namespace ShowJumping.Timing.Tests.Reports
             return klasse;
         }
 
+        /// <summary>The PDF's text, a data row wrapped over several lines (all but its last end with "|") joined again.</summary>
         static string Exported(ListLabel report, string name)
         {
             report.Process(OutputTypes.ExportPdf);
             Assert.Equal(name + ".pdf", Path.GetFileName(report.LL.ExportedFile));
-            return string.Join("\n", PdfText.Pages(report.LL.ExportedFile));
+            return string.Concat(PdfText.Pages(report.LL.ExportedFile)).Replace("|\n", "| ");
         }
 
         /// <summary>The data rows of the PDF (values joined by " | "), each of a horse's line.</summary>
@@ -82,6 +84,12 @@ namespace ShowJumping.Timing.Tests.Reports
             Assert.Contains("Headline1: Spring Tour Headline", text);
             Assert.Contains("WebPageCode.LeftLogo: " + Path.Combine(folder, "left.png"), text);
             Assert.Contains("Roundname1: New round\nRoundname2: \n", text);
+
+            // Each line of the rows lies within the page width.
+            var measure = XGraphics.CreateMeasureContext(new XSize(1000, 1000), XGraphicsUnit.Point, XPageDirection.Downwards);
+            var lines = PdfText.Runs(report.LL.ExportedFile).SkipWhile(r => r.Text != "Resultlist").Skip(1).ToList();
+            Assert.True(lines.Count > rows.Length);
+            Assert.All(lines, l => Assert.InRange(l.X + measure.MeasureString(l.Text.TrimEnd(), new XFont("Arial", l.Size)).Width, 0, l.PageWidth));
         }
 
         [Fact]

@@ -22,6 +22,33 @@ namespace evdaro.Tests.Printouts
                 }).ToList();
         }
 
+        /// <summary>
+        /// Each text operator of the PDF with its start on the line (Tm, Td moves since BT), its font
+        /// size (Tf) and the width of its page.
+        /// </summary>
+        public static List<(double X, double Size, string Text, double PageWidth)> Runs(string file)
+        {
+            var runs = new List<(double, double, string, double)>();
+            using (var doc = PdfReader.Open(file, PdfDocumentOpenMode.Import))
+                foreach (PdfPage p in doc.Pages)
+                {
+                    double x = 0, size = 0;
+                    foreach (var op in ContentReader.ReadContent(p).OfType<COperator>())
+                    {
+                        double Number(int i) => op.Operands[i] is CInteger n ? n.Value : ((CReal)op.Operands[i]).Value;
+                        switch (op.OpCode.Name)
+                        {
+                            case "BT": x = 0; break;
+                            case "Td": x += Number(0); break;
+                            case "Tm": x = Number(4); break;
+                            case "Tf": size = Number(1); break;
+                            case "Tj": runs.Add((x, size, ((CString)op.Operands[0]).Value, p.Width.Point)); break;
+                        }
+                    }
+                }
+            return runs;
+        }
+
         static void Collect(CObject o, StringBuilder sb, bool inText)
         {
             if (o is COperator op)
