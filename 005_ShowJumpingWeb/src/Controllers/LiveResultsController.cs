@@ -6,7 +6,7 @@ using ShowJumping.Web.Services;
 namespace ShowJumping.Web.Controllers
 {
     /// <summary>
-    /// The timing program posts its class and current riders here (arena id and password travel in
+    /// A client posts a class and its current riders here as JSON (arena id and password travel in
     /// the body); the arena pages and other readers get them back with their version in X-Version.
     /// </summary>
     [ApiController]
