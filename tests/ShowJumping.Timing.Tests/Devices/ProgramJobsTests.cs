@@ -88,12 +88,12 @@ namespace ShowJumping.Timing.Tests.Devices
             // Older board (UDP here): line 2 is the bib and faults.
             Assert.StartsWith("\u00022 12", ProgramRun.ReceiveUntil(run.OldDisplay, "\u00022"));
 
-            // ACT board: horse, rider, info and bib/nation after "31<STX>", in ISO-8859-15.
+            // ACT board: horse, rider, info and bib/nation after "31" and STX, in ISO-8859-15.
             var act = ProgramRun.Accept(run.Act);
-            string board = ProgramRun.ReadUntil(act, Encoding.GetEncoding("ISO-8859-15"), "30<STX>");
-            Assert.Contains("31<STX>Horse12", board);
+            string board = ProgramRun.ReadUntil(act, Encoding.GetEncoding("ISO-8859-15"), "30\u0002");
+            Assert.Contains("31\u0002Horse12", board);
             Assert.Contains("Rider12", board);
-            Assert.Contains("30<STX>", board);                              // faults and time line
+            Assert.Contains("30\u0002", board);                             // faults and time line
         }
 
         [Fact]
