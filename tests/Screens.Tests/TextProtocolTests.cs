@@ -66,6 +66,17 @@ namespace Screens.Tests
         }
 
         [Fact]
+        public void AValueThatDoesNotConvertIsLoggedAndTheNextLineIsAnswered()
+        {
+            SendLine(Line("SetProperty", "layout", "element.FontSize", "big", "System.Double"), Line("CallMethod", "layout", "wClock.Start", "Int32", "x"));
+            SendLine(Line("SetProperty", "layout", "element.FontSize", "36", "System.Double"));
+
+            Assert.True(Net.WaitUntil(() => renderManager.Calls.Count == 1));
+            Assert.Equal(36.0, renderManager.Calls.OfType<SetPropertyPacket>().Single().Value);
+            Assert.Equal(2, renderManager.Logs.Count(l => l.Type == LogTypes.Warning));
+        }
+
+        [Fact]
         public void LayoutLinesLoadShowAndUnload()
         {
             SendLine(Line("PlayLayout", "Start.xaml", "Start"), Line("PlayLayoutInstantly", "Results\\List.xaml", "List"));

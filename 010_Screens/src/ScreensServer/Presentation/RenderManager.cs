@@ -159,17 +159,29 @@ namespace ScreensServer.Presentation
         /// <summary>
         /// Text protocol: propertyName is "element.Property" ("Property" alone for the layout
         /// itself, "*prefix.Property" for every element whose id starts with prefix); the value is
-        /// converted to valueType (a .NET type name, e.g. System.Double).
+        /// converted to valueType (a .NET type name, e.g. System.Double); a value that does not
+        /// convert is logged as a warning and not set.
         /// </summary>
         public virtual void SetProperty(string layoutName, string propertyName, string propertyValue, string valueType)
         {
             var (element, property) = SplitMember(propertyName);
+            object value;
+            try
+            {
+                value = ConvertText(propertyValue, valueType);
+            }
+            catch (Exception ex)
+            {
+                Log.Log(LogTypes.Warning, Strings.UnableToSetPropertyTypesIncompatible.Format(propertyName, layoutName) + " " + ex.Message);
+                return;
+            }
+
             SetProperty(new SetPropertyPacket
             {
                 LayoutName = layoutName,
                 ElementName = element,
                 PropertyName = property,
-                Value = ConvertText(propertyValue, valueType),
+                Value = value,
             });
         }
 
@@ -190,17 +202,29 @@ namespace ScreensServer.Presentation
 
         /// <summary>
         /// Text protocol: methodName is "element.Method" ("Method" alone for the layout itself);
-        /// every argument is converted to parameterType.
+        /// every argument is converted to parameterType; an argument that does not convert is
+        /// logged as a warning and the method is not called.
         /// </summary>
         public virtual void CallMethod(string layoutName, string methodName, string parameterType, string[] arguments)
         {
             var (element, method) = SplitMember(methodName);
+            object[] values;
+            try
+            {
+                values = arguments.Select(a => ConvertText(a, parameterType)).ToArray();
+            }
+            catch (Exception ex)
+            {
+                Log.Log(LogTypes.Warning, Strings.UnableToCallMethodTypesIncompatible.Format(layoutName) + " " + ex.Message);
+                return;
+            }
+
             CallMethod(new CallMethodPacket
             {
                 LayoutName = layoutName,
                 ElementName = element,
                 MethodName = method,
-                Values = arguments.Select(a => ConvertText(a, parameterType)).ToArray(),
+                Values = values,
             });
         }
 
