@@ -25,7 +25,7 @@ namespace ShowJumping.Timing.Communication
 		private App app;
 		private Tournament tournament;
 		internal Screens.Exchange.ScreensClientLayout timingLayout;
-		private List<Screens.Exchange.Packets.SetPropertyPacket> lastPackets;
+		private List<Screens.Exchange.Packets.SetPropertyPacket> lastPackets = new List<Screens.Exchange.Packets.SetPropertyPacket>();
 		private Dictionary<string, string> shuffledTexts = new Dictionary<string, string>();
         
         /// <summary>

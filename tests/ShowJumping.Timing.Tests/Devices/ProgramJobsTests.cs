@@ -149,11 +149,11 @@ namespace ShowJumping.Timing.Tests.Devices
             }
         }
 
-        private static T Next<T>(BlockingCollection<object> received)
+        private static T Next<T>(BlockingCollection<object> received, Func<T, bool> match = null)
         {
             var end = DateTime.Now.AddSeconds(10);
             while (received.TryTake(out var obj, end - DateTime.Now > TimeSpan.Zero ? end - DateTime.Now : TimeSpan.Zero))
-                if (obj is T found)
+                if (obj is T found && (match == null || match(found)))
                     return found;
             throw new TimeoutException(typeof(T).Name);
         }
@@ -209,6 +209,38 @@ namespace ShowJumping.Timing.Tests.Devices
             AssertScrambled("Horse12", (string)horse.Value);
             Assert.Equal("Text", horse.PropertyName);
         }
+
+        [Fact]
+        public void VideowallLivePassSendsTheRidersChangedFaults()
+        {
+            var app = (App)run.App;
+            var received = new BlockingCollection<object>();
+            run.Screens.ObjectReceived += (s, e) => received.Add(e.Object);
+            WaitFor(() => app.Videowall.Ports.Any(p => p.IsConnected));
+            LeaveLive();
+            run.OnApp(() => app.Videowall.ShowTiming());
+            Next<BatchPacket>(received);                                    // ShowTiming's own; the live loop's follow
+            var before = Next<BatchPacket>(received).Packets.OfType<SetPropertyPacket>().ToList();
+            try
+            {
+                run.OnApp(() => run.Rider.PointsOrFaults = 4);              // a knock-down during the ride
+                var after = Next<BatchPacket>(received, b => b.Packets.OfType<SetPropertyPacket>().Any(p => p.ElementName == "wFaults" && (string)p.Value == "4.00"));
+                var changed = after.Packets.OfType<SetPropertyPacket>().Where(p => !Equals(p.Value, before.First(b => b.ElementName == p.ElementName && b.PropertyName == p.PropertyName).Value));
+                Assert.Equal(new[] { "wFaults" }, changed.Select(p => p.ElementName).Distinct());
+            }
+            finally
+            {
+                run.OnApp(() => run.Rider.PointsOrFaults = 0);
+                LeaveLive();
+            }
+        }
+
+        /// <summary>As TimingDisplayWindow leaving Live: the last live pass is ended and the layout dropped.</summary>
+        private void LeaveLive() => run.OnApp(() =>
+        {
+            ((App)run.App).Videowall.timingLayout?.EndSetProperties();
+            ((App)run.App).Videowall.timingLayout = null;
+        });
 
         [Fact]
         public void WithoutDongleOrKeyFileTheProgramIsADemo()

@@ -7,7 +7,7 @@ namespace evdaro.Tests.Entity
     /// <summary>
     /// The few WPF members a report run and the device classes call (evdaro.Reports.ListLabel and
     /// the program's subclass), on the empty WPF names under Mono: Application.Current (the last
-    /// App made, a DispatcherObject of the thread that made it) with a MainWindow, the wait cursor, Keyboard.IsKeyDown (no key is down), and a MessageBox that
+    /// App made, a DispatcherObject of the thread that made it) with a MainWindow, the wait cursor, Keyboard.IsKeyDown (no key is down), Visibility, and a MessageBox that
     /// throws its text, so an error the report shows fails the test.
     /// </summary>
     internal static partial class WpfNamesOnMono
@@ -31,6 +31,8 @@ namespace evdaro.Tests.Entity
                 il2.Emit(OpCodes.Ldc_I4_0);
                 il2.Emit(OpCodes.Ret);
                 keyboard.CreateType();
+                // A value type, as the videowall's live pass keeps one in a local.
+                module.DefineEnum("System.Windows.Visibility", TypeAttributes.Public, typeof(int)).CreateType();
             }
             else if (assembly == "PresentationFramework")
             {
