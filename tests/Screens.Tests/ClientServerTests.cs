@@ -69,7 +69,7 @@ namespace Screens.Tests
             layout.SetProperty("wName", "Text", "Anna");
             var list = new ListData();
             list.Table.Columns.Add("wCol1", typeof(string));
-            list.Table.Rows.Add("Comet");
+            list.Table.Rows.Add(0, "Comet");                                 // wCol0, the row's position, comes with the table
             layout.SetProperty("wContent0", "DataContext", list);
             layout.CallMethod("wClock", "Start", 5, "s");
             layout.SetDataContextProperty(new { Rider = "Anna", Rank = 2 });

@@ -12,6 +12,7 @@ using Newtonsoft.Json;
 using ShowJumping.Exchange.Exchange;
 using ShowJumping.Exchange.Tv;
 using ShowJumping.Web.Exchange;
+using ShowJumping.Timing.Competition;
 using ShowJumping.Timing.Import;
 using Xunit;
 using RideEx = ShowJumping.Timing.Exchange;
@@ -241,6 +242,38 @@ namespace ShowJumping.Timing.Tests.Devices
             ((App)run.App).Videowall.timingLayout?.EndSetProperties();
             ((App)run.App).Videowall.timingLayout = null;
         });
+
+        [Fact]
+        public void VideowallStartlistReachesTheScreensAsRows()
+        {
+            var app = (App)run.App;
+            var received = new BlockingCollection<object>();
+            run.Screens.ObjectReceived += (s, e) => received.Add(e.Object);
+            WaitFor(() => app.Videowall.Ports.Any(p => p.IsConnected));
+            var tournament = run.Database.SelectedTournament;
+            var live = tournament.SelectedClass;
+            try
+            {
+                run.OnApp(() =>
+                {
+                    var klasse = Model.NewClass(tournament, ClassTypes.Standard, Tables.TableA);
+                    foreach (var bib in new[] { 21, 22, 23 })
+                        Model.Enter(klasse.Rounds[0], bib);
+                    klasse.Initialize();
+                    run.Database.SaveChanges();
+                    klasse.SelectedRound = klasse.Rounds[0];
+                    tournament.SelectedClass = klasse;
+                });
+                LeaveLive();
+                run.OnApp(() => app.Videowall.ShowStartlist());             // TimingDisplayWindow's start list button
+                var list = (ListData)Next<SetPropertyPacket>(received, p => p.PropertyName == "DataContext").Value;
+                Assert.Equal(new[] { "0:21", "1:22", "2:23" }, list.Table.Rows.Cast<System.Data.DataRow>().Select(r => $"{r["wCol0"]}:{r["wCol2"]}"));
+            }
+            finally
+            {
+                run.OnApp(() => tournament.SelectedClass = live);
+            }
+        }
 
         [Fact]
         public void WithoutDongleOrKeyFileTheProgramIsADemo()
