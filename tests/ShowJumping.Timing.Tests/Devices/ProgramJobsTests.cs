@@ -13,6 +13,7 @@ using Newtonsoft.Json;
 using ShowJumping.Exchange.Exchange;
 using ShowJumping.Exchange.Tv;
 using ShowJumping.Web.Exchange;
+using ShowJumping.Timing.Competition;
 using ShowJumping.Timing.Import;
 using Xunit;
 using RideEx = ShowJumping.Timing.Exchange;
@@ -89,12 +90,12 @@ namespace ShowJumping.Timing.Tests.Devices
             // Older board (UDP here): line 2 is the bib and faults.
             Assert.StartsWith("\u00022 12", ProgramRun.ReceiveUntil(run.OldDisplay, "\u00022"));
 
-            // ACT board: horse, rider, info and bib/nation after "31<STX>", in ISO-8859-15.
+            // ACT board: horse, rider, info and bib/nation after "31" and STX, in ISO-8859-15.
             var act = ProgramRun.Accept(run.Act);
-            string board = ProgramRun.ReadUntil(act, Encoding.GetEncoding("ISO-8859-15"), "30<STX>");
-            Assert.Contains("31<STX>Horse12", board);
+            string board = ProgramRun.ReadUntil(act, Encoding.GetEncoding("ISO-8859-15"), "30\u0002");
+            Assert.Contains("31\u0002Horse12", board);
             Assert.Contains("Rider12", board);
-            Assert.Contains("30<STX>", board);                              // faults and time line
+            Assert.Contains("30\u0002", board);                             // faults and time line
         }
 
         [Fact]
@@ -167,11 +168,11 @@ namespace ShowJumping.Timing.Tests.Devices
             }
         }
 
-        private static T Next<T>(BlockingCollection<object> received)
+        private static T Next<T>(BlockingCollection<object> received, Func<T, bool> match = null)
         {
             var end = DateTime.Now.AddSeconds(10);
             while (received.TryTake(out var obj, end - DateTime.Now > TimeSpan.Zero ? end - DateTime.Now : TimeSpan.Zero))
-                if (obj is T found)
+                if (obj is T found && (match == null || match(found)))
                     return found;
             throw new TimeoutException(typeof(T).Name);
         }
@@ -226,6 +227,70 @@ namespace ShowJumping.Timing.Tests.Devices
             var horse = Next<BatchPacket>(received).Packets.OfType<SetPropertyPacket>().Single(p => p.ElementName == "wHorse");
             AssertScrambled("Horse12", (string)horse.Value);
             Assert.Equal("Text", horse.PropertyName);
+        }
+
+        [Fact]
+        public void VideowallLivePassSendsTheRidersChangedFaults()
+        {
+            var app = (App)run.App;
+            var received = new BlockingCollection<object>();
+            run.Screens.ObjectReceived += (s, e) => received.Add(e.Object);
+            WaitFor(() => app.Videowall.Ports.Any(p => p.IsConnected));
+            LeaveLive();
+            run.OnApp(() => app.Videowall.ShowTiming());
+            Next<BatchPacket>(received);                                    // ShowTiming's own; the live loop's follow
+            var before = Next<BatchPacket>(received).Packets.OfType<SetPropertyPacket>().ToList();
+            try
+            {
+                run.OnApp(() => run.Rider.PointsOrFaults = 4);              // a knock-down during the ride
+                var after = Next<BatchPacket>(received, b => b.Packets.OfType<SetPropertyPacket>().Any(p => p.ElementName == "wFaults" && (string)p.Value == "4.00"));
+                var changed = after.Packets.OfType<SetPropertyPacket>().Where(p => !Equals(p.Value, before.First(b => b.ElementName == p.ElementName && b.PropertyName == p.PropertyName).Value));
+                Assert.Equal(new[] { "wFaults" }, changed.Select(p => p.ElementName).Distinct());
+            }
+            finally
+            {
+                run.OnApp(() => run.Rider.PointsOrFaults = 0);
+                LeaveLive();
+            }
+        }
+
+        /// <summary>As TimingDisplayWindow leaving Live: the last live pass is ended and the layout dropped.</summary>
+        private void LeaveLive() => run.OnApp(() =>
+        {
+            ((App)run.App).Videowall.timingLayout?.EndSetProperties();
+            ((App)run.App).Videowall.timingLayout = null;
+        });
+
+        [Fact]
+        public void VideowallStartlistReachesTheScreensAsRows()
+        {
+            var app = (App)run.App;
+            var received = new BlockingCollection<object>();
+            run.Screens.ObjectReceived += (s, e) => received.Add(e.Object);
+            WaitFor(() => app.Videowall.Ports.Any(p => p.IsConnected));
+            var tournament = run.Database.SelectedTournament;
+            var live = tournament.SelectedClass;
+            try
+            {
+                run.OnApp(() =>
+                {
+                    var klasse = Model.NewClass(tournament, ClassTypes.Standard, Tables.TableA);
+                    foreach (var bib in new[] { 21, 22, 23 })
+                        Model.Enter(klasse.Rounds[0], bib);
+                    klasse.Initialize();
+                    run.Database.SaveChanges();
+                    klasse.SelectedRound = klasse.Rounds[0];
+                    tournament.SelectedClass = klasse;
+                });
+                LeaveLive();
+                run.OnApp(() => app.Videowall.ShowStartlist());             // TimingDisplayWindow's start list button
+                var list = (ListData)Next<SetPropertyPacket>(received, p => p.PropertyName == "DataContext").Value;
+                Assert.Equal(new[] { "0:21", "1:22", "2:23" }, list.Table.Rows.Cast<System.Data.DataRow>().Select(r => $"{r["wCol0"]}:{r["wCol2"]}"));
+            }
+            finally
+            {
+                run.OnApp(() => tournament.SelectedClass = live);
+            }
         }
 
         [Fact]
