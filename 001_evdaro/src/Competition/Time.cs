@@ -76,7 +76,7 @@ namespace evdaro.Competition
         }
         public uint ToUnixTime()
         {
-            return (uint)Math.Floor((this.ToDateTime() - UnixEpoch).TotalSeconds);
+            return (uint)Math.Floor(this.ToTimeSpan().TotalSeconds);
         }
 
         #endregion
