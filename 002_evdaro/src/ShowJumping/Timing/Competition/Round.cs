@@ -325,7 +325,9 @@ namespace ShowJumping.Timing.Competition
                     break;
                 case StartingOrderForTiedPlacesInPreviousRounds.BestPreviousRankingFirst:
                     var tieComparer = new ClassTeamStartlistSorter(Class);
-                    candidateTeams.Sort(tieComparer);
+                    // The comparer orders teams of equal rank only, so each rank is sorted on its own and
+                    // the ranks keep the order chosen above.
+                    candidateTeams = candidateTeams.GroupBy(t => t.Rank.Value).SelectMany(g => g.OrderBy(t => t, tieComparer)).ToList();
                     break;
                 default:
                     throw new NotImplementedException();
