@@ -295,10 +295,10 @@ namespace ShowJumping.Timing.Competition
                             candidateTeams = orderedTeams.Take(Settings.AdvancementCount).ToList();
                             break;
                         case StartingOrders.PreviousStartingOrder:
-                            // Teams are already ordered by their latest start position, so taking
-                            // the first AdvancementCount here keeps start order rather than
-                            // ranking.
-                            candidateTeams = orderedTeams.Take(Settings.AdvancementCount).ToList();
+                            // Qualifying teams are chosen by ranking, then put back into their
+                            // latest start positions.
+                            candidateTeams = PreviousRound.Class.TeamResultlist.Take(Settings.AdvancementCount)
+                                .OrderBy(t => t.LatestRoundCompetitor.StartPosition).ToList();
                             break;
                         default:
                             throw new ArgumentOutOfRangeException();
@@ -346,8 +346,8 @@ namespace ShowJumping.Timing.Competition
             // Teams are interleaved by member position: shorter member lists are padded with
             // leading nulls so every team has the same length. Example: teams of 4 and 3 members
             // give lists of 4, the 3-member team starting with one null, so its members ride in
-            // the second to fourth passes. Max throws if no team qualified.
-            var maxPieces = pieces.Max(t => t.Value.Count);
+            // the second to fourth passes. With no team qualified the length is zero.
+            var maxPieces = pieces.Any() ? pieces.Max(t => t.Value.Count) : 0;
             foreach (var piece in pieces)
             {
                 while (piece.Value.Count < maxPieces)
