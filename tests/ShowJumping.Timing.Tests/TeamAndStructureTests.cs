@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using ShowJumping.Timing.Competition;
 using Xunit;
@@ -48,6 +49,17 @@ namespace ShowJumping.Timing.Tests
             Assert.Equal(Tiebreakings.AgainstTheClock, jumpOff.Settings.Tiebreaking);
             Assert.Equal(StartingOrders.Same, jumpOff.Settings.StartingOrder);
             Assert.Equal(2, jumpOff.Position);
+
+            // a result copied into a jump-off with fewer obstacles keeps the obstacles it has room for
+            klasse.Rounds[0].Settings.Obstacles = new List<RoundObstacle> { new RoundObstacle { ObstacleNr = 1 }, new RoundObstacle { ObstacleNr = 2 } };
+            jumpOff.Settings.Obstacles = new List<RoundObstacle> { new RoundObstacle { ObstacleNr = 1 } };
+            var rider = Enter(klasse.Rounds[0], 7);
+            rider.InitializeObstacles();
+            rider.Obstacles.ForEach(o => o.ValidJumps = 1);
+            Ride(rider, 60, 4);
+            var target = Enter(jumpOff, 7);
+            rider.CopyResultsTo(target);
+            Assert.Equal((4m, 1), (target.PointsOrFaults, target.Obstacles.Single().ValidJumps));
 
             var copy = klasse.CreateStructureCopy();
             Assert.Equal("12", copy.CompetitionNrString);

@@ -1502,7 +1502,7 @@ namespace ShowJumping.Timing.Competition
         public void CopyResultsTo(RoundCompetitor targetCompetitor)
         {
             // The target's obstacles are set up first so that the index-based copy below has
-            // matching slots. The source has to have no more obstacles than the target round.
+            // matching slots. Source obstacles beyond the target round's count are not copied.
             targetCompetitor.InitializeObstacles();
             targetCompetitor.CountdownStart = CountdownStart;
             foreach (PauseResumeTime prt in CountdownPauseResume)
@@ -1525,6 +1525,7 @@ namespace ShowJumping.Timing.Competition
             int counter = 0;
             foreach (Obstacle o in Obstacles)
             {
+                if (counter >= targetCompetitor.Obstacles.Count) break;
                 targetCompetitor.Obstacles[counter].ValidJumps = o.ValidJumps;
                 targetCompetitor.Obstacles[counter].InvalidJumps = o.InvalidJumps;
                 targetCompetitor.Obstacles[counter].ManualScore = o.ManualScore;

@@ -1177,8 +1177,8 @@ namespace ShowJumping.Timing.Competition
 
 		public void CopyResultsTo(RoundCompetitor targetCompetitor)
 		{
-			// The target's obstacles must exist before the index-based copy below; a source with
-			// more obstacles than the target round would run past the list.
+			// The target's obstacles must exist before the index-based copy below; source
+			// obstacles beyond the target round's count are not copied.
 			targetCompetitor.InitializeObstacles();
 
 			targetCompetitor.CountdownStart = this.CountdownStart;
@@ -1206,6 +1206,7 @@ namespace ShowJumping.Timing.Competition
 			int i = 0;
 			foreach (Obstacle obstacle in this.Obstacles)
 			{
+				if (i >= targetCompetitor.Obstacles.Count) break;
 				targetCompetitor.Obstacles[i].ValidJumps = obstacle.ValidJumps;
 				targetCompetitor.Obstacles[i].InvalidJumps = obstacle.InvalidJumps;
 				targetCompetitor.Obstacles[i].ManualScore = obstacle.ManualScore;
