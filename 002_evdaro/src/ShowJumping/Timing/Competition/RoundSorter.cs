@@ -192,9 +192,9 @@ namespace ShowJumping.Timing.Competition
                     last = null;
                 }
 
-                // Ranks are given to competitors who have not jumped, and, in a jump-off, to
+                // Ranks are given to competitors who have finished, and, in a jump-off, to
                 // anyone not marked NotQualified.
-                if (current.Status == RoundCompetitorStatus.NotJumped || ((!(current.Status == RoundCompetitorStatus.NotQualified)) && (current.Round.Settings.IsJumpOff))) // Ranking
+                if (current.Status == RoundCompetitorStatus.Finished || ((!(current.Status == RoundCompetitorStatus.NotQualified)) && (current.Round.Settings.IsJumpOff))) // Ranking
                 {
                     bool wasequal = false;
 
