@@ -40,11 +40,14 @@ namespace ShowJumping.Timing.Export
                 }
             }
 
-            // Result-list entries whose horse already has a row are skipped, so each horse appears
-            // once, with its start-list row taking precedence.
+            // Result-list entries whose horse already has a row fill that row, so each horse appears
+            // once, with its result data written over the start-list fields.
             foreach (var result in klasse.Resultlist)
             {
-                if (Horses.All(p => p.Horse != result.Horse))
+                int index = Horses.FindIndex(p => p.Horse == result.Horse);
+                if (index >= 0)
+                    Export(sheet, index + 1, result);
+                else
                 {
                     Export(sheet, Row++, result);
                     // The latest round entry is stored only so its horse counts in the duplicate
