@@ -108,6 +108,12 @@ namespace ShowJumping.Timing.Tests.ImportExport
             var entry = round.OriginalStartlist.Single();
             Assert.Equal("5:5:501:Quintus:DE123:Anna/Maria Müller:R1",
                 $"{entry.Bib}:{entry.StartPosition}:{entry.RideId}:{entry.Horse.Name}:{entry.Horse.HeadNr}:{entry.Rider.Firstname}/{entry.Rider.Lastname}:{entry.Rider.License}");
+
+            // a rider name of one word is the last name
+            var oneWord = NewRound(db);
+            (row[2], row[6]) = ("Ben", "R2");
+            new TallalioImport(db).Import(Files.Sheet(Files.Temp(".xlsx"), new object[] { "Nr" }, row), oneWord);
+            Assert.Equal("/Ben", $"{oneWord.OriginalStartlist.Single().Rider.Firstname}/{oneWord.OriginalStartlist.Single().Rider.Lastname}");
             db.Dispose();
         }
 

@@ -79,7 +79,7 @@ namespace ShowJumping.Timing.Import
             // The name is split at its first space. For example, "Anna Maria Meier/RFV" gives
             // first name "Anna" and last name "Maria Meier", and the text after "/" is then
             // dropped.
-            rider.Firstname = s.Substring(0, s.IndexOf(" "));
+            rider.Firstname = s.Substring(0, Math.Max(0, s.IndexOf(" ")));
             rider.Lastname = s.Substring(s.IndexOf(" ") + 1);
             if (rider.Lastname.Contains("/")) rider.Lastname = rider.Lastname.Substring(0, rider.Lastname.IndexOf("/"));
             // The license is always set to the rider code.
