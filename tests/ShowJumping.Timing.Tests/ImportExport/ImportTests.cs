@@ -53,6 +53,11 @@ namespace ShowJumping.Timing.Tests.ImportExport
             klasse = reopened.SelectedTournament.Classes.Single();
             Assert.Equal(("3.1 Springprüfung Kl. L", 3, 1), (klasse.NameAndNumber, klasse.CompetitionNr, klasse.DepartementNr));
             Assert.Equal(9, klasse.Rounds[0].OriginalStartlist.Single().Bib);
+
+            // with a second class after it in the file, a rider left out still leaves the first class
+            new TvsImport(reopened).Import(new[] { Tvs(Tournament, ClassLine, "S;9;DE456;Barolo;R2;Schmidt,Ben;;;;;;", "S;7;DE123;Quintus;R1;Müller,Anna;;;;;;", "L;4;1;02.05.2026;Zeitspringen;L;D") });
+            new TvsImport(reopened).Import(new[] { Tvs(Tournament, ClassLine, "S;9;DE456;Barolo;R2;Schmidt,Ben;;;;;;", "L;4;1;02.05.2026;Zeitspringen;L;D") });
+            Assert.Equal(9, klasse.Rounds[0].OriginalStartlist.Single().Bib);
             reopened.Dispose();
         }
 

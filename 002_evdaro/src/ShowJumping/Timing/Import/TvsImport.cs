@@ -74,6 +74,7 @@ namespace ShowJumping.Timing.Import
                             break;
 
                         case "L":
+                            if (klasse != null) FilterStartlist(klasse);
                             klasse = ReadClass(line, parts, tournament);
                             break;
 
@@ -83,16 +84,23 @@ namespace ShowJumping.Timing.Import
                     }
                 }
 
-                // After the whole file is read, only competitors whose bib appeared in the last
-                // class's "S" lines are kept in its first round, so entries dropped from the entry
-                // file disappear on re-import. This runs once per file, for the last class only,
-                // and throws if the file had no "L" line.
-                var round = klasse.Rounds.FirstOrDefault();
-                // bibsInFile is cleared per class, so with several "L" lines in one file the
-                // earlier classes are never filtered this way.
-                var filteredList = round.OriginalStartlist.Where(x => bibsInFile.Contains(x.Bib));
-                round.OriginalStartlist = new ObservableCollection<RoundCompetitor>(filteredList);
+                // After the whole file is read, the last class is filtered too; earlier classes
+                // are filtered when the next "L" line is read. This throws if the file had no "L"
+                // line.
+                FilterStartlist(klasse);
             }
+        }
+
+        /// <summary>
+        /// Only competitors whose bib appeared in the class's "S" lines are kept in its first
+        /// round, so entries dropped from the entry file disappear on re-import. bibsInFile is
+        /// cleared per class, so each class is filtered against its own bibs.
+        /// </summary>
+        private void FilterStartlist(ShowJumping.Timing.Competition.Class klasse)
+        {
+            var round = klasse.Rounds.FirstOrDefault();
+            var filteredList = round.OriginalStartlist.Where(x => bibsInFile.Contains(x.Bib));
+            round.OriginalStartlist = new ObservableCollection<RoundCompetitor>(filteredList);
         }
 
         private Tournament ReadTournament(string line, string[] parts)
