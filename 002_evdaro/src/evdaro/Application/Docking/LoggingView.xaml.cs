@@ -91,7 +91,7 @@ namespace evdaro.Application.Docking
 
         private void Clear_Click(object sender, RoutedEventArgs e)
         {
-            LogEvents.Clear();
+            LogEvents?.Clear();
         }
 
         private void CheckBox_Checked(object sender, RoutedEventArgs e)
