@@ -146,6 +146,7 @@ namespace evdaro.Application.Entity
                 if (System.Diagnostics.Debugger.IsAttached)
                     System.Diagnostics.Debugger.Break();
                 Console.WriteLine(e.Message);
+                throw;
             }
             catch (Exception e)
             {
@@ -153,6 +154,7 @@ namespace evdaro.Application.Entity
                 if (System.Diagnostics.Debugger.IsAttached)
                     System.Diagnostics.Debugger.Break();
                 Console.WriteLine(e.Message);
+                throw;
             }
             return 0;
         }
@@ -170,6 +172,7 @@ namespace evdaro.Application.Entity
             {
                 if (System.Diagnostics.Debugger.IsAttached)
                     System.Diagnostics.Debugger.Break();
+                throw;
             }
             finally
             {
