@@ -83,12 +83,11 @@ namespace evdaro.Application.Entity
             t.GetLocalMigrations();
             t.GetDatabaseMigrations();
 
-            // Migrations run before the compatibility check below, so a backup is made only when
-            // the model still differs afterwards.
-            if(t.GetPendingMigrations().Any())
-               t.Update();
+            // The backup is made before migrations run, when migrations are pending or the model
+            // differs.
+            bool hasPendingMigrations = t.GetPendingMigrations().Any();
 
-            if (loadedContext.Database.Exists() && !loadedContext.Database.CompatibleWithModel(false))
+            if (loadedContext.Database.Exists() && (hasPendingMigrations || !loadedContext.Database.CompatibleWithModel(false)))
             {
                 try
                 {
@@ -110,6 +109,9 @@ namespace evdaro.Application.Entity
                 Logging.Logging.DefaultLogging.Log(LogTypes.Warning,
                     "Database will be upgraded as it contains an old version... " + filename);
             }
+
+            if (hasPendingMigrations)
+               t.Update();
 
             Stopwatch.Start();
             // true makes the initializer run even if it already ran for this context type in this
@@ -158,8 +160,8 @@ namespace evdaro.Application.Entity
         }
 
         /// <summary>
-        /// Skips the database when nothing changed. Every exception is logged and swallowed, so 0
-        /// means either nothing to save or a failed save, and callers cannot tell which.
+        /// Skips the database when nothing changed. Every exception is logged and rethrown, so 0
+        /// means nothing to save.
         /// </summary>
         public override int SaveChanges()
         {
@@ -187,6 +189,7 @@ namespace evdaro.Application.Entity
                     Debugger.Break();
 
                 Console.WriteLine(e.Message);
+                throw;
             }
             catch (Exception e)
             {
@@ -195,6 +198,7 @@ namespace evdaro.Application.Entity
                 if (Debugger.IsAttached)
                     Debugger.Break();
                 Console.WriteLine(e.Message);
+                throw;
             }
 
             return 0;
@@ -202,7 +206,7 @@ namespace evdaro.Application.Entity
 
         /// <summary>
         /// Runs bulk work with automatic change detection off, with a wait cursor when a main
-        /// window exists. Exceptions from the action are swallowed. Detection is set back to true,
+        /// window exists. Exceptions from the action are rethrown. Detection is set back to true,
         /// not to its prior value, so a nested call turns it back on for the rest of the outer
         /// action.
         /// </summary>
@@ -223,6 +227,7 @@ namespace evdaro.Application.Entity
             {
                 if (Debugger.IsAttached)
                     Debugger.Break();
+                throw;
             }
             finally
             {
