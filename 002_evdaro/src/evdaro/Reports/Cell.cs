@@ -196,9 +196,9 @@ namespace evdaro.Reports
                 report.FillRectangle(useBackColor, x, y, c.WidthToUse, report.Settings.RowLineHeight);
             }
 
-            // The text colour is always black here; ForegroundColor on the cell is not passed to
-            // DrawString.
-            report.DrawString(useText, useFont, Color.Black, useAlignment, x, y, c.WidthToUse, report.Settings.RowLineHeight, useStyle);
+            // The text is drawn in the cell's ForegroundColor when set; otherwise it is black.
+            Color useForeColor = ForegroundColor != Color.Empty ? ForegroundColor : Color.Black;
+            report.DrawString(useText, useFont, useForeColor, useAlignment, x, y, c.WidthToUse, report.Settings.RowLineHeight, useStyle);
 
         }
 
