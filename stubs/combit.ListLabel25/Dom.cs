@@ -8,7 +8,7 @@ using System.Xml.Linq;
 
 namespace combit.Reporting.Dom
 {
-    public enum LlDomFileMode { Read, Write, Open, Create }
+    public enum LlDomFileMode { Read, Write, ReadWrite, Open, Create }
     public enum LlDomAccessMode { ReadOnly, ReadWrite, ForceMode }
     public enum LlDomSettings { None, SearchAllDirsRead }
 

@@ -956,6 +956,10 @@ namespace evdaro.Reports
       catch (LL_User_Aborted_Exception e1)
       {
       }
+      catch (Exception e)
+      {
+        MessageBox.Show("Fehler beim PDF-Export aufgetreten: " + e.Message);
+      }
     }
 
     protected void AddVariables(string ns, object obj, combit.Reporting.ListLabel ll = null, int maximumRecursionDepth = 4)
@@ -1048,9 +1052,17 @@ namespace evdaro.Reports
         foreach (var p in obj.GetType().GetProperties())
         {
           var newName = name + "." + p.Name;
-          // Every public property is read, including indexers; an indexer or a throwing getter
-          // raises an exception here, which ends the whole registration.
-          var v =p.GetValue(obj);
+          // Every public property is read; an indexer or a throwing getter raises an exception
+          // here, and such a property is skipped.
+          object v;
+          try
+          {
+            v = p.GetValue(obj);
+          }
+          catch (Exception)
+          {
+            continue;
+          }
           AddObject(newName, v, p.PropertyType, ll, maximumRecursionDepth);
         }
       }
@@ -1081,7 +1093,7 @@ namespace evdaro.Reports
             var sourceContainer = GetFirstOrDefaultObject<ObjectReportContainer>(sourceProject);
             using (var project = new ProjectList(ll2))
             {
-              project.Open(targetProjectFile, LlDomFileMode.Read, LlDomAccessMode.ForceMode, LlDomSettings.SearchAllDirsRead);
+              project.Open(targetProjectFile, LlDomFileMode.ReadWrite, LlDomAccessMode.ForceMode, LlDomSettings.SearchAllDirsRead);
               var recordSet = GetFirstOrDefaultObject<ObjectReportContainer>(project);
               foreach (var name in tableNames)
               {
@@ -1121,7 +1133,7 @@ namespace evdaro.Reports
                   }
                 }
               }
-              // The target project is opened with LlDomFileMode.Read and still saved here, so the
+              // The target project is opened with LlDomFileMode.ReadWrite and saved here, so the
               // copied tables are written back to targetProjectFile.
               project.Save();
             }
