@@ -160,10 +160,10 @@ namespace evdaro.Scriban.Functions
             }
 
             // These rewrites turn the template's format tokens into TimeSpan custom format tokens;
-            // the third one makes three zeros, which is a millisecond field.
+            // the third one makes "fff", which is a millisecond field.
             format = format.Replace(mu.doz(13049), mu.doz(13025));
             format = format.Replace(mu.doz(13032), mu.doz(14255));
-            format = format.Replace(mu.doz(13399), "000");
+            format = format.Replace(mu.doz(13399), "fff");
             // TimeSpan.ToString throws FormatException for a pattern it cannot read, such as an
             // unescaped literal character.
             return ts.Value.ToString(format, ci);
