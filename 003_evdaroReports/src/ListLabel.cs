@@ -1071,7 +1071,7 @@ namespace evdaro.Reports
             // These values override the defaults set in DefineProject, because they are added
             // later for the same keys.
             ReportEngine.ExportOptions.Add(LlExportOption.DefaultSilent, QuietExport ? "Yes" : "No");
-            ReportEngine.ExportOptions.Add(LlExportOption.DoNotOpenAfterExport, OpenExportedFile ? "Yes" : "No");
+            ReportEngine.ExportOptions.Add(LlExportOption.DoNotOpenAfterExport, OpenExportedFile ? "No" : "Yes");
 
             try
             {
@@ -1079,6 +1079,10 @@ namespace evdaro.Reports
             }
             catch (LL_User_Aborted_Exception)
             { }
+            catch (Exception e)
+            {
+                MessageBox.Show(T.PrintExceptionExplained2 + "\n" + e.Message);
+            }
         }
 
 
@@ -1192,8 +1196,16 @@ namespace evdaro.Reports
                     string propName = name + "." + prop.Name;
 
                     // Indexed properties make GetValue throw, and so does any getter that throws;
-                    // either aborts the whole AddVariables call.
-                    object propValue = prop.GetValue(value);
+                    // such a property is skipped.
+                    object propValue;
+                    try
+                    {
+                        propValue = prop.GetValue(value);
+                    }
+                    catch (Exception)
+                    {
+                        continue;
+                    }
                     AddVariable(propName, propValue, prop.PropertyType, ll, maximumRecursionDepth);
                 }
             }
