@@ -342,7 +342,9 @@ namespace ShowJumping.Timing.Competition
                     break;
                 case StartingOrderForTiedPlacesInPreviousRounds.SameOrderAsPreviousRound:
                     var listSorter = new ClassTeamStartlistSorter(Class);
-                    candidateList.Sort(listSorter);
+                    // The comparer orders teams of equal rank only, so each rank is sorted on its own and
+                    // the ranks keep the order chosen above.
+                    candidateList = candidateList.GroupBy(t => t.Rank.Value).SelectMany(g => g.OrderBy(t => t, listSorter)).ToList();
                     break;
                 default:
                     throw new NotImplementedException();
