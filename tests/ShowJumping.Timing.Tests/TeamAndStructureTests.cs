@@ -38,6 +38,29 @@ namespace ShowJumping.Timing.Tests
         }
 
         [Fact]
+        public void TopTeamsQualifyByRankingAndNoQualifiedTeamGivesAnEmptyStartlist()
+        {
+            var klasse = NewClass(ClassTypes.Team, Tables.TableA, Tables.TableA);
+            var round = klasse.Rounds[0];
+            round.Settings.TeamMembersCount = 2;
+            var c = Enumerable.Range(1, 4).Select(bib => Enter(round, bib, bib <= 2 ? "B" : "A")).ToArray();
+            klasse.Initialize();
+            klasse.SelectedRound = round;
+            decimal[] faults = { 4, 4, 0, 0 };
+            for (int i = 0; i < 4; i++) Ride(c[i], 60 + i, faults[i]);
+
+            // the best team qualifies, though it started after the other one
+            var next = klasse.Rounds[1].Settings;
+            next.AdvancementFromPreviousRound = Advancements.TopX;
+            next.StartingOrder = StartingOrders.Same;
+            next.AdvancementCount = 1;
+            Assert.Equal(new[] { 3, 4 }, klasse.Rounds[1].GetCandidatesForStartlist(round.Resultlist).Select(s => s.Bib));
+
+            next.AdvancementCount = 0;
+            Assert.Empty(klasse.Rounds[1].GetCandidatesForStartlist(round.Resultlist));
+        }
+
+        [Fact]
         public void JumpOffAndStructureCopy()
         {
             var klasse = NewClass(ClassTypes.Standard, Tables.TableC);

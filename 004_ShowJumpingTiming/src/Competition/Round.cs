@@ -314,7 +314,9 @@ namespace ShowJumping.Timing.Competition
                     }
                     else if (Settings.StartingOrder == StartingOrders.Same)
                     {
-                        candidateList = previousOrderList.Take(Settings.AdvancementCount).ToList();
+                        // Qualifying teams are chosen by ranking, then put back into their latest
+                        // start positions.
+                        candidateList = PreviousRound.Class.TeamResultlist.Take(Settings.AdvancementCount).OrderBy(t => t.LatestRoundCompetitor.StartPosition).ToList();
                     }
                     else
                     {
@@ -366,7 +368,7 @@ namespace ShowJumping.Timing.Competition
             //
             // Pad out the teams to the longest team with empty entries
             //
-            var longestTeam = teamMembers.Max((KeyValuePair<ClassCompetitor, List<RoundCompetitor>> t) => t.Value.Count);
+            var longestTeam = teamMembers.Count == 0 ? 0 : teamMembers.Max((KeyValuePair<ClassCompetitor, List<RoundCompetitor>> t) => t.Value.Count);
             foreach (var pair in teamMembers)
             {
                 while (pair.Value.Count < longestTeam)
