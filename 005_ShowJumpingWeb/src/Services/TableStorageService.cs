@@ -116,6 +116,7 @@ namespace ShowJumping.Web.Services
                     }
                     catch (Exception)
                     {
+                        throw;
                     }
 
                     return lst;
