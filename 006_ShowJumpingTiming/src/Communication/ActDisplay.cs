@@ -65,6 +65,8 @@ namespace ShowJumping.Timing.Communication
             {
                 if (ConnectionState == evdaro.Communication.enumConnectionState.Connected)
                 {
+                    if (app.Settings.DisplayMode != DaldemexDisplay.DisplayModes.Live)
+                        lastCompetitor = null;
                     if (tournament != null && app.Settings.DisplayMode != DaldemexDisplay.DisplayModes.Freetext)
                     {
                         var mode = app.Settings.DisplayMode;
@@ -307,8 +309,8 @@ namespace ShowJumping.Timing.Communication
             LinesToSend[line++] = evdaro.Assorted.StringExtensions.Trim(CleanString(competitor.HorseName), LongLineLength, evdaro.Assorted.StringExtensions.enumAlignment.Left, "", false);
             LinesToSend[line++] = evdaro.Assorted.StringExtensions.Trim(CleanString(competitor.RiderName), LongLineLength, evdaro.Assorted.StringExtensions.enumAlignment.Left, "", false);
 
-            // Without a valid state only one empty line is written after rider, so the rank moves
-            // up to line 3, and lines 4 and 5 keep the values cleared or set earlier.
+            // Without a valid state the lines between rider and rank are written empty, so the
+            // rank stays on line 5 and no earlier values remain on lines 2 to 4.
             if (competitor.HasValidState)
             {
                 LinesToSend[line++] = evdaro.Assorted.StringExtensions.Trim(info, LongLineLength, evdaro.Assorted.StringExtensions.enumAlignment.Center, "", false);
@@ -320,12 +322,15 @@ namespace ShowJumping.Timing.Communication
             else
             {
                 LinesToSend[line++] = "";
+                LinesToSend[line++] = "";
+                LinesToSend[line++] = "";
             }
             LinesToSend[line++] = evdaro.Assorted.StringExtensions.Trim(rank, ShortLineLength, evdaro.Assorted.StringExtensions.enumAlignment.Center, "", false);
 
             String message = "";
-            // The four upper lines are re-sent only when the selected competitor object changes,
-            // so horse, rider, info and bib/nation updates for the same competitor do not reach
+            // The four upper lines are re-sent only when the selected competitor object changes
+            // or live mode was left in between, so horse, rider, info and bib/nation updates for
+            // the same competitor do not reach
             // the board until another competitor is selected.
             if (competitor != lastCompetitor)
             {
@@ -348,7 +353,7 @@ namespace ShowJumping.Timing.Communication
         void OnClock()
         {
             Clear();
-            LinesToSend[3] = evdaro.Competition.Clock.CurrentDateTime.ToString("dd-MM-yyyy HH:mm:ss");
+            LinesToSend[3] = evdaro.Competition.Clock.CurrentDateTime.ToString("HH:mm:ss");
         }
         void Clear()
         {
