@@ -305,8 +305,8 @@ namespace ShowJumping.Timing.Communication
             {
                 if (App.Instance.Settings.Timing.IsDaldemexTimyDevice)
                 {
-                    // The request is sent when the port reports Disconnected.
-                    if (e.ConnectionState == enumConnectionState.Disconnected)
+                    // The request is sent when the port reports Connected.
+                    if (e.ConnectionState == enumConnectionState.Connected)
                     {
                         SynchronizeSerialTim();
                     }

@@ -76,6 +76,8 @@ namespace ShowJumping.Timing.Tests.Devices
             run.OnApp(() => ((App)run.App).Printer.PrintLine(12, "C1 12:34:56.78"));
             string text = ProgramRun.ReadUntil(device, Encoding.ASCII, "12,C1 12:34:56.78\r");
             Assert.Contains(",12,C1 12:34:56.78\r", text);
+            // On connecting, the device was asked to forward the D-Line board's data.
+            Assert.Contains("DSET E0011", text);
             // The D-Line board's line is forwarded to the timing device too (SendDLineDataToTiming).
             Assert.Contains("DSET E3322", ProgramRun.ReadUntil(device, Encoding.ASCII, "DSET E3322"));
         }
