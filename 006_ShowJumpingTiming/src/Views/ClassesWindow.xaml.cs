@@ -329,9 +329,9 @@ namespace ShowJumping.Timing.Views
 			}
 			else
 			{
-				// Assumes a class is selected; if none is, tournamentClass is null and reading
-				// Rounds fails.
+				// Imports into the selected class; nothing is imported if no class is selected.
 				Class tournamentClass = ClassDataGrid.SelectedItem as Class;
+				if (tournamentClass == null) return;
 				new RideImport(ap.Database).Import(competition, tournamentClass);
 				if (tournamentClass.Rounds.Count > 0)
 					RoundDataGrid.SelectedItem = tournamentClass.Rounds[0];
@@ -440,6 +440,7 @@ namespace ShowJumping.Timing.Views
 			if (result != true) return;
 			ap.Database.SaveChanges();
 			new TvsImport(ap.Database).Import(openFileDialog.FileNames);
+			ap.Database.SelectedTournament.SortRidersAndHorses();
 			RiderColumn.ItemsSource = ds.RidersOrdered;
 			HorseColumn.ItemsSource = ds.HorsesOrdered;
 			MessageBox.Show("Riders and horses imported.");
@@ -827,12 +828,12 @@ namespace ShowJumping.Timing.Views
 			RuleTemplateBase template = (RuleTemplateBase)(sender as MenuItem).Tag;
 			Class tournamentClass = ClassDataGrid.SelectedItem as Class;
 			if (tournamentClass == null) return;
+			bool replaceRounds = false;
 			if (ap.Settings.IsDaldemexVersion && tournamentClass.Rounds.Count > 0)
 			{
 				if (MessageBox.Show(Strings.WarningRoundsExistMessage, Strings.Warning, MessageBoxButton.OKCancel, MessageBoxImage.Warning) != MessageBoxResult.OK)
 					return;
-				tournamentClass.Rounds.Clear();
-				tournamentClass.SelectedRound = null;
+				replaceRounds = true;
 			}
 			foreach (PropertyInfo propertyInfo in RuleTemplateHelper.GetCompetitionProperties(template))
 			{
@@ -887,6 +888,11 @@ namespace ShowJumping.Timing.Views
 					}
 					return;
 				}
+			}
+			if (replaceRounds)
+			{
+				tournamentClass.Rounds.Clear();
+				tournamentClass.SelectedRound = null;
 			}
 			Exchange.Competition round = template.ToCompetition();
 			round.CompetitionNr = tournamentClass.CompetitionNr;
