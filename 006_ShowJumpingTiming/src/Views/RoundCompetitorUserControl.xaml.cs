@@ -104,7 +104,7 @@ namespace ShowJumping.Timing.Views
 
 				// Any failure to open the file leaves that sound null. Every player call checks
 				// for null, so a missing file just means silence.
-				player.Open(new Uri(fileName, UriKind.Absolute));
+				player.Open(new Uri(Path.GetFullPath(fileName), UriKind.Absolute));
 
 				return player;
 			}
@@ -335,7 +335,7 @@ namespace ShowJumping.Timing.Views
 				if (phase == Phases.Countdown && countdownSeconds > 0 && countdownSeconds <= ap.Settings.CountdownWarningSeconds && countdownSeconds != lastCountdownSeconds)
 				{
 					lastCountdownSeconds = countdownSeconds;
-					countdownWarningSound.Play();
+					PlaySound(countdownWarningSound);
 				}
 			}
 
