@@ -39,7 +39,7 @@ namespace ShowJumping.Timing.Views
 
         private void OnStartlistReportRefresh(object a, evdaro.Reports.RefreshEventArgs b)
         {
-            Round round = this.ap.Database.SelectedTournament.SelectedClass.SelectedRound;
+            Round round = this.ap.Database.SelectedTournament.SelectedClass?.SelectedRound;
             if (round == null)
             {
                 b.Cancel = true;
@@ -95,7 +95,7 @@ namespace ShowJumping.Timing.Views
 			{
 				return;
 			}
-			Round round = this.ap.Database.SelectedTournament.SelectedClass.SelectedRound;
+			Round round = this.ap.Database.SelectedTournament.SelectedClass?.SelectedRound;
 			if (round == null)
 			{
 				return;
