@@ -81,8 +81,9 @@ namespace ShowJumping.Timing.Views
                 var team = cc.TeamCompetitor;
                 if (team != null)
                 {
-                    // Each press loads a fresh layout and keeps only the latest in the field, so
-                    // CloseWindow unloads only that one.
+                    // Each press unloads the previous layout before loading a fresh one, so
+                    // CloseWindow unloads the only one still loaded.
+                    this.CloseWindow();
                     this.window = this.app.Videowall.LoadLayout(this.app.Settings.VideowallTeamLayout);
                     // Property writes are batched between BeginSetProperties and EndSetProperties,
                     // and Show comes only after the batch is closed.
