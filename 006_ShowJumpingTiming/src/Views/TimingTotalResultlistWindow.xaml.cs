@@ -465,7 +465,7 @@ namespace ShowJumping.Timing.Views
             string departementCount = Interaction.InputBox(
                 Localization.GetText("Bitte Anzahl der Abteilungen eingeben."),
                 Strings.Question,
-                ":2");
+                "2");
             int n;
             // Input that is not an integer leaves n at 0. Like any count of 1 or less, this
             // creates no divisions.
