@@ -333,7 +333,7 @@ public partial class TimingWindow : WindowBase
 
    private void RoundSettingsButton_Click(object sender, RoutedEventArgs e)
    {
-      var round = this.tournament.SelectedClass.SelectedRound;
+      var round = this.tournament.SelectedClass?.SelectedRound;
       if (round == null) return;
 
       var form = new EditSettings(round.Name, round.Settings);
@@ -538,7 +538,7 @@ public partial class TimingWindow : WindowBase
 
    private void ObstacleButton_Onclick(object sender, RoutedEventArgs e)
    {
-      var round = this.tournament.SelectedClass.SelectedRound;
+      var round = this.tournament.SelectedClass?.SelectedRound;
       if (round == null) return;
 
       var form = new ObstaclesWindow(round);
