@@ -79,8 +79,8 @@ namespace ShowJumping.Timing.Windows
             int numberOfNewObstacles = 1;
             if (Int32.TryParse(Interaction.InputBox(Localization.GetText("NumberOfJokersObstacles"), "", "1", -1, -1), out numberOfNewObstacles) && numberOfNewObstacles > 0)
             {
-                var dialogResult = MessageBox.Show("HandCalculatedGrids", 
-                    "HandCalculatedGrids_Title", 
+                var dialogResult = MessageBox.Show(Localization.GetText("HandCalculatedGrids"), 
+                    Localization.GetText("HandCalculatedGrids_Title"), 
                     MessageBoxButton.YesNoCancel, 
                     MessageBoxImage.Information);
 
