@@ -9,6 +9,8 @@ namespace SoftwareUpdate.UserInterface {
     public partial class DownloadOnlyDialog {
         private readonly OnlineVersion onlineVersion;
         private readonly string downloadFilename;
+        private readonly ManualResetEvent downloadDone = new ManualResetEvent(false);
+        private Exception downloadError;
 
         public DownloadOnlyDialog(OnlineVersion onlineVersion, string downloadFilename, Action<System.Windows.Window> _windowAction, bool isDaldemexVersion) {
             UiHelper.SetOwner(this);
@@ -64,6 +66,10 @@ namespace SoftwareUpdate.UserInterface {
                 while (client.IsBusy) {
                     Thread.Sleep(100);
                 }
+                downloadDone.WaitOne();
+            }
+            if (downloadError != null) {
+                throw downloadError;
             }
             ShowLog(Localization.Strings.DownloadCompleted);
         }
@@ -81,7 +87,17 @@ namespace SoftwareUpdate.UserInterface {
         }
 
         private void Client_DownloadDataCompleted(object sender, DownloadDataCompletedEventArgs e) {
-            File.WriteAllBytes(downloadFilename, e.Result);
+            try {
+                if (e.Error != null) {
+                    downloadError = e.Error;
+                } else {
+                    File.WriteAllBytes(downloadFilename, e.Result);
+                }
+            } catch (Exception ex) {
+                downloadError = ex;
+            } finally {
+                downloadDone.Set();
+            }
         }
 
         private void ShowLog(string log) {
