@@ -34,6 +34,9 @@ namespace SoftwareUpdate.UserInterface
         private static readonly Regex BareUrlRegex = new Regex(@"^(?:https?://|www\.)[^\s<>]*[^\s<>.,;:!?""')\]]", RegexOptions.IgnoreCase | RegexOptions.Compiled);
         private static readonly Regex LineBreakTagRegex = new Regex(@"^<br\s*/?>", RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
+        // True while the label of a hyperlink is parsed; links cannot be nested inside links.
+        private bool insideHyperlink;
+
         //=======================================================================================================================
         // The base address that relative links and image sources are resolved against. When it is null (the common case for
         // text that does not come from a specific file) relative links are rendered as plain text since they cannot be
@@ -690,7 +693,7 @@ namespace SoftwareUpdate.UserInterface
                 // references are kept as they are because reference definitions are not
                 // supported).
                 //-------------------------------------------------------------------------------
-                if (c == '!' || c == '[')
+                if (c == '!' || (c == '[' && !insideHyperlink))
                 {
                     int startIndex = c == '!' ? i + 1 : i;
                     if (startIndex < text.Length && text[startIndex] == '[' && TryParseLink(text, startIndex, out string label, out string url, out int end))
@@ -716,7 +719,7 @@ namespace SoftwareUpdate.UserInterface
                 {
                     string remaining = text.Substring(i);
                     Match autoLink = AutoLinkRegex.Match(remaining);
-                    if (autoLink.Success)
+                    if (autoLink.Success && !insideHyperlink)
                     {
                         FlushPlain();
                         string url = autoLink.Groups[1].Value;
@@ -740,7 +743,7 @@ namespace SoftwareUpdate.UserInterface
                 // Bare URLs ("https://example.org") - common in plain text release notes where
                 // links are written without any surrounding syntax.
                 //-------------------------------------------------------------------------------
-                if ((c == 'h' || c == 'H' || c == 'w' || c == 'W') && (i == 0 || !char.IsLetterOrDigit(text[i - 1])))
+                if (!insideHyperlink && (c == 'h' || c == 'H' || c == 'w' || c == 'W') && (i == 0 || !char.IsLetterOrDigit(text[i - 1])))
                 {
                     Match bareUrl = BareUrlRegex.Match(text.Substring(i));
                     if (bareUrl.Success)
@@ -956,7 +959,10 @@ namespace SoftwareUpdate.UserInterface
                 // Unsupported or unresolvable targets are rendered as plain text - the label
                 // (if any) is still parsed so emphasis inside it works.
                 Span span = new Span();
-                ParseInlines(label ?? plainLabel ?? url, span.Inlines);
+                if (label != null)
+                    ParseInlines(label, span.Inlines);
+                else
+                    span.Inlines.Add(new Run(plainLabel ?? url));
                 return span;
             }
 
@@ -969,7 +975,16 @@ namespace SoftwareUpdate.UserInterface
 
             if (label != null)
             {
-                ParseInlines(label, hyperlink.Inlines);
+                bool previous = insideHyperlink;
+                insideHyperlink = true;
+                try
+                {
+                    ParseInlines(label, hyperlink.Inlines);
+                }
+                finally
+                {
+                    insideHyperlink = previous;
+                }
             }
             else
             {
