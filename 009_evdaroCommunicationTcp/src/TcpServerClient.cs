@@ -315,7 +315,7 @@ namespace evdaro.Communication.Tcp
             {
                 return;
             }
-            handler(this, e);
+            Events.OnEvent<DeserializationExceptionEventArgs>(handler, this, e, syncObject);
         }
 
         #endregion
