@@ -172,5 +172,36 @@ namespace Screens.Tests
             Assert.True(Net.WaitUntil(() => renderManager.Calls.Count == 2));
             Assert.Equal(new object[] { ("Brightness", 0.5), ("Show", "Main", false) }, renderManager.Calls);
         }
+
+        [Fact]
+        public void BatchesOfTwoClientsAreHeldApart()
+        {
+            var otherSettings = new ScreensClientSettings();
+            otherSettings.Ports[0].TcpClientSettings.Host = "127.0.0.1";
+            otherSettings.Ports[0].TcpClientSettings.Port = server.Settings.TcpServerSettings.LocalPort;
+            var other = new ScreenClient(null, otherSettings);
+            other.Connect();
+            try
+            {
+                Assert.True(Net.WaitUntil(() => client.Ports[0].IsConnected && other.Ports[0].IsConnected));
+                client.Send(new BeginBatchPacket());
+                client.Send(new ChangeBrightnessPacket { Brightness = 0.5 });
+                Assert.True(Net.WaitUntil(() => serverReceived.OfType<ChangeBrightnessPacket>().Any()));
+
+                other.Send(new BeginBatchPacket());
+                other.Send(new ShowLayoutPacket { LayoutName = "Main", ShouldBeOnlyLayout = false });
+                other.Send(new EndBatchPacket());
+                Assert.True(Net.WaitUntil(() => renderManager.Calls.Count > 0));
+                Assert.Equal(new object[] { ("Show", "Main", false) }, renderManager.Calls);
+
+                client.Send(new EndBatchPacket());
+                Assert.True(Net.WaitUntil(() => renderManager.Calls.Count == 2));
+                Assert.Equal(new object[] { ("Show", "Main", false), ("Brightness", 0.5) }, renderManager.Calls);
+            }
+            finally
+            {
+                other.Disconnect();
+            }
+        }
     }
 }

@@ -30,6 +30,12 @@ namespace ScreensServer.Communication
         /// </summary>
         private List<object> innerBatchPackets = new List<object>();
 
+        /// <summary>
+        /// The packets held for each client between its BeginBatch and EndBatch; locked on
+        /// innerBatchPackets, as the clients are received on separate threads.
+        /// </summary>
+        private Dictionary<TcpServerClient, List<object>> innerClientBatches = new Dictionary<TcpServerClient, List<object>>();
+
         public ClientsCommunication(RenderManager renderManager, Dispatcher dispatcher, CommunicationSettings settings)
             : base(invoke: null, settings)
         {
@@ -64,6 +70,12 @@ namespace ScreensServer.Communication
 
             if (e.ConnectionState == evdaro.Communication.enumConnectionState.Disconnected)
             {
+                lock (innerBatchPackets)
+                {
+                    innerClientBatches.Remove(e.Client);
+                    innerReceivingBatch = innerClientBatches.Count > 0;
+                }
+
                 innerRenderManager.Log.Log(LogTypes.Information, string.Format("Client {0} disconnected.", e.Client.RemoteEndpoint));
             }
             else
@@ -101,25 +113,46 @@ namespace ScreensServer.Communication
             {
                 if (o is BeginBatchPacket)
                 {
-                    innerReceivingBatch = true;
+                    lock (innerBatchPackets)
+                    {
+                        innerReceivingBatch = true;
+                        if (!innerClientBatches.ContainsKey(tcpServerClient))
+                        {
+                            innerClientBatches[tcpServerClient] = new List<object>();
+                        }
+                    }
+
                     return;
                 }
                 else if (o is EndBatchPacket)
                 {
-                    innerReceivingBatch = false;
-                    foreach (object batchPacket in innerBatchPackets)
+                    List<object> clientBatch;
+                    lock (innerBatchPackets)
                     {
-                        HandleObject(tcpServerClient, batchPacket);
+                        innerClientBatches.TryGetValue(tcpServerClient, out clientBatch);
+                        innerClientBatches.Remove(tcpServerClient);
+                        innerReceivingBatch = innerClientBatches.Count > 0;
                     }
 
-                    innerBatchPackets.Clear();
+                    if (clientBatch != null)
+                    {
+                        foreach (object batchPacket in clientBatch)
+                        {
+                            HandleObject(tcpServerClient, batchPacket);
+                        }
+                    }
+
                     return;
                 }
 
-                if (innerReceivingBatch)
+                lock (innerBatchPackets)
                 {
-                    innerBatchPackets.Add(o);
-                    return;
+                    List<object> pendingBatch;
+                    if (innerClientBatches.TryGetValue(tcpServerClient, out pendingBatch))
+                    {
+                        pendingBatch.Add(o);
+                        return;
+                    }
                 }
 
                 if (o is List<object>)
