@@ -24,6 +24,11 @@ namespace ScreensServer.Presentation
         private List<SequenceLayout> innerCurrentLayouts = new List<SequenceLayout>();
 
         /// <summary>
+        /// Guards the layout list between the dispatcher thread and StopSequence.
+        /// </summary>
+        private readonly object layoutsLock = new object();
+
+        /// <summary>
         /// Gets or sets the currentLayouts.
         /// </summary>
         public List<SequenceLayout> CurrentLayouts
@@ -64,8 +69,11 @@ namespace ScreensServer.Presentation
         public void RunSequence(string sequenceName, List<SequenceLayout> layouts)
         {
             innerSequenceName = sequenceName;
-            CurrentLayouts = layouts;
-            CurrentSequenceLayout = null;
+            lock (layoutsLock)
+            {
+                CurrentLayouts = layouts;
+                CurrentSequenceLayout = null;
+            }
             innerRenderManager.Log.Log(evdaro.Logging.LogTypes.Information, Strings.SequenceStarted.Format(sequenceName));
         }
 
@@ -81,21 +89,30 @@ namespace ScreensServer.Presentation
         {
             while (true)
             {
-                if (CurrentLayouts.Count > 0)
+                SequenceLayout nextLayout = null;
+                lock (layoutsLock)
                 {
-                    if (CurrentSequenceLayout == null)
+                    if (CurrentLayouts.Count > 0)
                     {
-                        LoadSequenceLayout(CurrentLayouts[0]);
-                    }
-                    else
-                    {
-                        if ((CurrentSequenceLayout.SecondsElapsed != null
-                            && System.DateTime.Now.Subtract(innerRenderManager.CurrentLayout.shownAt).TotalSeconds > CurrentSequenceLayout.SecondsElapsed.GetValueOrDefault()) ||
-                            (CurrentSequenceLayout.CountFinished != null && innerRenderManager.CurrentLayout.sequence >= CurrentSequenceLayout.CountFinished.GetValueOrDefault()))
+                        if (CurrentSequenceLayout == null)
                         {
-                            LoadSequenceLayout(CurrentLayouts.Next(CurrentSequenceLayout, true, true));
+                            nextLayout = CurrentLayouts[0];
+                        }
+                        else
+                        {
+                            if ((CurrentSequenceLayout.SecondsElapsed != null
+                                && System.DateTime.Now.Subtract(innerRenderManager.CurrentLayout.shownAt).TotalSeconds > CurrentSequenceLayout.SecondsElapsed.GetValueOrDefault()) ||
+                                (CurrentSequenceLayout.CountFinished != null && innerRenderManager.CurrentLayout.sequence >= CurrentSequenceLayout.CountFinished.GetValueOrDefault()))
+                            {
+                                nextLayout = CurrentLayouts.Next(CurrentSequenceLayout, true, true);
+                            }
                         }
                     }
+                }
+
+                if (nextLayout != null)
+                {
+                    LoadSequenceLayout(nextLayout);
                 }
 
                 Thread.Sleep(100);
@@ -131,8 +148,11 @@ namespace ScreensServer.Presentation
         {
             if (CurrentSequenceLayout != null)
             {
-                CurrentLayouts.Clear();
-                CurrentSequenceLayout = null;
+                lock (layoutsLock)
+                {
+                    CurrentLayouts.Clear();
+                    CurrentSequenceLayout = null;
+                }
                 innerRenderManager.Log.Log(evdaro.Logging.LogTypes.Information, Strings.SequenceStoped.Format(innerSequenceName));
             }
         }
