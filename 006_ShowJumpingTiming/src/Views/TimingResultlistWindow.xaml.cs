@@ -14,7 +14,7 @@ public partial class TimingResultlistWindow : WindowBase
         InitializeComponent();
     }
 
-    private void WindowLoaded(object a, RoutedEventArgs b)
+    private void WindowLoaded(object sender, RoutedEventArgs e)
     {
         app = Application.Current as App;
         // Without the App, as in a designer, nothing is bound or subscribed.
@@ -30,7 +30,7 @@ public partial class TimingResultlistWindow : WindowBase
         tournament.RoundUpdated += OnRoundUpdated;
     }
 
-    private void WindowClosing(object a, CancelEventArgs b)
+    private void WindowClosing(object sender, CancelEventArgs e)
     {
         tournament.RoundUpdated -= OnRoundUpdated;
     }
@@ -40,7 +40,7 @@ public partial class TimingResultlistWindow : WindowBase
         SendToInfosystem();
     }
 
-    private void RefreshButtonClick(object a, RoutedEventArgs b)
+    private void RefreshButtonClick(object sender, RoutedEventArgs e)
     {
         RefreshResultlist();
     }
@@ -65,12 +65,12 @@ public partial class TimingResultlistWindow : WindowBase
     /// <summary>
     /// A plain click opens the button's context menu, so the send targets need no right-click.
     /// </summary>
-    private void SendButtonClick(object a, RoutedEventArgs b)
+    private void SendButtonClick(object sender, RoutedEventArgs e)
     {
-        (a as global::System.Windows.Controls.Button).ContextMenu.IsOpen = true;
+        (sender as global::System.Windows.Controls.Button).ContextMenu.IsOpen = true;
     }
 
-    private void SendToRideExchangeClick(object a, RoutedEventArgs b)
+    private void SendToRideExchangeClick(object sender, RoutedEventArgs e)
     {
         global::ShowJumping.Timing.Competition.Class? _class = tournament.SelectedClass;
         if (_class == null)
@@ -131,7 +131,7 @@ public partial class TimingResultlistWindow : WindowBase
         tournament.SelectedClass.SelectedRound.SelectedCompetitor = rcp;
     }
 
-    private void EditCompetitorClick(object a, RoutedEventArgs b)
+    private void EditCompetitorClick(object sender, RoutedEventArgs e)
     {
         var rcp = ListBox.SelectedItem as global::ShowJumping.Timing.Competition.RoundCompetitor;
         if (rcp == null)

@@ -30,25 +30,25 @@ namespace ShowJumping.Timing.Views
 			this.InitializeComponent();
 		}
 
-        private void TimingStartlistWindow_Loaded(object a, RoutedEventArgs b)
+        private void TimingStartlistWindow_Loaded(object sender, RoutedEventArgs e)
         {
             // The report button is wired on load. Each refresh receives the currently selected
             // round, or it is cancelled when no round is selected.
             new StartlistReport(null, this.StartlistReportButton).Refresh += this.OnStartlistReportRefresh;
         }
 
-        private void OnStartlistReportRefresh(object a, evdaro.Reports.RefreshEventArgs b)
+        private void OnStartlistReportRefresh(object sender, evdaro.Reports.RefreshEventArgs e)
         {
             Round round = this.ap.Database.SelectedTournament.SelectedClass?.SelectedRound;
             if (round == null)
             {
-                b.Cancel = true;
+                e.Cancel = true;
                 return;
             }
-            (a as StartlistReport).Round = round;
+            (sender as StartlistReport).Round = round;
         }
 
-		private void TimingStartlistWindow_Initialized(object a, EventArgs b)
+		private void TimingStartlistWindow_Initialized(object sender, EventArgs e)
 		{
 			// Outside the running App (for example in a designer host), ap stays null and no data
 			// context or subscriptions are set up.
@@ -64,12 +64,12 @@ namespace ShowJumping.Timing.Views
 			this.ap.RideExchange.ObjectReceived += new EventHandler<ObjectReceivedEventArgs>(this.OnObjectReceived);
 		}
 
-		private void TimingStartlistWindow_Closing(object a, CancelEventArgs b)
+		private void TimingStartlistWindow_Closing(object sender, CancelEventArgs e)
 		{
 			this.ap.RideExchange.ObjectReceived -= new EventHandler<ObjectReceivedEventArgs>(this.OnObjectReceived);
 		}
 
-		private void RefreshButton_Click(object a, RoutedEventArgs b)
+		private void RefreshButton_Click(object sender, RoutedEventArgs e)
 		{
 			this.RefreshStartlist();
 		}
@@ -79,9 +79,9 @@ namespace ShowJumping.Timing.Views
 			this.ap.InfosystemExchange.ClassChanged(this.ds.SelectedClass);
 		}
 
-		private void ListBox_MouseDoubleClick(object a, MouseButtonEventArgs b)
+		private void ListBox_MouseDoubleClick(object sender, MouseButtonEventArgs e)
 		{
-			RoundCompetitor roundCompetitor = ((ListBox)a).SelectedItem as RoundCompetitor;
+			RoundCompetitor roundCompetitor = ((ListBox)sender).SelectedItem as RoundCompetitor;
 			if (roundCompetitor == null)
 			{
 				return;
@@ -89,7 +89,7 @@ namespace ShowJumping.Timing.Views
 			this.ds.SelectedClass.SelectedRound.SelectedCompetitor = roundCompetitor;
 		}
 
-		private void CreateStartlistButton_Click(object a, RoutedEventArgs b)
+		private void CreateStartlistButton_Click(object sender, RoutedEventArgs e)
 		{
 			if (MessageBox.Show(Localization.GetText("DialogStringCreateStartlist"), Localization.GetText("DialogStringCreateStartlistHeadline"), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
 			{
@@ -104,12 +104,12 @@ namespace ShowJumping.Timing.Views
 			round.CreateStartlist(this.ap.Settings.IsDaldemexVersion == true);
 		}
 
-		private void ContextMenuButton_Click(object a, RoutedEventArgs e)
+		private void ContextMenuButton_Click(object sender, RoutedEventArgs e)
 		{
-			((Button)a).ContextMenu.IsOpen = true;
+			((Button)sender).ContextMenu.IsOpen = true;
 		}
 
-		private void RequestRoundStartlistMenuItem_Click(object a, RoutedEventArgs b)
+		private void RequestRoundStartlistMenuItem_Click(object sender, RoutedEventArgs e)
 		{
 			Class @class = this.ds.SelectedClass;
 			if (@class == null)
@@ -126,17 +126,17 @@ namespace ShowJumping.Timing.Views
 			this.ap.RideExchange.Send(roundStartlistRequest);
 		}
 
-		private void OnObjectReceived(object a, ObjectReceivedEventArgs b)
+		private void OnObjectReceived(object sender, ObjectReceivedEventArgs e)
 		{
             // A full competition comes from the XML import as well as from the exchange, so it is
             // checked first and routed to its own overload.
-            if (b.Object is Exchange.Competition)
+            if (e.Object is Exchange.Competition)
             {
-                OnRoundStartlistReceived(b.Object as Exchange.Competition);
+                OnRoundStartlistReceived(e.Object as Exchange.Competition);
                 return;
             }
 
-			Exchange.RoundStartlist roundStartlist = b.Object as Exchange.RoundStartlist;
+			Exchange.RoundStartlist roundStartlist = e.Object as Exchange.RoundStartlist;
 			if (roundStartlist == null)
 			{
 				return;
@@ -144,7 +144,7 @@ namespace ShowJumping.Timing.Views
 			OnRoundStartlistReceived(roundStartlist);
 		}
 
-        private void OnRoundStartlistReceived(Exchange.RoundStartlist a)
+        private void OnRoundStartlistReceived(Exchange.RoundStartlist roundStartlist)
         {
 			Class @class = ds.SelectedClass;
 			if(@class == null)
@@ -160,23 +160,23 @@ namespace ShowJumping.Timing.Views
 
 			// A list received for another ride is rejected with a message rather than imported
 			// into the selected round.
-			if(round.RideId != a.RideId)
+			if(round.RideId != roundStartlist.RideId)
 			{
-				MessageBox.Show(string.Format("Die empfangene Startliste ({1}) passt nicht zur gewählten Runde ({0}).", round.RideId, a.RideId));
+				MessageBox.Show(string.Format("Die empfangene Startliste ({1}) passt nicht zur gewählten Runde ({0}).", round.RideId, roundStartlist.RideId));
 				return;
 			}
 			RideImport importer = new RideImport(ap.Database);
-			importer.Import(a.Startlist, round);
+			importer.Import(roundStartlist.Startlist, round);
 			round.Initialize();
 			MessageBox.Show("Startliste wurde importiert.");
         }
 
-        private void OnRoundStartlistReceived(Exchange.Competition a)
+        private void OnRoundStartlistReceived(Exchange.Competition competition)
         {
 			Class @class = ds.SelectedClass;
 			// A whole competition is accepted only when it matches the selected class. A mismatch
 			// is dropped silently, unlike the per-round list above.
-			if(@class == null || @class.RideId != a.RideId)
+			if(@class == null || @class.RideId != competition.RideId)
             {
                 return;
 
@@ -189,18 +189,18 @@ namespace ShowJumping.Timing.Views
 
             }
 			RideImport importer = new RideImport(ap.Database);
-			importer.Import(a.Entries, round);
+			importer.Import(competition.Entries, round);
 			// After a competition import the entire class is re-initialised, not just the round.
 			round.Class.Initialize();
 			MessageBox.Show("Prüfung wurde importiert.");
 		}
 
-		private void ContextMenuButton2_Click(object a, RoutedEventArgs e)
+		private void ContextMenuButton2_Click(object sender, RoutedEventArgs e)
 		{
-			((Button)a).ContextMenu.IsOpen = true;
+			((Button)sender).ContextMenu.IsOpen = true;
 		}
 
-		private void SendRoundStartlistMenuItem_Click(object a, RoutedEventArgs b)
+		private void SendRoundStartlistMenuItem_Click(object sender, RoutedEventArgs e)
 		{
 			Class @class = this.ds.SelectedClass;
 			if (@class == null)
@@ -230,7 +230,7 @@ namespace ShowJumping.Timing.Views
 			this.ap.RideExchange.Send(roundStartlist);
 		}
 
-		private void AddCompetitorMenuItem_Click(object a, RoutedEventArgs b)
+		private void AddCompetitorMenuItem_Click(object sender, RoutedEventArgs e)
 		{
 			Class @class = this.ds.SelectedClass;
 			if (@class == null)
@@ -269,7 +269,7 @@ namespace ShowJumping.Timing.Views
 			roundCompetitor.InitializeObstacles();
 		}
 
-		private void EditCompetitorMenuItem_Click(object a, RoutedEventArgs b)
+		private void EditCompetitorMenuItem_Click(object sender, RoutedEventArgs e)
 		{
 			RoundCompetitor roundCompetitor = this.ListBox.SelectedItem as RoundCompetitor;
 			if (roundCompetitor == null)
@@ -280,7 +280,7 @@ namespace ShowJumping.Timing.Views
 			editRoundCompetitorWindowModel.ShowDialog();
 		}
 
-		private void ImportFromXmlMenuItem_Click(object a, RoutedEventArgs b)
+		private void ImportFromXmlMenuItem_Click(object sender, RoutedEventArgs e)
 		{
 			bool? flag = false;
 			OpenFileDialog openFileDialog = new OpenFileDialog();
@@ -323,7 +323,7 @@ namespace ShowJumping.Timing.Views
 			}
 		}
 
-		private void ExportToXmlMenuItem_click(object a, RoutedEventArgs b)
+		private void ExportToXmlMenuItem_click(object sender, RoutedEventArgs e)
 		{
             bool? flag = false;
             Class @class = this.ds.SelectedClass;
@@ -395,7 +395,7 @@ namespace ShowJumping.Timing.Views
 			}
 		}
 
-		private void MoveByXMenuItem_Click(object a, RoutedEventArgs b)
+		private void MoveByXMenuItem_Click(object sender, RoutedEventArgs e)
 		{
 			RoundCompetitor roundCompetitor = this.ListBox.SelectedItem as RoundCompetitor;
 			if (roundCompetitor == null)
@@ -436,7 +436,7 @@ namespace ShowJumping.Timing.Views
 			roundCompetitor.Round.UpdateStartlist();
 		}
 
-		private void MoveToXMenuItem_Click(object a, RoutedEventArgs b)
+		private void MoveToXMenuItem_Click(object sender, RoutedEventArgs e)
 		{
 			RoundCompetitor roundCompetitor = this.ListBox.SelectedItem as RoundCompetitor;
 			if (roundCompetitor == null)
@@ -478,7 +478,7 @@ namespace ShowJumping.Timing.Views
 			roundCompetitor.Round.UpdateStartlist();
 		}
 
-		private void TimingMenuItem_Click(object a, RoutedEventArgs b)
+		private void TimingMenuItem_Click(object sender, RoutedEventArgs e)
 		{
 			Class @class = this.ds.SelectedClass;
 			if (@class == null)
