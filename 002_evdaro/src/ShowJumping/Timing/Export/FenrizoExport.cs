@@ -31,12 +31,12 @@ namespace ShowJumping.Timing.Export
             List<RoundCompetitor> Horses = new List<RoundCompetitor>();
             // Starters from the first round come first, one row per horse; competitors outside the
             // competition are skipped.
-            foreach (RoundCompetitor petition in klasse.Rounds.First().Startlist.Where(p => !p.OutOfCompetition))
+            foreach (RoundCompetitor competitor in klasse.Rounds.First().Startlist.Where(p => !p.OutOfCompetition))
             {
-                if (Horses.All(p => p.Horse != petition.Horse))
+                if (Horses.All(p => p.Horse != competitor.Horse))
                 {
-                    Export(sheet, Row++, petition);
-                    Horses.Add(petition);
+                    Export(sheet, Row++, competitor);
+                    Horses.Add(competitor);
                 }
             }
 
@@ -62,95 +62,95 @@ namespace ShowJumping.Timing.Export
         /// <summary>
         /// Start-list rows carry identity fields only; no rank or round results are written.
         /// </summary>
-        private void Export(XLSheet worksheet, int Row, RoundCompetitor petition)
+        private void Export(XLSheet worksheet, int Row, RoundCompetitor competitor)
         {
             int Column = 0;
 
             //Nummer
-            worksheet[Row, Column++].Value = Rand(petition.Bib);
+            worksheet[Row, Column++].Value = Rand(competitor.Bib);
 
             //Pferdname
-            worksheet[Row, Column++].Value = Rand(petition.Horse?.Name ?? "");
+            worksheet[Row, Column++].Value = Rand(competitor.Horse?.Name ?? "");
 
             //Reitername
-            worksheet[Row, Column++].Value = Rand(petition.Rider != null ? petition.Rider.Firstname + "-" + petition.Rider.Lastname : "");
+            worksheet[Row, Column++].Value = Rand(competitor.Rider != null ? competitor.Rider.Firstname + "-" + competitor.Rider.Lastname : "");
 
             //Wettbewerb Nr.
-            worksheet[Row, Column++].Value = Rand(petition.Round.Class.CompetitionNrString != "0" ? petition.Round.Class.CompetitionNrString.ToString() : "");
+            worksheet[Row, Column++].Value = Rand(competitor.Round.Class.CompetitionNrString != "0" ? competitor.Round.Class.CompetitionNrString.ToString() : "");
 
             //Abzählung Nr.
-            worksheet[Row, Column++].Value = Rand(petition.Round.Class.DepartementNrString != "0" ? petition.Round.Class.DepartementNrString.ToString() : "");
+            worksheet[Row, Column++].Value = Rand(competitor.Round.Class.DepartementNrString != "0" ? competitor.Round.Class.DepartementNrString.ToString() : "");
 
             //Season
             worksheet[Row, Column++].Value = "";
 
             //StartTime
-            worksheet[Row, Column++].Value = (petition.Rider?.Code ?? "");
+            worksheet[Row, Column++].Value = (competitor.Rider?.Code ?? "");
 
             //RankNr
-            worksheet[Row, Column++].Value = Rand(petition.Horse?.HeadNr ?? "");
+            worksheet[Row, Column++].Value = Rand(competitor.Horse?.HeadNr ?? "");
 
             //Country
-            worksheet[Row, Column++].Value = Rand(petition.Horse?.Descendant ?? "");
+            worksheet[Row, Column++].Value = Rand(competitor.Horse?.Descendant ?? "");
 
             //ReKontrolle
             worksheet[Row, 22].Value = "X";
         }
 
-        private void Export(XLSheet worksheet, int Row, ClassCompetitor petition)
+        private void Export(XLSheet worksheet, int Row, ClassCompetitor competitor)
         {
             int Column = 0;
 
             //Nummer
-            worksheet[Row, Column++].Value = Rand(petition.FirstRound.Bib);
+            worksheet[Row, Column++].Value = Rand(competitor.FirstRound.Bib);
 
             //Pferdname
-            worksheet[Row, Column++].Value = Rand(petition.Horse?.Name ?? "");
+            worksheet[Row, Column++].Value = Rand(competitor.Horse?.Name ?? "");
 
             //Reitername
-            worksheet[Row, Column++].Value = Rand(petition.Rider != null ? petition.Rider.Firstname + ", " + petition.Rider.Lastname : "");
+            worksheet[Row, Column++].Value = Rand(competitor.Rider != null ? competitor.Rider.Firstname + ", " + competitor.Rider.Lastname : "");
 
             //Wettbewerb Nr.
-            worksheet[Row, Column++].Value = Rand(petition.Class.CompetitionNrString != "-1" ? petition.Class.CompetitionNrString.ToString() : "");
+            worksheet[Row, Column++].Value = Rand(competitor.Class.CompetitionNrString != "-1" ? competitor.Class.CompetitionNrString.ToString() : "");
 
             //Abzählung Nr.
-            worksheet[Row, Column++].Value = Rand(petition.Class.DepartementNrString != "-1" ? petition.Class.DepartementNrString.ToString() : "");
+            worksheet[Row, Column++].Value = Rand(competitor.Class.DepartementNrString != "-1" ? competitor.Class.DepartementNrString.ToString() : "");
 
             //Rank
-            worksheet[Row, Column++].Value = petition.Rank.Value < int.MaxValue ? (int?)petition.Rank : null;
+            worksheet[Row, Column++].Value = competitor.Rank.Value < int.MaxValue ? (int?)competitor.Rank : null;
 
             //StartTime
-            worksheet[Row, Column++].Value = (petition.Rider?.Code ?? "");
+            worksheet[Row, Column++].Value = (competitor.Rider?.Code ?? "");
 
             //RankNr
-            worksheet[Row, Column++].Value = Rand(petition.Horse?.HeadNr ?? "");
+            worksheet[Row, Column++].Value = Rand(competitor.Horse?.HeadNr ?? "");
 
             //Country
-            worksheet[Row, Column++].Value = Rand(petition.Horse?.Descendant ?? "");
+            worksheet[Row, Column++].Value = Rand(competitor.Horse?.Descendant ?? "");
 
             // The class type decides which column block each round's result goes to.
-            if (petition.Class.Settings.Type == ClassTypes.Competition_AegonCup)
-                AegonCup(worksheet, Row, petition);
-            else if (petition.Class.Settings.Type == ClassTypes.Competition_SmartCup)
-                SmartCup(worksheet, Row, petition);
+            if (competitor.Class.Settings.Type == ClassTypes.Competition_AegonCup)
+                AegonCup(worksheet, Row, competitor);
+            else if (competitor.Class.Settings.Type == ClassTypes.Competition_SmartCup)
+                SmartCup(worksheet, Row, competitor);
             else
-                Rating(worksheet, Row, petition);
+                Rating(worksheet, Row, competitor);
         }
 
-        private void Rating(XLSheet worksheet, int Row, ClassCompetitor petition)
+        private void Rating(XLSheet worksheet, int Row, ClassCompetitor competitor)
         {
             int Column = 9;
 
             //Jump1
-            Export(worksheet, Row, Column, petition.GetRound(petition.Class.Rounds.FirstOrDefault()));
+            Export(worksheet, Row, Column, competitor.GetRound(competitor.Class.Rounds.FirstOrDefault()));
             // The first round fills columns 9 and 10; jump-offs start at 14, leaving 11 for the
             // status written by the shared round writer.
             Column = 14;
 
             //Runde2-5
-            foreach (Round round in petition.Class.Rounds.Where(p => p.Settings.IsJumpOff || p.Settings.IsAmericanStyleJumpOff).Take(4))
+            foreach (Round round in competitor.Class.Rounds.Where(p => p.Settings.IsJumpOff || p.Settings.IsAmericanStyleJumpOff).Take(4))
             {
-                RoundCompetitor start = petition.GetRound(round);
+                RoundCompetitor start = competitor.GetRound(round);
                 // Jump-offs are written in order until the first one this competitor did not ride,
                 // so later rounds are never written after a gap.
                 if (start == null)
@@ -161,19 +161,19 @@ namespace ShowJumping.Timing.Export
             }
         }
 
-        private void SmartCup(XLSheet worksheet, int Row, ClassCompetitor petition)
+        private void SmartCup(XLSheet worksheet, int Row, ClassCompetitor competitor)
         {
             int Column = 9;
 
             //Jump1
-            RoundCompetitor start = petition.GetRound(petition.Class.Rounds.FirstOrDefault());
+            RoundCompetitor start = competitor.GetRound(competitor.Class.Rounds.FirstOrDefault());
             Export(worksheet, Row, Column, start);
             // In this layout the second round fills 12 and 13, jump-offs start at 14, and at most
             // three are written.
             Column = 12;
 
             //Jump2
-            start = petition.GetRound(petition.Class.Rounds.Skip(1).FirstOrDefault());
+            start = competitor.GetRound(competitor.Class.Rounds.Skip(1).FirstOrDefault());
             // Without a second round no further rounds are written.
             if (start == null)
                 return;
@@ -182,9 +182,9 @@ namespace ShowJumping.Timing.Export
             Column = 14;
 
             //TurboJump
-            foreach (Round round in petition.Class.Rounds.Where(p => p.Settings.IsJumpOff || p.Settings.IsAmericanStyleJumpOff).Take(3))
+            foreach (Round round in competitor.Class.Rounds.Where(p => p.Settings.IsJumpOff || p.Settings.IsAmericanStyleJumpOff).Take(3))
             {
-                start = petition.GetRound(round);
+                start = competitor.GetRound(round);
                 if (start == null)
                     break;
 
@@ -193,18 +193,18 @@ namespace ShowJumping.Timing.Export
             }
         }
 
-        private void AegonCup(XLSheet worksheet, int Row, ClassCompetitor petition)
+        private void AegonCup(XLSheet worksheet, int Row, ClassCompetitor competitor)
         {
             int Column = 9;
 
             //Jump1
-            RoundCompetitor start = petition.GetRound(petition.Class.Rounds.FirstOrDefault());
+            RoundCompetitor start = competitor.GetRound(competitor.Class.Rounds.FirstOrDefault());
             Export(worksheet, Row, Column, start);
             // Here the second round fills 14 and 15 and jump-offs start at 16.
             Column = 14;
 
             //Jump2
-            start = petition.GetRound(petition.Class.Rounds.Skip(1).FirstOrDefault());
+            start = competitor.GetRound(competitor.Class.Rounds.Skip(1).FirstOrDefault());
             if (start == null)
                 return;
 
@@ -212,9 +212,9 @@ namespace ShowJumping.Timing.Export
             Column = 16;
 
             //TurboJump
-            foreach (Round round in petition.Class.Rounds.Where(p => p.Settings.IsJumpOff || p.Settings.IsAmericanStyleJumpOff).Take(3))
+            foreach (Round round in competitor.Class.Rounds.Where(p => p.Settings.IsJumpOff || p.Settings.IsAmericanStyleJumpOff).Take(3))
             {
-                start = petition.GetRound(round);
+                start = competitor.GetRound(round);
                 if (start == null)
                     break;
 

@@ -85,37 +85,37 @@ namespace ShowJumping.Timing.Export
             char Collumn = 'J';
             foreach (Round round in rounds)
             {
-                Competition.RoundCompetitor petition = start.GetRound(round);
-                if (petition != null)
-                    Export(worksheet, Row, Collumn, petition);
+                Competition.RoundCompetitor competitor = start.GetRound(round);
+                if (competitor != null)
+                    Export(worksheet, Row, Collumn, competitor);
 
                 Collumn++;
                 Collumn++;
             }
         }
 
-        private void Export(XLSheet worksheet, int Row, char Collumn, Competition.RoundCompetitor petition)
+        private void Export(XLSheet worksheet, int Row, char Collumn, Competition.RoundCompetitor competitor)
         {
             // Any non-normal status leaves the score cell blank and puts the federation's status
             // code in the time cell, and no result values are written.
-            if (petition.Status != RoundCompetitorStatus.Normal)
+            if (competitor.Status != RoundCompetitorStatus.Normal)
             {
                 new XLCellRange(worksheet, String.Format("{0}{1}", Collumn++, Row)).Value = "";
-                new XLCellRange(worksheet, String.Format("{0}{1}", Collumn++, Row)).Value = ConvertStatus(petition.Status);
+                new XLCellRange(worksheet, String.Format("{0}{1}", Collumn++, Row)).Value = ConvertStatus(competitor.Status);
                 return;
             }
 
             // For table B rounds the points cell is fixed at 0 and the score goes where the time
             // would be.
-            if (petition.Round.Settings.Table == Tables.B)
+            if (competitor.Round.Settings.Table == Tables.B)
             {
                 new XLCellRange(worksheet, String.Format("{0}{1}", Collumn++, Row)).Value = 0;
-                new XLCellRange(worksheet, String.Format("{0}{1}", Collumn++, Row)).Value = petition?.TotalScore;
+                new XLCellRange(worksheet, String.Format("{0}{1}", Collumn++, Row)).Value = competitor?.TotalScore;
             }
             else
             {
-                new XLCellRange(worksheet, String.Format("{0}{1}", Collumn++, Row)).Value = petition?.TotalPointsOrFaults;
-                new XLCellRange(worksheet, String.Format("{0}{1}", Collumn++, Row)).Value = petition?.Runtime.TotalSeconds;
+                new XLCellRange(worksheet, String.Format("{0}{1}", Collumn++, Row)).Value = competitor?.TotalPointsOrFaults;
+                new XLCellRange(worksheet, String.Format("{0}{1}", Collumn++, Row)).Value = competitor?.Runtime.TotalSeconds;
             }
         }
 
