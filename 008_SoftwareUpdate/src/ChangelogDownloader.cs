@@ -34,7 +34,7 @@ namespace SoftwareUpdate
             {
                 return DownloadFrom(new Uri(url));
             }
-            catch (Exception) when (url.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
+            catch (Exception e) when (url.StartsWith("https://", StringComparison.OrdinalIgnoreCase) && (e as WebException)?.Status != WebExceptionStatus.TrustFailure)
             {
                 return DownloadFrom(new Uri(url.Replace("https://", "http://")));
             }

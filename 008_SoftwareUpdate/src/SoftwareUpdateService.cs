@@ -121,6 +121,11 @@ namespace SoftwareUpdate
                     {
                         result = webClient.DownloadString(new Uri(Settings.ProductStorageUrl));
                     }
+                    // the server speaks https but its certificate is not trusted: no retry over http
+                    catch (WebException e) when (e.Status == WebExceptionStatus.TrustFailure)
+                    {
+                        throw new ProductsXmlDownloadException(e);
+                    }
                     // it failed
                     catch (Exception)
                     {

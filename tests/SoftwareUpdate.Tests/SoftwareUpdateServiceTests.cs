@@ -46,6 +46,57 @@ namespace SoftwareUpdate.Tests
         }
 
         [Fact]
+        public void AnHttpsServerWithAnUntrustedCertificateIsNotAskedAgainOverHttp()
+        {
+            // One port: a TLS hello gets a self-signed certificate, a plain request the products XML.
+            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            foreach (var args in new[] { "req -x509 -newkey rsa:2048 -nodes -keyout key.pem -out cert.pem -subj /CN=127.0.0.1 -days 2",
+                "pkcs12 -export -out cert.pfx -inkey key.pem -in cert.pem -passout pass:test -certpbe PBE-SHA1-3DES -keypbe PBE-SHA1-3DES -macalg sha1" })
+                using (var openssl = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("openssl", args) { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardError = true }))
+                    openssl.WaitForExit();
+            var certificate = new System.Security.Cryptography.X509Certificates.X509Certificate2(Path.Combine(dir, "cert.pfx"), "test");
+            var listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var https = $"https://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}";
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                        using (var client = listener.AcceptTcpClient())
+                        {
+                            var first = new byte[1];
+                            client.Client.Receive(first, System.Net.Sockets.SocketFlags.Peek);
+                            if (first[0] == 0x16)
+                            {
+                                try { new System.Net.Security.SslStream(client.GetStream()).AuthenticateAsServer(certificate); } catch (Exception) { }
+                                continue;
+                            }
+                            var reader = new StreamReader(client.GetStream());
+                            while (reader.ReadLine() != "") { }
+                            var xml = Encoding.UTF8.GetBytes(string.Format(ProductsXml, https));
+                            var head = Encoding.ASCII.GetBytes($"HTTP/1.1 200 OK\r\nContent-Type: text/xml\r\nContent-Length: {xml.Length}\r\nConnection: close\r\n\r\n");
+                            client.GetStream().Write(head, 0, head.Length);
+                            client.GetStream().Write(xml, 0, xml.Length);
+                        }
+                }
+                catch (Exception) { }
+            }) { IsBackground = true }.Start();
+            try
+            {
+                var service = Service(https + "/products.xml", "SJT", "1.2.0.0");
+                Assert.Throws<ProductsXmlDownloadException>(() => service.GetNextOnlineVersion());
+                Assert.True(service.useHttps);
+                Assert.Throws<WebException>(() => ChangelogDownloader.Download(https + "/changelog.md", true));
+            }
+            finally
+            {
+                listener.Stop();
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
         public void ListsOlderVersionsAndPicksTheInstalledOneToDownloadAgain()
         {
             using (var server = new LocalServer())
