@@ -392,8 +392,8 @@ namespace ShowJumping.Timing {
 			}
 
 			string legacySQLiteDatabaseFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "import_into_showjumping_timing.exe");
-			string filenameValueString = "data source=" + loadDialog.FileName;
-			string outputFilenameValueString = Path.Combine(Path.GetDirectoryName(loadDialog.FileName), Path.GetFileNameWithoutExtension(loadDialog.FileName) + "Legacy.shjut");
+			string filenameValueString = "data source=\"" + loadDialog.FileName + "\"";
+			string outputFilenameValueString = Path.Combine(Path.GetDirectoryName(loadDialog.FileName), Path.GetFileNameWithoutExtension(loadDialog.FileName) + "Legacy.sql");
 			ProcessStartInfo ps = new ProcessStartInfo(legacySQLiteDatabaseFile, $" {filenameValueString} outputfilename=\"{outputFilenameValueString}\"") {
 				CreateNoWindow = true,
 			};
