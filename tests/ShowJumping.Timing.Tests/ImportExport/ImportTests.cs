@@ -113,6 +113,8 @@ namespace ShowJumping.Timing.Tests.ImportExport
             var entry = round.OriginalStartlist.Single();
             Assert.Equal("5:5:501:Quintus:DE123:Anna/Maria Müller:R1",
                 $"{entry.Bib}:{entry.StartPosition}:{entry.RideId}:{entry.Horse.Name}:{entry.Horse.HeadNr}:{entry.Rider.Firstname}/{entry.Rider.Lastname}:{entry.Rider.License}");
+            // the row without a bib leaves the competition number of the rows before it
+            Assert.Equal("4", round.Class.CompetitionNrString);
 
             // a rider name of one word is the last name
             var oneWord = NewRound(db);

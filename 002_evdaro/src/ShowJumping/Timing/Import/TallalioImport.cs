@@ -37,13 +37,13 @@ namespace ShowJumping.Timing.Import
 
         private void ImportRow(XLSheet sheet, int row, Round round)
         {
-            // Competition and department numbers are written from every row, including rows
-            // skipped for bib 0, so the last data row sets them.
-            round.Class.CompetitionNrString = ExcelHelper.GetString(sheet[row, 3]);
-            round.Class.DepartementNrString = ExcelHelper.GetString(sheet[row, 4]);
             int bib = ExcelHelper.GetInt(sheet[row, 0]);
             // A bib of 0 marks an empty or unusable row, and such rows are skipped.
             if (bib == 0) return;
+            // Competition and department numbers are written from every row with a bib, so the
+            // last such row sets them.
+            round.Class.CompetitionNrString = ExcelHelper.GetString(sheet[row, 3]);
+            round.Class.DepartementNrString = ExcelHelper.GetString(sheet[row, 4]);
             // Starters are matched by bib, and the start position is always set equal to the bib.
             RoundCompetitor rc = round.OriginalStartlist.FirstOrDefault(a => a.Bib == bib);
             if (rc == null)
