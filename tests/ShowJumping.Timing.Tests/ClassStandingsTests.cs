@@ -41,6 +41,11 @@ namespace ShowJumping.Timing.Tests
             klasse.Rounds[1].Settings.Tiebreaking = Tiebreakings.None;
             klasse.Rounds[1].Update(true);
             Assert.Equal("2:1,1:2=,3:2=,4:4", Standings(klasse));
+
+            // ranked on the faster run: bib 1's first round beats a slower second round
+            klasse.Settings.TwoRoundsRankingType = TwoRoundsRankingTypes.AggregateTotaltimes;
+            Ride(second[0], 62);
+            Assert.Equal(S(60.5).Value, klasse.Resultlist.Single(r => r.Bib == 1).Runtime.Value);
         }
 
         [Fact]

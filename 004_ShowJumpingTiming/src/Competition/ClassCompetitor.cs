@@ -123,9 +123,9 @@ namespace ShowJumping.Timing.Competition
                         case TwoRoundsRankingTypes.AggregatePenalties_SecondRoundRuntime:
                             Runtime.Value = roundComp.Runtime.Value;
                             break;
-                        // Fastest takes this round's runtime, the same as SecondRun.
+                        // Fastest takes the faster of the two runs.
                         case TwoRoundsRankingTypes.AggregateTotaltimes:
-                            Runtime.Value = roundComp.Runtime.Value;
+                            Runtime.Value = Math.Min(roundComp.Runtime.Value, roundComp.PreviousRoundCompetitor.Runtime.Value);
                             break;
                         default:
                             // Any ranking type not handled here throws, so a new enum value needs
