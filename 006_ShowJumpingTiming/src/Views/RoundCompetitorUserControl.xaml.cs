@@ -718,8 +718,7 @@ namespace ShowJumping.Timing.Views
 			if (rc == null)
 				return;
 
-			// The joker amount is added to PointsOrFaults here, not to Joker.
-			rc.PointsOrFaults += (positive ? 1 : -1) * rc.Round.Settings.DefaultJokerPoints;
+			rc.Joker += (positive ? 1 : -1) * rc.Round.Settings.DefaultJokerPoints;
 		}
 
 		private void ManualCountdownButton_Click(object sender, RoutedEventArgs e)
