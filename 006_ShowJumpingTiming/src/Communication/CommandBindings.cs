@@ -18,8 +18,7 @@ namespace ShowJumping.Timing.Communication
 
         /// <summary>
         /// One meaning may appear more than once to get several keys, for example StartStop is only
-        /// on Insert while Plus is on both Add and OemPlus. RightAlt is listed for both BuzzerAlarm
-        /// and ManualRunningTime, so the same key carries two defaults.
+        /// on Insert while Plus is on both Add and OemPlus.
         /// </summary>
         protected override List<CommandBinding> GetDefaultBindings()
         {
@@ -37,7 +36,7 @@ namespace ShowJumping.Timing.Communication
                        new CommandBinding(KeyboardMeanings.Raw, Key.NumPad5),
                        new CommandBinding(KeyboardMeanings.NumberKeypad_0.ToString(), Key.NumPad0),
                        new CommandBinding(KeyboardMeanings.BuzzerAlarm, Key.LeftShift),
-                       new CommandBinding(KeyboardMeanings.BuzzerAlarm, Key.RightAlt),
+                       new CommandBinding(KeyboardMeanings.BuzzerAlarm, Key.RightShift),
                        new CommandBinding(KeyboardMeanings.ManualRunningTime, Key.LeftAlt),
                        new CommandBinding(KeyboardMeanings.ManualRunningTime, Key.RightAlt),
                        new CommandBinding(KeyboardMeanings.TimeEditNetTime, Key.NumPad4),

@@ -69,12 +69,10 @@ namespace ShowJumping.Timing.Communication
                             this.OnClock();
                             break;
                     }
-                    // Each payload is padded to 36 characters. RankRuntimeString is padded only
-                    // after its own send, so it goes out unpadded and the padded copy is
-                    // overwritten by the next pass.
+                    // Each payload is padded to 36 characters before it is sent.
                     this.BibFaultsString = this.BibFaultsString.PadRight(36);
-                    this.SendEncapsulated("1" + this.RankRuntimeString);
                     this.RankRuntimeString = this.RankRuntimeString.PadRight(36);
+                    this.SendEncapsulated("1" + this.RankRuntimeString);
                     this.SendEncapsulated("2" + this.BibFaultsString);
                     // Holds a cycle of at least 2 seconds from the previous send, checking every
                     // 37 ms.

@@ -584,13 +584,13 @@ namespace ShowJumping.Timing.Communication
                         switch (counter)
                         {
                             case 0:
-                                description = "Anouncement/Start order";
-                                break;
-                            case 1:
                                 description = "Winner";
                                 break;
-                            case 2:
+                            case 1:
                                 description = "Second";
+                                break;
+                            case 2:
+                                description = "Third";
                                 break;
                             default:
                                 throw new System.NotSupportedException();

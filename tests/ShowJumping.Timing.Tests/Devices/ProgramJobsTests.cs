@@ -91,6 +91,8 @@ namespace ShowJumping.Timing.Tests.Devices
 
             // Older board (UDP here): line 2 is the bib and faults.
             Assert.StartsWith("\u00022 12", ProgramRun.ReceiveUntil(run.OldDisplay, "\u00022"));
+            // Line 1, rank and runtime, goes out padded to 36 characters as well.
+            Assert.Matches("^\u00021.{36}\r$", ProgramRun.ReceiveUntil(run.OldDisplay, "\u00021"));
 
             // ACT board: horse, rider, info and bib/nation after "31" and STX, in ISO-8859-15.
             var act = ProgramRun.Accept(run.Act);
@@ -254,6 +256,46 @@ namespace ShowJumping.Timing.Tests.Devices
                 run.OnApp(() => run.Rider.PointsOrFaults = 0);
                 LeaveLive();
             }
+        }
+
+        [Fact]
+        public void VideowallPodiumNamesTheWinnerOnTheFirstCard()
+        {
+            var app = (App)run.App;
+            var received = new BlockingCollection<object>();
+            run.Screens.ObjectReceived += (s, e) => received.Add(e.Object);
+            WaitFor(() => app.Videowall.Ports.Any(p => p.IsConnected));
+            var tournament = run.Database.SelectedTournament;
+            var live = tournament.SelectedClass;
+            try
+            {
+                run.OnApp(() =>
+                {
+                    var klasse = Model.NewClass(tournament, ClassTypes.Standard, Tables.TableA);
+                    var riders = new[] { 31, 32 }.Select(bib => Model.Enter(klasse.Rounds[0], bib)).ToArray();
+                    klasse.Initialize();
+                    run.Database.SaveChanges();
+                    Model.Ride(riders[0], 62);
+                    Model.Ride(riders[1], 60);
+                    klasse.SelectedRound = klasse.Rounds[0];
+                    tournament.SelectedClass = klasse;
+                });
+                LeaveLive();
+                run.OnApp(() => app.Videowall.ShowPodium());                // TimingDisplayWindow's podium button
+                Assert.Equal(new object[] { "Winner", "Second", "" }, new[] { 1, 2, 3 }.Select(n => Next<SetPropertyPacket>(received, p => p.ElementName == "wCard" + n).Value));
+            }
+            finally
+            {
+                run.OnApp(() => tournament.SelectedClass = live);
+            }
+        }
+
+        [Fact]
+        public void DefaultKeysEachCarryOneCommand()
+        {
+            // As App's start: no saved bindings file gives the defaults.
+            var bindings = new Communication.CommandBindings(System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName())).Bindings;
+            Assert.Empty(bindings.Where(b => b.Key != System.Windows.Input.Key.None).GroupBy(b => (b.Modifiers, b.Key)).Where(g => g.Count() > 1));
         }
 
         /// <summary>As TimingDisplayWindow leaving Live: the last live pass is ended and the layout dropped.</summary>
