@@ -104,6 +104,11 @@ namespace evdaro.Tests.UserInterface
                     Assert.Equal(5, box.Items.Count);
                     Assert.DoesNotContain("unlogged", ReadShared(file));
                 }
+
+                // Disposing the box closes its log file.
+                var logging = new NotificationComboBox { NotificationFile = file };
+                logging.Dispose();
+                using (File.Open(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
             });
             File.Delete(file);
         }

@@ -36,6 +36,16 @@ namespace evdaro.UserInterface
                 sr.Close();
 
         }
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                timerTurnBack.Dispose();
+                if (sr != null)
+                    sr.Close();
+            }
+            base.Dispose(disposing);
+        }
         protected override void OnMouseDown(MouseEventArgs e)
         {
             base.OnMouseDown(e);
