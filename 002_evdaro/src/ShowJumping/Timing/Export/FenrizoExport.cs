@@ -23,7 +23,7 @@ namespace ShowJumping.Timing.Export
 
             // Header order fixes the column index of every field written below; the indexes 9, 11,
             // 12, 14, 16, 22 and 23 in the methods below rely on it.
-            string[] Heads = "BibNR;Horse;Rider;CompetitionNr;DepartementNr;Season;StartTime;RankNr;Country;Duration;Time;Desc;Breeder;Owner;Trainer;Age;Mass mature Horse;Make;Stocktaking;Rank Langth;Ranking Criterion;Export Data".Split(new string[] { ";" }, StringSplitOptions.None);
+            string[] Heads = "BibNR;Horse;Rider;CompetitionNr;DepartementNr;Season;StartTime;RankNr;Country;Duration;Time;Desc;Breeder;Owner;Trainer;Age;Mass mature Horse;Make;Stocktaking;Rank Langth;Ranking Criterion;Export Data;ReKontrolle;Withdrawn".Split(new string[] { ";" }, StringSplitOptions.None);
             for (int i = 0; i < Heads.Length; i++)
                 sheet[0, i].Value = Heads[i];
 
