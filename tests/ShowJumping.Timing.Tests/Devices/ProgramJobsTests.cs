@@ -269,17 +269,7 @@ namespace ShowJumping.Timing.Tests.Devices
             var live = tournament.SelectedClass;
             try
             {
-                run.OnApp(() =>
-                {
-                    var klasse = Model.NewClass(tournament, ClassTypes.Standard, Tables.TableA);
-                    var riders = new[] { 31, 32 }.Select(bib => Model.Enter(klasse.Rounds[0], bib)).ToArray();
-                    klasse.Initialize();
-                    run.Database.SaveChanges();
-                    Model.Ride(riders[0], 62);
-                    Model.Ride(riders[1], 60);
-                    klasse.SelectedRound = klasse.Rounds[0];
-                    tournament.SelectedClass = klasse;
-                });
+                SelectNewClass(new[] { 31, 32 }, riders => { Model.Ride(riders[0], 62); Model.Ride(riders[1], 60); });
                 LeaveLive();
                 run.OnApp(() => app.Videowall.ShowPodium());                // TimingDisplayWindow's podium button
                 Assert.Equal(new object[] { "Winner", "Second", "" }, new[] { 1, 2, 3 }.Select(n => Next<SetPropertyPacket>(received, p => p.ElementName == "wCard" + n).Value));
@@ -297,6 +287,22 @@ namespace ShowJumping.Timing.Tests.Devices
             var bindings = new Communication.CommandBindings(System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName())).Bindings;
             Assert.Empty(bindings.Where(b => b.Key != System.Windows.Input.Key.None).GroupBy(b => (b.Modifiers, b.Key)).Where(g => g.Count() > 1));
         }
+
+        /// <summary>
+        /// As selecting another class: a new Table A class with these bibs is saved, then ridden as
+        /// given, and selected with its first round.
+        /// </summary>
+        private void SelectNewClass(int[] bibs, Action<RoundCompetitor[]> ride = null) => run.OnApp(() =>
+        {
+            var tournament = run.Database.SelectedTournament;
+            var klasse = Model.NewClass(tournament, ClassTypes.Standard, Tables.TableA);
+            var entries = bibs.Select(bib => Model.Enter(klasse.Rounds[0], bib)).ToArray();
+            klasse.Initialize();
+            run.Database.SaveChanges();
+            ride?.Invoke(entries);
+            klasse.SelectedRound = klasse.Rounds[0];
+            tournament.SelectedClass = klasse;
+        });
 
         /// <summary>As TimingDisplayWindow leaving Live: the last live pass is ended and the layout dropped.</summary>
         private void LeaveLive() => run.OnApp(() =>
@@ -316,16 +322,7 @@ namespace ShowJumping.Timing.Tests.Devices
             var live = tournament.SelectedClass;
             try
             {
-                run.OnApp(() =>
-                {
-                    var klasse = Model.NewClass(tournament, ClassTypes.Standard, Tables.TableA);
-                    foreach (var bib in new[] { 21, 22, 23 })
-                        Model.Enter(klasse.Rounds[0], bib);
-                    klasse.Initialize();
-                    run.Database.SaveChanges();
-                    klasse.SelectedRound = klasse.Rounds[0];
-                    tournament.SelectedClass = klasse;
-                });
+                SelectNewClass(new[] { 21, 22, 23 });
                 LeaveLive();
                 run.OnApp(() => app.Videowall.ShowStartlist());             // TimingDisplayWindow's start list button
                 var list = (ListData)Next<SetPropertyPacket>(received, p => p.PropertyName == "DataContext").Value;
